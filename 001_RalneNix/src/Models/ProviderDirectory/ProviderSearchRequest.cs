@@ -1,0 +1,16 @@
+using RalneNix.Extensions;
+
+namespace RalneNix.Models.ProviderDirectory
+{
+    public class ProviderSearchRequest : SearchRequestBase
+    {
+        public ProviderSearchRequest()
+        {
+        }
+
+        public SearchMode SearchMode { get; set; }
+
+        public double Radius { get; set; }
+    }
+
+}

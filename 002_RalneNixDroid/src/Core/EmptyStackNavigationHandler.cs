@@ -1,0 +1,18 @@
+using Android.Content;
+using RalneNix.AppShell.Services;
+using Xamarin.Forms;
+
+namespace RalneNix.Droid.Core
+{
+    public class EmptyStackNavigationHandler: IEmptyStackNavigationHandler
+    {
+        public void HandleEmptyStack()
+        {
+            // Opens the launcher home screen. NewTask lets it start as its own task.
+            var intent = new Intent(Intent.ActionMain);
+            intent.AddCategory(Intent.CategoryHome);
+            intent.SetFlags(ActivityFlags.NewTask);
+            Globals.MainActivty.StartActivity(intent);
+        }
+    }
+}

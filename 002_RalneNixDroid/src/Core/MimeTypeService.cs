@@ -1,0 +1,15 @@
+using Android.Webkit;
+using RalneNix.Core;
+
+namespace RalneNix.Droid.Core
+{
+    public class MimeTypeService: IMimeTypeService
+    {
+        public string GetFileExtension(string mimeType)
+        {
+            // Returns null for an unknown type or when no singleton exists.
+            var ext = MimeTypeMap.Singleton?.GetExtensionFromMimeType(mimeType);
+            return ext;
+        }
+    }
+}

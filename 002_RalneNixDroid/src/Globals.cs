@@ -1,0 +1,7 @@
+namespace RalneNix.Droid
+{
+    public class Globals
+    {
+        public static Xamarin.Forms.Platform.Android.FormsAppCompatActivity MainActivty;
+    }
+}

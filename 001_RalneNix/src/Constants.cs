@@ -51,9 +51,9 @@ namespace RalneNix
         /// <summary>
         /// nameof yields the bare identifier, so this is "Elvinia.MenuToggle".
         /// </summary>
-        public string MenuToggle = $"{nameof(Elvinia)}.{nameof(MenuToggle)}";
+        public string MenuToggle = $"Elvinia.{nameof(MenuToggle)}";
 
-        public string NavigationRefresh = $"{nameof(Elvinia)}.{nameof(NavigationRefresh)}";
+        public string NavigationRefresh = $"Elvinia.{nameof(NavigationRefresh)}";
 
     }
 }

@@ -32,6 +32,8 @@ namespace RalneNix.Core
 
         public IList<EligibilityRecord> UserEligibilityRecords { get; set; } = new List<EligibilityRecord>();
 
+        public ProfileManager ProfileManager { get; set; }
+
         /// <summary>
         /// The signed-in user name; the biometric settings are stored under it.
         /// </summary>
@@ -82,6 +84,7 @@ namespace RalneNix.Core
             AppSettings = null;
             MobileServices = new List<MobileService>();
             UserEligibilityRecords = new List<EligibilityRecord>();
+            ProfileManager = null;
             Username = null;
             ProfileSelectionMode = false;
         }

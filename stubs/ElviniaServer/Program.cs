@@ -1,0 +1,56 @@
+// Stand-in for the portal server: starts the minimal API, loads the sample data and maps the /API routes of every area.
+using ElviniaServer;
+using ElviniaServer.Areas;
+
+var builder = WebApplication.CreateBuilder(args);
+
+// HTTPS certificate from PEM files (ELVINIA_CERT, ELVINIA_KEY), handed to Kestrel as its default certificate.
+var certFile = Environment.GetEnvironmentVariable("ELVINIA_CERT");
+if (!string.IsNullOrEmpty(certFile))
+{
+    builder.Configuration["Kestrel:Certificates:Default:Path"] = certFile;
+    var keyFile = Environment.GetEnvironmentVariable("ELVINIA_KEY");
+    if (!string.IsNullOrEmpty(keyFile))
+    {
+        builder.Configuration["Kestrel:Certificates:Default:KeyPath"] = keyFile;
+    }
+}
+
+builder.Logging.ClearProviders();
+builder.Logging.AddSimpleConsole(o => o.SingleLine = true);
+builder.Logging.AddFilter("Microsoft", LogLevel.Warning);
+builder.Logging.AddFilter("Microsoft.Hosting.Lifetime", LogLevel.Information);
+
+var standIn = StandIn.FromEnvironment();
+builder.Services.AddSingleton(standIn);
+
+var app = builder.Build();
+
+// One line per request in the log: verb, path, query and status.
+app.Use(async (http, next) =>
+{
+    await next(http);
+    Console.WriteLine($"[elvinia] {http.Request.Method} {http.Request.Path}{http.Request.QueryString} -> {http.Response.StatusCode}");
+});
+
+// Public routes answer anyone; private routes need the X-PS-Session header (or the sid/skey cookies) of a live session.
+var publicApi = app.MapGroup("/API");
+var privateApi = app.MapGroup("/API").AddEndpointFilter(async (context, next) =>
+{
+    var session = standIn.Sessions.Find(context.HttpContext);
+    if (session == null)
+    {
+        return Api.Error(StatusCodes.Status401Unauthorized, "Unauthorized", "A live session is required (X-PS-Session header).");
+    }
+    context.HttpContext.Items[Session.ItemKey] = session;
+    return await next(context);
+});
+
+SitesArea.Map(publicApi, privateApi, standIn);
+MobileConfigArea.Map(publicApi, privateApi, standIn);
+SessionArea.Map(publicApi, privateApi, standIn);
+ProgramArea.Map(publicApi, privateApi, standIn);
+EligibilityArea.Map(publicApi, privateApi, standIn);
+MessagingArea.Map(publicApi, privateApi, standIn);
+
+app.Run();

@@ -1,0 +1,197 @@
+// Stand-in for the portal server: its settings (from the environment) and the sample data loaded from data/*.json, kept in memory for the run.
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace ElviniaServer
+{
+    /// <summary>
+    /// Everything the route handlers share: the stand-in's settings, the data and the live sessions.
+    /// Handlers lock <see cref="Sync"/> while they read or change the data.
+    /// </summary>
+    public sealed class StandIn
+    {
+        public object Sync { get; } = new object();
+
+        /// <summary>
+        /// ELVINIA_MOBILEX=off answers the runtime setting EnableMobileX as false (the web-page interface).
+        /// </summary>
+        public bool MobileXOff { get; init; }
+
+        public string DataDirectory { get; init; } = "";
+
+        public Dictionary<string, JToken> Data { get; } = new Dictionary<string, JToken>(StringComparer.OrdinalIgnoreCase);
+
+        public SessionStore Sessions { get; }
+
+        public JObject Site => (JObject)Data["site"];
+
+        public Guid SiteId => (Guid)Site["SiteId"]!;
+
+        public JObject LoginRules => (JObject)Site["Login"]!;
+
+        public JArray Users => (JArray)Data["users"];
+
+        private StandIn(string dataDirectory, bool mobileXOff)
+        {
+            DataDirectory = dataDirectory;
+            MobileXOff = mobileXOff;
+            foreach (var file in Directory.GetFiles(dataDirectory, "*.json"))
+            {
+                Data[Path.GetFileNameWithoutExtension(file)] = LoadFile(file);
+            }
+            Sessions = new SessionStore(this);
+            Console.WriteLine($"[elvinia] data from {dataDirectory}: {string.Join(", ", Data.Keys.OrderBy(k => k))}");
+        }
+
+        /// <summary>
+        /// ELVINIA_DATA names another data folder; the default is data/ beside the program.
+        /// </summary>
+        public static StandIn FromEnvironment()
+        {
+            var dataDirectory = Environment.GetEnvironmentVariable("ELVINIA_DATA");
+            if (string.IsNullOrEmpty(dataDirectory))
+            {
+                dataDirectory = Path.Combine(AppContext.BaseDirectory, "data");
+            }
+            var mobileX = Environment.GetEnvironmentVariable("ELVINIA_MOBILEX");
+            return new StandIn(dataDirectory, string.Equals(mobileX, "off", StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>
+        /// Reads one data file. Comments are allowed, dates stay the strings they are, and
+        /// "{CurrentYear}" / "{PriorYear}" become this year and last year (a number when the token
+        /// is the whole value).
+        /// </summary>
+        private static JToken LoadFile(string file)
+        {
+            using var reader = new JsonTextReader(File.OpenText(file)) { DateParseHandling = DateParseHandling.None };
+            var token = JToken.ReadFrom(reader, new JsonLoadSettings { CommentHandling = CommentHandling.Ignore });
+            var year = DateTime.Now.Year;
+            foreach (var value in (token is JContainer container ? container.DescendantsAndSelf() : new[] { token }).OfType<JValue>().Where(v => v.Type == JTokenType.String).ToList())
+            {
+                var text = (string)value.Value!;
+                if (text == "{CurrentYear}" || text == "{PriorYear}")
+                {
+                    value.Value = text == "{CurrentYear}" ? year : year - 1;
+                }
+                else if (text.Contains('{'))
+                {
+                    value.Value = text.Replace("{CurrentYear}", year.ToString()).Replace("{PriorYear}", (year - 1).ToString());
+                }
+            }
+            return token;
+        }
+
+        public JObject? FindUser(string? userName)
+        {
+            if (string.IsNullOrEmpty(userName))
+            {
+                return null;
+            }
+            return Users.OfType<JObject>().FirstOrDefault(u => string.Equals((string?)u["UserName"], userName, StringComparison.OrdinalIgnoreCase));
+        }
+
+        public JObject? FindUser(Guid userId)
+        {
+            return Users.OfType<JObject>().FirstOrDefault(u => (Guid?)u["UserID"] == userId);
+        }
+
+        public int Rule(string name, int fallback)
+        {
+            return (int?)LoginRules[name] ?? fallback;
+        }
+    }
+
+    /// <summary>
+    /// Helpers for answering and reading requests the way the portal does.
+    /// </summary>
+    public static class Api
+    {
+        /// <summary>
+        /// Writes a data token as JSON (Newtonsoft, so the names are those of the data files).
+        /// </summary>
+        public static IResult Json(JToken token, int statusCode = StatusCodes.Status200OK)
+        {
+            return Results.Text(token.ToString(Formatting.None), "application/json; charset=utf-8", null, statusCode);
+        }
+
+        /// <summary>
+        /// An error in the portal's HxApiException shape.
+        /// </summary>
+        public static IResult Error(int statusCode, string name, string message)
+        {
+            var body = new JObject
+            {
+                ["Name"] = name,
+                ["IsValid"] = false,
+                ["Errors"] = new JArray(message),
+                ["Warnings"] = new JArray(),
+            };
+            return Json(body, statusCode);
+        }
+
+        /// <summary>
+        /// The JSON body as an object, or null when it is missing or not a JSON object.
+        /// </summary>
+        public static async Task<JObject?> ReadBody(HttpRequest request)
+        {
+            using var text = new StreamReader(request.Body);
+            var content = await text.ReadToEndAsync();
+            if (string.IsNullOrWhiteSpace(content))
+            {
+                return null;
+            }
+            try
+            {
+                using var reader = new JsonTextReader(new StringReader(content)) { DateParseHandling = DateParseHandling.None };
+                return JToken.ReadFrom(reader) as JObject;
+            }
+            catch (JsonException)
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// A body member read case-insensitively, as text.
+        /// </summary>
+        public static string? Text(JObject? body, string name)
+        {
+            var token = body?.GetValue(name, StringComparison.OrdinalIgnoreCase);
+            return token == null || token.Type == JTokenType.Null ? null : token.ToString();
+        }
+
+        /// <summary>
+        /// Checks the site of the request: the path's {siteId} and the query's siteid must name this site
+        /// when given. Answers the error to send, or null when the site is right.
+        /// </summary>
+        public static IResult? CheckSite(HttpRequest request, StandIn standIn, string? pathSiteId = null)
+        {
+            var candidates = new List<string?> { pathSiteId };
+            if (request.Query.TryGetValue("siteid", out var querySite))
+            {
+                candidates.Add(querySite.ToString());
+            }
+            foreach (var candidate in candidates.Where(c => c != null))
+            {
+                if (!Guid.TryParse(candidate, out var siteId) || siteId != standIn.SiteId)
+                {
+                    return Error(StatusCodes.Status404NotFound, "SiteNotFound", $"Unknown site '{candidate}'.");
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Turns a site-relative URL ("/Login") into an absolute one on the host the request came to.
+        /// </summary>
+        public static string? Absolute(HttpRequest request, string? url)
+        {
+            if (url != null && url.StartsWith('/'))
+            {
+                return $"{request.Scheme}://{request.Host}{url}";
+            }
+            return url;
+        }
+    }
+}

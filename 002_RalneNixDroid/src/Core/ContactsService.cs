@@ -10,7 +10,7 @@ using Java.Lang;
 using Xamarin.Forms;
 using Exception = System.Exception;
 
-
+[assembly: Dependency(typeof(RalneNix.Droid.Core.ContactsService))]
 namespace RalneNix.Droid.Core
 {
     /// <summary>
@@ -104,7 +104,7 @@ namespace RalneNix.Droid.Core
 
 
                 // LoadInBackground runs the query on the calling thread.
-                var cursor = (CursorWrapper)loader.LoadInBackground();
+                var cursor = loader.LoadInBackground().JavaCast<ICursor>();
 
                 return cursor.Count > 0;
             }

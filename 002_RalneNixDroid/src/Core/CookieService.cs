@@ -6,6 +6,7 @@ using Xamarin.Forms;
 using Java.Lang;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Dependency(typeof(RalneNix.Droid.Core.CookieService))]
 namespace RalneNix.Droid.Core
 {
     public class CookieService: ICookieService

@@ -2,6 +2,7 @@ using Android.Content;
 using RalneNix.AppShell.Services;
 using Xamarin.Forms;
 
+[assembly: Dependency(typeof(RalneNix.Droid.Core.EmptyStackNavigationHandler))]
 namespace RalneNix.Droid.Core
 {
     public class EmptyStackNavigationHandler: IEmptyStackNavigationHandler

@@ -1,6 +1,7 @@
 using Android.Webkit;
 using RalneNix.Core;
 
+[assembly: Xamarin.Forms.Dependency(typeof(RalneNix.Droid.Core.MimeTypeService))]
 namespace RalneNix.Droid.Core
 {
     public class MimeTypeService: IMimeTypeService

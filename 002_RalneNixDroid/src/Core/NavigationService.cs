@@ -5,6 +5,7 @@ using RalneNix.Core;
 using RalneNix.Droid.ViewRenderers;
 using Xamarin.Forms;
 
+[assembly: Dependency(typeof(RalneNix.Droid.Core.NavigationService))]
 namespace RalneNix.Droid.Core
 {
     public class NavigationService: INavigationService

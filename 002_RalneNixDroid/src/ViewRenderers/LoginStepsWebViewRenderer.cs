@@ -6,7 +6,9 @@ using Android.Webkit;
 using RalneNix.Core;
 using RalneNix.Models;
 using RalneNix.Views;
+using RalneNix.Droid.ViewRenderers;
 
+[assembly: ExportRenderer(typeof(LoginStepsWebView), typeof(LoginStepsWebViewRenderer))]
 namespace RalneNix.Droid.ViewRenderers
 {
     /// <summary>
@@ -26,7 +28,7 @@ namespace RalneNix.Droid.ViewRenderers
         {
         }
 
-        protected override void OnElementChanged(ElementChangedEventArgs<WebView> e)
+        protected override void OnElementChanged(ElementChangedEventArgs<Xamarin.Forms.WebView> e)
         {
             base.OnElementChanged(e);
 

@@ -4,6 +4,7 @@ using Android.Webkit;
 using RalneNix.Views;
 using RalneNix.Core;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(RedirectWebView), typeof(RalneNix.Droid.ViewRenderers.RedirectWebViewRenderer))]
 namespace RalneNix.Droid.ViewRenderers
 {
     /// <summary>

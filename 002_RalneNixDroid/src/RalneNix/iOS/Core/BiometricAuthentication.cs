@@ -25,12 +25,13 @@ using DialogFragment = AndroidX.Fragment.App.DialogFragment;
 using KeyStore = Java.Security.KeyStore;
 using View = Android.Views.View;
 
+[assembly: Dependency(typeof(RalneNix.iOS.Core.BiometricAuthentication))]
 namespace RalneNix.iOS.Core
 {
     /// <summary>
     /// Class BiometricAuthentication.
     /// </summary>
-    internal class BiometricAuthentication : IBiometricAuthentication
+    public class BiometricAuthentication : IBiometricAuthentication
     {
         [SuppressMessage("ReSharper", "ClassNeverInstantiated.Global")]
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using RalneNix.Converters;
 using RalneNix.Properties;
-using Microsoft.AppCenter.Analytics;
 using Newtonsoft.Json;
 
 namespace RalneNix.Models

@@ -1,4 +1,3 @@
-using RalneNix.Extensions;
 using System;
 
 namespace RalneNix.Models.Messaging

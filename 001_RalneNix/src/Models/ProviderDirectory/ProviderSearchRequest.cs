@@ -1,5 +1,3 @@
-using RalneNix.Extensions;
-
 namespace RalneNix.Models.ProviderDirectory
 {
     public class ProviderSearchRequest : SearchRequestBase

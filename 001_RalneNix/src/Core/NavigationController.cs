@@ -76,14 +76,9 @@ namespace RalneNix.Core
         public async Task LogOut()
         {
             var context = HxContext.Current;
-            if (context.ApiManagerConnectionInfo?.LoginResult?.SessionID != null)
+            if (context.ApiManager != null)
             {
-                await context.ApiManager.Authentication.Logout();
-            }
-
-            if (context.ApiManagerConnectionInfo != null)
-            {
-                context.ApiManagerConnectionInfo.LoginResult = null;
+                await context.ApiManager.Authentication.LogoutAsync(context.DefaultPublicService.ServiceId);
             }
             context.SystemServices = null;
             context.MobileServices = new List<MobileService>();

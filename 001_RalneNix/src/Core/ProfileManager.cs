@@ -36,7 +36,7 @@ namespace RalneNix.Core
             if (ResponsiblePartyEnabled)
             {
                 var detail = await userApiManager.RetrieveResponsibleParty();
-                var members = detail?.members ?? new List<Models.ResponsiblePartyMemberDetail>();
+                var members = detail?.Members ?? new List<Models.ResponsiblePartyMemberDetail>();
                 DisplayItems = members.Select(x => new ResponsiblePartyDisplayItem(x)).ToList();
                 var selected = members.FirstOrDefault(x => x.isSelected);
                 CurrentDisplayItem = DisplayItems.FirstOrDefault(x => x.Id == selected?.id);

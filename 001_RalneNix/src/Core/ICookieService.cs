@@ -1,4 +1,3 @@
-using RalneNix.Core.Dto;
 namespace RalneNix.Core
 {
     /// <summary>

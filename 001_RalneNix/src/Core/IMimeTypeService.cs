@@ -1,4 +1,3 @@
-using RalneNix.Common;
 
 namespace RalneNix.Core
 {

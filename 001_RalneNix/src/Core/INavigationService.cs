@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using RalneNix.Common;
 using Xamarin.Forms;
 
 namespace RalneNix.Core

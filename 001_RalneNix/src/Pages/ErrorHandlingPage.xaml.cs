@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using RalneNix.Core;
-using RalneNix.Services;
 using Microsoft.AppCenter.Crashes;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;

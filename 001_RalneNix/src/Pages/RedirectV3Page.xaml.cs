@@ -1,5 +1,4 @@
 using RalneNix.Core;
-using RalneNix.Dialogs;
 using RalneNix.Models;
 using System;
 using System.Net;

@@ -2,7 +2,6 @@ using System;
 using Xamarin.Forms;
 using RalneNix.Models;
 using RalneNix.Core;
-using RalneNix.Services;
 
 
 namespace RalneNix.Pages

@@ -2,7 +2,6 @@ using System;
 
 using RalneNix.Models;
 using RalneNix.Properties;
-using RalneNix.Services;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;

@@ -150,7 +150,7 @@ namespace RalneNix.Pages
             {
                 // Only Active services stay; this must run before the next filter so a program
                 // whose services are all hidden counts as empty.
-                programNavItem.Items = programNavItem.Items.Where(serviceNavItem => serviceNavItem.MobileStatus == MobileStatus.Active).ToList();
+                programNavItem.Items = programNavItem.Items.Where(serviceNavItem => serviceNavItem.MobileStatus == (int)ServiceInfo.ServiceStatusType.Active).ToList();
             }
 
             // Programs left with no services are dropped, so no header appears without entries

@@ -1,4 +1,3 @@
-using RalneNix.AppShell.ViewModels.Messaging;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using System;

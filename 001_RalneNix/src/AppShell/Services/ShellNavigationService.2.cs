@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using RalneNix.Common;
+using RalneNix.AppShell.Navigation;
 using Xamarin.Forms;
 
 namespace RalneNix.AppShell.Services

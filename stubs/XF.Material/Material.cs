@@ -23,3 +23,14 @@ namespace XF.Material.Forms
         }
     }
 }
+
+namespace XF.Material.Forms.Resources
+{
+    /// <summary>
+    /// The configuration resource that Material.Init is given by name; the stand-in draws
+    /// nothing, so it holds no settings.
+    /// </summary>
+    public class MaterialConfiguration
+    {
+    }
+}

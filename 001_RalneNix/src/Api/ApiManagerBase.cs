@@ -19,10 +19,11 @@ namespace RalneNix.Api
         private const string SessionHeaderName = "X-PS-Session";
 
         /// <summary>
-        /// One handler for every client, so the connections are pooled. Cookies are off: the
-        /// session travels in the header, and nothing is kept from one sign-in to the next.
+        /// One handler for the manager's clients, so their connections are pooled; a new
+        /// ApiManager (each start of the app) connects anew. Cookies are off: the session travels
+        /// in the header, and nothing is kept from one sign-in to the next.
         /// </summary>
-        private static readonly HttpMessageHandler SharedHandler = new HttpClientHandler { UseCookies = false };
+        private readonly HttpMessageHandler handler = new HttpClientHandler { UseCookies = false };
 
         private readonly Action<HttpRequestException> exceptionCallback;
 
@@ -97,7 +98,7 @@ namespace RalneNix.Api
 
         private HttpClient CreateHttpClient()
         {
-            return new HttpClient(SharedHandler, false)
+            return new HttpClient(handler, false)
             {
                 BaseAddress = new Uri(ConnectionInfo.Hostname)
             };

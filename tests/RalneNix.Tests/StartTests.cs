@@ -1,0 +1,53 @@
+using System;
+using System.Net;
+using System.Net.Http;
+using PhoneHost;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace RalneNix.Tests
+{
+    /// <summary>
+    /// The start: App, AppInitPage's three start calls against the server stand-in, the version
+    /// check, then the login page; and the connection-error view with its retry.
+    /// </summary>
+    public class StartTests
+    {
+        private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(60);
+
+        [Fact]
+        public void StartShowsTheLoginPage()
+        {
+            using var phone = new Phone();
+            phone.Start();
+
+            Assert.True(phone.WaitFor("Login to your Elvinia account", Timeout), phone.Screen);
+            Assert.Contains("entry (Username)", phone.Screen);
+            Assert.Contains("<Login>", phone.Screen);
+        }
+
+        [Fact]
+        public void UnreachableServerShowsTheErrorViewAndRetryStartsAgain()
+        {
+            var defaultProxy = HttpClient.DefaultProxy;
+            using var phone = new Phone();
+            try
+            {
+                // Nothing listens on the discard port, so every start call fails to connect.
+                HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:9");
+                phone.Start();
+                Assert.True(phone.WaitFor("Unable to Connect", Timeout), phone.Screen);
+                Assert.DoesNotContain("<Login>", phone.Screen);
+            }
+            finally
+            {
+                HttpClient.DefaultProxy = defaultProxy;
+            }
+
+            phone.Execute("tap Retry");
+
+            Assert.True(phone.WaitFor("Login to your Elvinia account", Timeout), phone.Screen);
+        }
+    }
+}

@@ -8,7 +8,7 @@ using RalneNix.Services.Faceplate;
 using RalneNix.ViewModels.Eligibility;
 using Newtonsoft.Json;
 using Rg.Plugins.Popup.Extensions;
-using System.Collections.ObjectModel.RangedObservableCollection;
+using RalneNix.AppShell.ViewModels;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

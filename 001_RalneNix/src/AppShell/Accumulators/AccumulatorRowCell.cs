@@ -9,6 +9,20 @@ namespace RalneNix.AppShell.Accumulators
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class AccumulatorRowCell : FlexLayout
 	{
+		public static readonly BindableProperty TitleHeightProperty =
+			BindableProperty.Create(nameof(TitleHeight), typeof(double), typeof(AccumulatorRowCell), Device.GetNamedSize(NamedSize.Default, typeof(Label)));
+
+		/// <summary>
+		/// Font size of the accumulator name.
+		/// </summary>
+		public double TitleHeight
+		{
+			get => (double)GetValue(TitleHeightProperty);
+			set => SetValue(TitleHeightProperty, value);
+		}
+
+		private AccumulatorRowCell AccumulatorRow;
+
 		public AccumulatorRowCell()
 		{
 			InitializeComponent();

@@ -1,4 +1,6 @@
+using RalneNix.AppShell.Navigation;
 using RalneNix.AppShell.Services;
+using RalneNix.Pages;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -13,6 +15,9 @@ namespace RalneNix.AppShell
         public MainShell()
         {
             InitializeComponent();
+
+            // Global routes of Routes whose pages are in the app; the tab routes are Shell elements.
+            Routing.RegisterRoute(Routes.ProfileFullPath, typeof(ChangeProfilePage));
         }
 
         protected override async void OnNavigated(ShellNavigatedEventArgs args)

@@ -81,7 +81,7 @@ namespace PhoneHost
         public string Start(Func<Application> createApp = null)
         {
             said.Clear();
-            Main.Invoke(() =>
+            Main.Post(() =>
             {
                 Device.PlatformServices = new HostPlatformServices(this);
                 Device.Info = new HostDeviceInfo();
@@ -89,7 +89,9 @@ namespace PhoneHost
                 DependencyService.Register<ISystemResourcesProvider, HostSystemResources>();
                 DependencyService.Register<IDeserializer, HostDeserializer>();
                 DependencyService.Register<ICookieService, HostCookieService>();
+#if !NO_APP_CONTACTS
                 DependencyService.Register<IContactsService, HostContactsService>();
+#endif
                 DependencyService.Register<IMimeTypeService, HostMimeTypeService>();
                 DependencyService.Register<INavigationService, RalneNix.Droid.Core.NavigationService>();
                 DependencyService.Register<IBiometricAuthentication, HostBiometricAuthentication>();
@@ -785,7 +787,10 @@ namespace PhoneHost
             var popups = Popups();
             if (popups.Count > 0)
             {
-                if (!popups[popups.Count - 1].SendBackButtonPressed())
+                // As Rg.Plugins.Popup does: back closes the top popup unless the popup's own override keeps it.
+                var popup = popups[popups.Count - 1];
+                var own = popup.GetType().GetMethod("OnBackButtonPressed", BindingFlags.Instance | BindingFlags.NonPublic)?.DeclaringType != typeof(Page);
+                if (!own || !popup.SendBackButtonPressed())
                 {
                     PopPopup();
                 }

@@ -84,7 +84,7 @@ namespace PhoneHost
             }
             foreach (var dialog in Dialogs)
             {
-                o.Lines.Add($"-- {dialog.Kind}: {dialog.Title} --");
+                o.Lines.Add($"-- {dialog.Kind}{(string.IsNullOrEmpty(dialog.Title) ? "" : ": " + dialog.Title)} --");
                 o.Text(dialog.Message);
                 o.Lines.Add("answer: " + string.Join(" | ", dialog.Options.Select((option, i) => $"{i} = {option}")) + (dialog.TakesText ? " | or the text" : ""));
             }
@@ -296,7 +296,13 @@ namespace PhoneHost
 
         void WalkChildren(Element e, Out o)
         {
-            foreach (var child in ((IElementController)e).LogicalChildren.ToList())
+            var children = ((IElementController)e).LogicalChildren.ToList();
+            if (e is Grid)
+            {
+                // A grid is read as it shows: row by row, left to right.
+                children = children.OrderBy(Grid.GetRow).ThenBy(Grid.GetColumn).ToList();
+            }
+            foreach (var child in children)
             {
                 Walk(child, o);
             }

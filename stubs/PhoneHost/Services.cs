@@ -1,16 +1,11 @@
-// Phone stand-in: this host's versions of the app's platform services (cookies, contact book, MIME types,
-// fingerprint reader, home screen), registered with DependencyService by Phone.Start.
+// Phone stand-in: this host's versions of the app's platform services (cookies, MIME types, fingerprint
+// reader, home screen), registered with DependencyService by Phone.Start.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Net;
-using System.Text.Json;
-using System.Text.RegularExpressions;
-using System.Threading.Tasks;
 using RalneNix.AppShell.Services;
 using RalneNix.Core;
-using RalneNix.Models;
 using RalneNix.Properties;
 using Xamarin.Forms;
 
@@ -25,49 +20,6 @@ namespace PhoneHost
         {
             Cookies = new CookieContainer();
             Phone.Current?.Log("cookies cleared");
-        }
-    }
-
-    /// <summary>The phone's contact book: contacts.json in the host data folder.</summary>
-    /// TODO: derive from ContactsServiceBase once RalneNix.Core provides it.
-    public sealed class HostContactsService : IContactsService
-    {
-        public sealed record Contact(string Name, string Phone, string Street, string City, string State, string Zip);
-
-        public static string FilePath => Path.Combine(Phone.DataDir, "contacts.json");
-
-        public static List<Contact> Load() => File.Exists(FilePath) ? JsonSerializer.Deserialize<List<Contact>>(File.ReadAllText(FilePath)) : new List<Contact>();
-
-        // The Android head matches the first ten digits in the form the contact book stores: (555)-123-4567.
-        static string Number(string phone) => Regex.Replace(phone ?? "", @"(\d{3})(\d{3})(\d{4})", "($1)-$2-$3");
-
-        public Task<string> AddContact(PhoneContact provider)
-        {
-            try
-            {
-                var contacts = Load();
-                contacts.Add(new Contact(provider.Name, provider.Phone, provider.Address1 + " " + provider.Address2, provider.City, provider.State, provider.Zip));
-                Directory.CreateDirectory(Phone.DataDir);
-                File.WriteAllText(FilePath, JsonSerializer.Serialize(contacts, new JsonSerializerOptions { WriteIndented = true }));
-                Phone.Current?.Log($"contact saved: {provider.Name}, {provider.Phone}");
-                return Task.FromResult(HxResources.Contacts_SuccessfullyAdded);
-            }
-            catch (Exception e)
-            {
-                return Task.FromResult(e.Message);
-            }
-        }
-
-        public Task<bool> ContactExists(PhoneContact provider)
-        {
-            try
-            {
-                return Task.FromResult(Load().Any(c => c.Name == provider.Name && Number(c.Phone) == Number(provider.Phone)));
-            }
-            catch (Exception)
-            {
-                return Task.FromResult(false);
-            }
         }
     }
 

@@ -393,10 +393,18 @@ namespace PhoneHost
 
         // ---- Rg.Plugins.Popup (found by name, so the phone runs without it) ----------------------------
 
+        Type popupType;
+        int popupScan;
+
         object PopupNavigation()
         {
-            var type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType("Rg.Plugins.Popup.Services.PopupNavigation", false)).FirstOrDefault(t => t != null);
-            return type?.GetProperty("Instance", BindingFlags.Public | BindingFlags.Static)?.GetValue(null);
+            var assemblies = AppDomain.CurrentDomain.GetAssemblies();
+            if (popupType == null && assemblies.Length != popupScan)
+            {
+                popupScan = assemblies.Length;
+                popupType = assemblies.Select(a => a.GetType("Rg.Plugins.Popup.Services.PopupNavigation", false)).FirstOrDefault(t => t != null);
+            }
+            return popupType?.GetProperty("Instance", BindingFlags.Public | BindingFlags.Static)?.GetValue(null);
         }
 
         static PropertyInfo Property(object target, string name) => target.GetType().GetProperty(name)

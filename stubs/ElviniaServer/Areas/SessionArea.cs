@@ -37,15 +37,12 @@ namespace ElviniaServer.Areas
                 }
             });
 
-            // The interface says Logout always succeeds: it ends the session it names, if that one is live.
-            publicApi.MapPost("/SessionV1/JSON/Logout", (HttpContext http) =>
+            // A private route: without a live session the filter answers 401; the session ends and is refused afterwards.
+            privateApi.MapPost("/SessionV1/JSON/Logout", (HttpContext http) =>
             {
-                var session = standIn.Sessions.Find(http);
-                if (session != null)
-                {
-                    standIn.Sessions.End(session.SessionId);
-                    Console.WriteLine($"[elvinia] session of {session.UserName} ended");
-                }
+                var session = Session.Of(http);
+                standIn.Sessions.End(session.SessionId);
+                Console.WriteLine($"[elvinia] session of {session.UserName} ended");
                 http.Response.Cookies.Delete("sid");
                 http.Response.Cookies.Delete("skey");
                 return Results.Ok();

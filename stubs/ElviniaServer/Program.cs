@@ -52,5 +52,6 @@ SessionArea.Map(publicApi, privateApi, standIn);
 ProgramArea.Map(publicApi, privateApi, standIn);
 EligibilityArea.Map(publicApi, privateApi, standIn);
 MessagingArea.Map(publicApi, privateApi, standIn);
+ProfileArea.Map(publicApi, privateApi, standIn);
 
 app.Run();

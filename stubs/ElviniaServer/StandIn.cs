@@ -183,6 +183,94 @@ namespace ElviniaServer
         }
 
         /// <summary>
+        /// The session's user (the filter has checked the session), or null when the user is gone.
+        /// </summary>
+        public static JObject? User(HttpContext http, StandIn standIn)
+        {
+            return standIn.FindUser(Session.Of(http).UserId);
+        }
+
+        /// <summary>
+        /// A grayscale PNG of width x height made in code: dark(x, y) picks black or white pixels;
+        /// each text entry becomes a tEXt chunk.
+        /// </summary>
+        public static byte[] Png(int width, int height, Func<int, int, bool> dark, IDictionary<string, string> text)
+        {
+            var pixels = new MemoryStream();
+            using (var zlib = new System.IO.Compression.ZLibStream(pixels, System.IO.Compression.CompressionLevel.Optimal, true))
+            {
+                for (var y = 0; y < height; y++)
+                {
+                    zlib.WriteByte(0);
+                    for (var x = 0; x < width; x++)
+                    {
+                        zlib.WriteByte(dark(x, y) ? (byte)0 : (byte)255);
+                    }
+                }
+            }
+            var png = new MemoryStream();
+            png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
+            var header = new byte[13];
+            System.Buffers.Binary.BinaryPrimitives.WriteInt32BigEndian(header, width);
+            System.Buffers.Binary.BinaryPrimitives.WriteInt32BigEndian(header.AsSpan(4), height);
+            header[8] = 8;
+            Chunk(png, "IHDR", header);
+            foreach (var entry in text)
+            {
+                Chunk(png, "tEXt", System.Text.Encoding.Latin1.GetBytes(entry.Key + "\0" + entry.Value));
+            }
+            Chunk(png, "IDAT", pixels.ToArray());
+            Chunk(png, "IEND", Array.Empty<byte>());
+            return png.ToArray();
+        }
+
+        private static void Chunk(Stream png, string type, byte[] data)
+        {
+            var body = System.Text.Encoding.ASCII.GetBytes(type).Concat(data).ToArray();
+            var length = new byte[4];
+            System.Buffers.Binary.BinaryPrimitives.WriteInt32BigEndian(length, data.Length);
+            png.Write(length);
+            png.Write(body);
+            var crc = 0xFFFFFFFFu;
+            foreach (var b in body)
+            {
+                crc ^= b;
+                for (var k = 0; k < 8; k++)
+                {
+                    crc = (crc & 1) != 0 ? 0xEDB88320u ^ (crc >> 1) : crc >> 1;
+                }
+            }
+            System.Buffers.Binary.BinaryPrimitives.WriteUInt32BigEndian(length, ~crc);
+            png.Write(length);
+        }
+
+        /// <summary>
+        /// An image of blocks for a text: a square grid of modules, corner squares and the text's
+        /// hash bits between them (it looks like a QR code; the text itself is in a tEXt chunk).
+        /// </summary>
+        public static byte[] BlockImage(string text, string key, int modules = 25, int scale = 8)
+        {
+            var bits = System.Security.Cryptography.SHA256.HashData(System.Text.Encoding.UTF8.GetBytes(text));
+            bool Module(int mx, int my)
+            {
+                foreach (var (cx, cy) in new[] { (0, 0), (modules - 7, 0), (0, modules - 7) })
+                {
+                    if (mx >= cx && mx < cx + 7 && my >= cy && my < cy + 7)
+                    {
+                        var dx = Math.Min(mx - cx, cx + 6 - mx);
+                        var dy = Math.Min(my - cy, cy + 6 - my);
+                        return Math.Min(dx, dy) != 1;
+                    }
+                }
+                var i = (my * modules + mx) % (bits.Length * 8);
+                return (bits[i / 8] >> (i % 8) & 1) == 1;
+            }
+            var side = (modules + 4) * scale;
+            return Png(side, side, (x, y) => x / scale - 2 is var mx && y / scale - 2 is var my
+                && mx >= 0 && my >= 0 && mx < modules && my < modules && Module(mx, my), new Dictionary<string, string> { [key] = text });
+        }
+
+        /// <summary>
         /// Turns a site-relative URL ("/Login") into an absolute one on the host the request came to.
         /// </summary>
         public static string? Absolute(HttpRequest request, string? url)

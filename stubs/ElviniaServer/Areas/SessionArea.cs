@@ -1,4 +1,4 @@
-// Stand-in for the portal server: the SessionV1 routes (sign-in with password and two-factor code, sending codes, sign-out, login tokens) checked against data/users.json.
+// Stand-in for the portal server: the SessionV1 routes (sign-in with password and two-factor code, sending codes, two-factor setup, sign-out, login tokens) checked against data/users.json.
 using Newtonsoft.Json.Linq;
 
 namespace ElviniaServer.Areas
@@ -53,6 +53,142 @@ namespace ElviniaServer.Areas
                 var (token, expiration) = standIn.Sessions.CreateLoginToken(Session.Of(http));
                 return Api.Json(new JObject { ["Token"] = token, ["Expiration"] = expiration });
             });
+            // Two-factor setup of the session's user: TOTP answers a new key and a QR image URL; SMS
+            // and EMAIL send a code (printed like the login codes). VerifyTwoFactor checks the code.
+            privateApi.MapPost("/SessionV1/JSON/SetTwoFactorConfig", async (HttpContext http) =>
+            {
+                var body = await Api.ReadBody(http.Request);
+                lock (standIn.Sync)
+                {
+                    return Api.CheckSite(http.Request, standIn) ?? Api.Json(Configure(http, standIn, body));
+                }
+            });
+
+            privateApi.MapPost("/SessionV1/JSON/VerifyTwoFactor", async (HttpContext http) =>
+            {
+                var body = await Api.ReadBody(http.Request);
+                lock (standIn.Sync)
+                {
+                    return Api.CheckSite(http.Request, standIn) ?? Api.Json(Verify(http, standIn, body));
+                }
+            });
+
+            // The QR image of a TOTP setup in progress (the image view loads it without a session).
+            publicApi.MapGet("/SessionV1/JSON/TwoFactorQr/{key}", (string key) =>
+            {
+                var setup = setups.Values.FirstOrDefault(s => s.Type == TwoFactorType.TOTP && s.Secret == key);
+                return setup.UserName == null ? Results.NotFound()
+                    : Results.Bytes(Api.BlockImage($"otpauth://totp/Elvinia:{setup.UserName}?secret={key}&issuer=Elvinia", "otpauth"), "image/png");
+            });
+        }
+
+        /// <summary>
+        /// Setups waiting for their verification, per user: the channel, its address and the key
+        /// (TOTP) or the sent code (SMS, EMAIL).
+        /// </summary>
+        private static readonly Dictionary<string, (string UserName, TwoFactorType Type, string? Channel, string Secret, DateTime Expires)> setups
+            = new Dictionary<string, (string, TwoFactorType, string?, string, DateTime)>(StringComparer.OrdinalIgnoreCase);
+
+        private static JObject Answer(bool success, string message, string? key = null, string? imageUrl = null)
+        {
+            return new JObject { ["Success"] = success, ["Message"] = message, ["TwoFactorKey"] = key, ["ImageUrl"] = imageUrl };
+        }
+
+        private static JObject Configure(HttpContext http, StandIn standIn, JObject? body)
+        {
+            var user = Api.User(http, standIn)!;
+            var userName = (string)user["UserName"]!;
+            if (!TryType(Api.Text(body, "twoFactorType"), out var type) || type == TwoFactorType.FIXED)
+            {
+                return Answer(false, "Choose a verification method: TOTP, SMS or EMAIL.");
+            }
+            var expires = DateTime.UtcNow.AddMinutes(standIn.Rule("CodeMinutes", 10));
+            if (type == TwoFactorType.TOTP)
+            {
+                var key = Base32(System.Security.Cryptography.RandomNumberGenerator.GetBytes(10));
+                setups[userName] = (userName, type, null, key, expires);
+                Console.Error.WriteLine($"[elvinia] two-factor TOTP key for {userName}: {key} (code now {Totp(key, 0)})");
+                return Answer(true, "Scan the QR code or type the key into your authenticator app.", key,
+                    Api.Absolute(http.Request, $"/API/SessionV1/JSON/TwoFactorQr/{key}"));
+            }
+            var channel = type == TwoFactorType.EMAIL ? (string?)user["EmailAddress"] : new string((Api.Text(body, "phoneNumber") ?? "").Where(char.IsDigit).ToArray());
+            if (type == TwoFactorType.SMS && channel!.Length != 10)
+            {
+                return Answer(false, "Enter a 10-digit mobile phone number.");
+            }
+            if (string.IsNullOrEmpty(channel))
+            {
+                return Answer(false, "There is no e-mail address on your profile.");
+            }
+            var code = System.Security.Cryptography.RandomNumberGenerator.GetInt32(0, 1_000_000).ToString("D6");
+            setups[userName] = (userName, type, channel, code, expires);
+            Console.Error.WriteLine($"[elvinia] two-factor code for {userName} via {type}: {code}");
+            return Answer(true, $"A verification code was sent to {Mask(type, channel)}.");
+        }
+
+        private static JObject Verify(HttpContext http, StandIn standIn, JObject? body)
+        {
+            var user = Api.User(http, standIn)!;
+            var userName = (string)user["UserName"]!;
+            var code = Api.Text(body, "twoFactorVerifyCode")?.Trim();
+            if (!setups.TryGetValue(userName, out var setup) || setup.Expires < DateTime.UtcNow
+                || !TryType(Api.Text(body, "twoFactorType"), out var type) || type != setup.Type)
+            {
+                return Answer(false, "Start the setup of this verification method first.");
+            }
+            var right = type == TwoFactorType.TOTP
+                ? Api.Text(body, "twoFactorVerifyKey") == setup.Secret && TotpIsRight(setup.Secret, code)
+                : code == setup.Secret;
+            if (!right)
+            {
+                return Answer(false, "The verification code is not valid.");
+            }
+            setups.Remove(userName);
+            var factors = user["TwoFactor"] as JArray ?? new JArray();
+            factors.Where(f => (string?)f["Type"] == type.ToString()).ToList().ForEach(f => f.Remove());
+            factors.Add(new JObject { ["Type"] = type.ToString(), ["Channel"] = setup.Channel, ["Key"] = type == TwoFactorType.TOTP ? setup.Secret : null });
+            user["TwoFactor"] = factors;
+            user["PromptForSetup"] = false;
+            Console.WriteLine($"[elvinia] {userName} set up two-factor {type}");
+            return Answer(true, "Two-step verification is on.");
+        }
+
+        private static string Base32(byte[] bytes)
+        {
+            const string alphabet = "ABCDEFGHIJKLMNOPQRSTUVWXYZ234567";
+            var text = new System.Text.StringBuilder();
+            for (var bit = 0; bit < bytes.Length * 8; bit += 5)
+            {
+                var value = 0;
+                for (var k = 0; k < 5; k++)
+                {
+                    var i = bit + k;
+                    value = value << 1 | (i < bytes.Length * 8 ? bytes[i / 8] >> (7 - i % 8) & 1 : 0);
+                }
+                text.Append(alphabet[value]);
+            }
+            return text.ToString();
+        }
+
+        /// <summary>
+        /// The RFC 6238 code (30-second steps, HMAC-SHA1, 6 digits) of a base32 key, offset steps from now.
+        /// </summary>
+        private static string Totp(string key, int offset)
+        {
+            const string alphabet = "ABCDEFGHIJKLMNOPQRSTUVWXYZ234567";
+            var bits = string.Concat(key.Select(c => Convert.ToString(alphabet.IndexOf(c), 2).PadLeft(5, '0')));
+            var secret = Enumerable.Range(0, bits.Length / 8).Select(i => Convert.ToByte(bits.Substring(i * 8, 8), 2)).ToArray();
+            var counter = new byte[8];
+            System.Buffers.Binary.BinaryPrimitives.WriteInt64BigEndian(counter, DateTimeOffset.UtcNow.ToUnixTimeSeconds() / 30 + offset);
+            var hash = System.Security.Cryptography.HMACSHA1.HashData(secret, counter);
+            var at = hash[^1] & 0x0F;
+            var number = (hash[at] & 0x7F) << 24 | hash[at + 1] << 16 | hash[at + 2] << 8 | hash[at + 3];
+            return (number % 1_000_000).ToString("D6");
+        }
+
+        private static bool TotpIsRight(string key, string? code)
+        {
+            return code != null && new[] { -1, 0, 1 }.Any(offset => Totp(key, offset) == code);
         }
 
         private static IResult Login(HttpContext http, StandIn standIn, JObject body)
@@ -106,6 +242,7 @@ namespace ElviniaServer.Areas
             standIn.Sessions.ClearFailures(userName);
             standIn.Sessions.EndTwoFactor(userName);
             var session = standIn.Sessions.Create(user);
+            var promptForSetup = factors.Count == 0 && (bool?)user["PromptForSetup"] == true;
             var cookie = new CookieOptions { Path = "/", HttpOnly = true, Secure = http.Request.IsHttps };
             http.Response.Cookies.Append("sid", session.SessionId.ToString("D"), cookie);
             http.Response.Cookies.Append("skey", session.SessionKey, cookie);
@@ -114,11 +251,15 @@ namespace ElviniaServer.Areas
             {
                 ["Success"] = true,
                 ["TwoFactorNeeded"] = false,
-                ["PromptForSetup"] = false,
+                ["PromptForSetup"] = promptForSetup,
                 ["SessionID"] = session.SessionId.ToString("D"),
                 ["SessionKey"] = session.SessionKey,
                 ["UserId"] = session.UserId.ToString("D"),
-                ["TwoFactorTypes"] = new JArray(),
+                // A user who must set up two-factor is offered the channels to choose from.
+                ["TwoFactorTypes"] = !promptForSetup ? new JArray() : new JArray(
+                    Configuration(new JObject { ["Type"] = "TOTP" }),
+                    Configuration(new JObject { ["Type"] = "SMS", ["Channel"] = user["MobileNumber"] }),
+                    Configuration(new JObject { ["Type"] = "EMAIL", ["Channel"] = user["EmailAddress"] })),
             });
         }
 
@@ -143,6 +284,10 @@ namespace ElviniaServer.Areas
             if (SendCodeRequired(type))
             {
                 return standIn.Sessions.TakeCode((string)user["UserName"]!, type, code);
+            }
+            if ((string?)factor["Key"] is string key)
+            {
+                return TotpIsRight(key, code?.Trim());
             }
             var stored = (string?)factor["Code"];
             return stored != null && code != null && stored == code.Trim();

@@ -53,5 +53,7 @@ ProgramArea.Map(publicApi, privateApi, standIn);
 EligibilityArea.Map(publicApi, privateApi, standIn);
 MessagingArea.Map(publicApi, privateApi, standIn);
 ProfileArea.Map(publicApi, privateApi, standIn);
+MemberArea.Map(publicApi, privateApi, standIn);
+MemberArea.MapFiles(app);
 
 app.Run();

@@ -55,5 +55,6 @@ MessagingArea.Map(publicApi, privateApi, standIn);
 ProfileArea.Map(publicApi, privateApi, standIn);
 MemberArea.Map(publicApi, privateApi, standIn);
 MemberArea.MapFiles(app);
+ProviderDirectoryArea.Map(publicApi, privateApi, standIn);
 
 app.Run();

@@ -56,5 +56,6 @@ ProfileArea.Map(publicApi, privateApi, standIn);
 MemberArea.Map(publicApi, privateApi, standIn);
 MemberArea.MapFiles(app);
 ProviderDirectoryArea.Map(publicApi, privateApi, standIn);
+PortalArea.Map(app, standIn);
 
 app.Run();

@@ -41,6 +41,10 @@ namespace ElviniaServer.Areas
             foreach (var service in result.Properties().Select(p => p.Value).OfType<JObject>())
             {
                 service["Url"] = Api.Absolute(request, (string?)service["Url"]);
+                foreach (var setting in (service["Settings"] as JObject ?? new JObject()).Properties().Where(p => p.Name.EndsWith("Url")))
+                {
+                    setting.Value = Api.Absolute(request, (string?)setting.Value);
+                }
             }
             return result;
         }

@@ -52,5 +52,10 @@ SessionArea.Map(publicApi, privateApi, standIn);
 ProgramArea.Map(publicApi, privateApi, standIn);
 EligibilityArea.Map(publicApi, privateApi, standIn);
 MessagingArea.Map(publicApi, privateApi, standIn);
+ProfileArea.Map(publicApi, privateApi, standIn);
+MemberArea.Map(publicApi, privateApi, standIn);
+MemberArea.MapFiles(app);
+ProviderDirectoryArea.Map(publicApi, privateApi, standIn);
+PortalArea.Map(app, standIn);
 
 app.Run();

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using PhoneHost;
 using Xunit;
 
@@ -15,9 +14,7 @@ namespace RalneNix.Tests
 
         private static Phone StartAtLogin()
         {
-            // A phone of its own: nothing remembered from another run.
-            Environment.SetEnvironmentVariable("RALNENIX_DATA_DIR", Directory.CreateTempSubdirectory("ralnenix").FullName);
-            var phone = new Phone { Output = null };
+            var phone = StartTests.NewPhone();
             phone.Start();
             Assert.True(phone.WaitFor("Login to your Elvinia account", Timeout), phone.Screen);
             return phone;

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Net;
 using System.Net.Http;
 using PhoneHost;
@@ -16,10 +17,19 @@ namespace RalneNix.Tests
     {
         private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(60);
 
+        /// <summary>
+        /// A phone with a data folder of its own, so nothing is remembered from another run.
+        /// </summary>
+        internal static Phone NewPhone()
+        {
+            Environment.SetEnvironmentVariable("RALNENIX_DATA_DIR", Directory.CreateTempSubdirectory("ralnenix").FullName);
+            return new Phone { Output = null };
+        }
+
         [Fact]
         public void StartShowsTheLoginPage()
         {
-            using var phone = new Phone();
+            using var phone = NewPhone();
             phone.Start();
 
             Assert.True(phone.WaitFor("Login to your Elvinia account", Timeout), phone.Screen);
@@ -31,7 +41,7 @@ namespace RalneNix.Tests
         public void UnreachableServerShowsTheErrorViewAndRetryStartsAgain()
         {
             var defaultProxy = HttpClient.DefaultProxy;
-            using var phone = new Phone();
+            using var phone = NewPhone();
             try
             {
                 // Nothing listens on the discard port, so every start call fails to connect.

@@ -1,11 +1,9 @@
 using System;
 using RalneNix.AppShell.Components;
-using RalneNix.AppShell.Utilities;
 using RalneNix.AppShell.ViewModels.Member;
 using RalneNix.Models;
 using RalneNix.Models.Eligibility;
 using RalneNix.Properties;
-using RalneNix.Utilities;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

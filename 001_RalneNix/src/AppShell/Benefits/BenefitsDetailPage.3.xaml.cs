@@ -4,6 +4,16 @@ namespace RalneNix.AppShell.Benefits
 
     public partial class BenefitsDetailPage : BaseMemberShellPage
     {
+        /// <summary>
+        /// One personal info field (Title and Value) as a row.
+        /// </summary>
+        private static object CreatePersonalInfoFieldView() => CreateFieldRowTemplate().CreateContent();
+
+        /// <summary>
+        /// One plan info field (Title and Value) as a row.
+        /// </summary>
+        private static object CreatePlanInfoFieldView() => CreateFieldRowTemplate().CreateContent();
+
         private static DataTemplate CreateFieldRowTemplate()
         {
             // The factory runs once per item, so every row gets its own grid and labels.

@@ -1,11 +1,9 @@
 using RalneNix.Models;
 using Xamarin.Forms;
-using Xamarin.Forms.Markup;
 using Xamarin.Forms.Xaml;
 
 namespace RalneNix.AppShell.Benefits
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class BenefitsDetailPage : BaseMemberShellPage
 	{
 		/// <summary>
@@ -14,15 +12,17 @@ namespace RalneNix.AppShell.Benefits
 		/// collapses and the rows below close the gap. Each caption binds its visibility to the
 		/// same property as its value, so the two always show or hide together.
 		/// </summary>
-		private object LoadDataTemplate() =>
-			new Grid
+		private object CreateCoverageItemView()
+		{
+			var isNotEmpty = (IValueConverter)FindResource("IsNotEmpty");
+			var grid = new Grid
 			{
 				ColumnSpacing = 10,
 				RowSpacing = 10,
-				Padding = (Thickness)Application.Current.Resources["PagePadding"],
+				Padding = (Thickness)FindResource("PagePadding"),
 				HorizontalOptions = LayoutOptions.FillAndExpand,
 				VerticalOptions = LayoutOptions.FillAndExpand,
-				RowDefinitions = 
+				RowDefinitions =
 							{
 							new RowDefinition { Height = GridLength.Auto },
 							new RowDefinition { Height = GridLength.Auto },
@@ -36,93 +36,69 @@ namespace RalneNix.AppShell.Benefits
 						new ColumnDefinition { Width = GridLength.Star },
 						new ColumnDefinition { Width = GridLength.Star },
 
-					},
-				Children =
-						{
-							new StackLayout
-							{
-								// The heading row spans both columns so the name and the rule
-								// under it run the full width. It has no visibility binding and
-								// stays shown even when the name is empty.
-								Children =
-								{
-									new Label
-									{
-										// The top padding of 15 separates this entry from the one
-										// above it when entries are listed one after another.
-										FontAttributes = FontAttributes.Bold,
-										FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Label)),
-										HorizontalOptions = LayoutOptions.Start,
-										Padding = new Thickness(0,15,0,0)
-
-									}.Bind(Label.TextProperty,nameof(Coverage.CoverageName)),
-									new BoxView
-									{
-										HeightRequest=1,
-										BackgroundColor=Color.Black,
-										HorizontalOptions = LayoutOptions.Fill
-									}
-								},
-								Orientation = StackOrientation.Vertical
-							}.Row(0).ColumnSpan(2),
-
-							new Label
-							{
-								Text = Properties.HxResources.MdsCoveragePlanLabel,
-								FontAttributes = FontAttributes.Bold,
-								VerticalOptions = LayoutOptions.Center
-							}.Row(1).Column(0)
-							 .Bind(IsVisibleProperty,nameof(Coverage.CovPlan),converter:(Resources["IsNotEmpty"] as IValueConverter)),
-
-							new Label{VerticalOptions = LayoutOptions.Center}.Row(1).Column(1).Bind(Label.TextProperty,nameof(Coverage.CovPlan))
-							 .Bind(IsVisibleProperty,nameof(Coverage.CovPlan),converter:(Resources["IsNotEmpty"] as IValueConverter)),
-
-							new Label
-							{
-								Text = Properties.HxResources.MdsCoverageStatusLabel,
-								FontAttributes = FontAttributes.Bold,
-								VerticalOptions = LayoutOptions.Center
-							}.Row(2).Column(0)
-							 .Bind(IsVisibleProperty,nameof(Coverage.Status),converter:(Resources["IsNotEmpty"] as IValueConverter)),
-
-							new Label{VerticalOptions = LayoutOptions.Center}.Row(2).Column(1).Bind(Label.TextProperty,nameof(Coverage.Status))
-							 .Bind(IsVisibleProperty,nameof(Coverage.Status),converter:(Resources["IsNotEmpty"] as IValueConverter)),
-
-							new Label
-							{
-								Text = Properties.HxResources.MdsCoverageLevelLabel,
-								FontAttributes = FontAttributes.Bold,
-								VerticalOptions = LayoutOptions.Center
-							}.Row(3).Column(0)
-							 .Bind(IsVisibleProperty,nameof(Coverage.CovClass),converter:(Resources["IsNotEmpty"] as IValueConverter)),
-
-							new Label{VerticalOptions = LayoutOptions.Center}.Row(3).Column(1).Bind(Label.TextProperty,nameof(Coverage.CovClass))
-							 .Bind(IsVisibleProperty,nameof(Coverage.CovClass),converter:(Resources["IsNotEmpty"] as IValueConverter)),
-
-							new Label
-							{
-								Text = Properties.HxResources.MdsCoverageEffectiveDateLabel,
-								FontAttributes = FontAttributes.Bold,
-								VerticalOptions = LayoutOptions.Center
-							}.Row(4).Column(0)
-							 .Bind(IsVisibleProperty,nameof(Coverage.EffectiveDate),converter:(Resources["IsNotEmpty"] as IValueConverter)),
-
-							new Label{VerticalOptions = LayoutOptions.Center}.Row(4).Column(1).Bind(Label.TextProperty,nameof(Coverage.EffectiveDate),stringFormat:"{0:M/d/yyyy}")
-							 .Bind(IsVisibleProperty,nameof(Coverage.EffectiveDate),converter:(Resources["IsNotEmpty"] as IValueConverter)),
-
-							new Label
-							{
-								Text = Properties.HxResources.MdsCoverageTermDateLabel,
-								FontAttributes = FontAttributes.Bold,
-								VerticalOptions = LayoutOptions.Center
-							}.Row(5).Column(0)
-							 .Bind(IsVisibleProperty,nameof(Coverage.TermDate),converter:(Resources["IsNotEmpty"] as IValueConverter)),
-
-							new Label{VerticalOptions = LayoutOptions.Center}.Row(5).Column(1).Bind(Label.TextProperty,nameof(Coverage.TermDate),stringFormat:"{0:M/d/yyyy}")
-							 .Bind(IsVisibleProperty,nameof(Coverage.TermDate),converter:(Resources["IsNotEmpty"] as IValueConverter)),
-
-						}
+					}
 			};
+
+			var nameLabel = new Label
+			{
+				// The top padding of 15 separates this entry from the one
+				// above it when entries are listed one after another.
+				FontAttributes = FontAttributes.Bold,
+				FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Label)),
+				HorizontalOptions = LayoutOptions.Start,
+				Padding = new Thickness(0,15,0,0)
+			};
+			nameLabel.SetBinding(Label.TextProperty, nameof(Coverage.CoverageName));
+			// The heading row spans both columns so the name and the rule
+			// under it run the full width. It has no visibility binding and
+			// stays shown even when the name is empty.
+			var heading = new StackLayout
+			{
+				Children =
+				{
+					nameLabel,
+					new BoxView
+					{
+						HeightRequest=1,
+						BackgroundColor=Color.Black,
+						HorizontalOptions = LayoutOptions.Fill
+					}
+				},
+				Orientation = StackOrientation.Vertical
+			};
+			Grid.SetRow(heading, 0);
+			Grid.SetColumnSpan(heading, 2);
+			grid.Children.Add(heading);
+
+			AddCoverageRow(grid, 1, Properties.HxResources.MdsCoveragePlanLabel, nameof(Coverage.CovPlan), null, isNotEmpty);
+			AddCoverageRow(grid, 2, Properties.HxResources.MdsCoverageStatusLabel, nameof(Coverage.Status), null, isNotEmpty);
+			AddCoverageRow(grid, 3, Properties.HxResources.MdsCoverageLevelLabel, nameof(Coverage.CovClass), null, isNotEmpty);
+			AddCoverageRow(grid, 4, Properties.HxResources.MdsCoverageEffectiveDateLabel, nameof(Coverage.EffectiveDate), "{0:M/d/yyyy}", isNotEmpty);
+			AddCoverageRow(grid, 5, Properties.HxResources.MdsCoverageTermDateLabel, nameof(Coverage.TermDate), "{0:M/d/yyyy}", isNotEmpty);
+
+			return grid;
+		}
+
+		private static void AddCoverageRow(Grid grid, int row, string caption, string path, string stringFormat, IValueConverter isNotEmpty)
+		{
+			var captionLabel = new Label
+			{
+				Text = caption,
+				FontAttributes = FontAttributes.Bold,
+				VerticalOptions = LayoutOptions.Center
+			};
+			captionLabel.SetBinding(IsVisibleProperty, new Binding(path, converter: isNotEmpty));
+			Grid.SetRow(captionLabel, row);
+			Grid.SetColumn(captionLabel, 0);
+			grid.Children.Add(captionLabel);
+
+			var valueLabel = new Label { VerticalOptions = LayoutOptions.Center };
+			valueLabel.SetBinding(Label.TextProperty, new Binding(path, stringFormat: stringFormat));
+			valueLabel.SetBinding(IsVisibleProperty, new Binding(path, converter: isNotEmpty));
+			Grid.SetRow(valueLabel, row);
+			Grid.SetColumn(valueLabel, 1);
+			grid.Children.Add(valueLabel);
+		}
 
 	}
 }

@@ -1,7 +1,6 @@
 using RalneNix.AppShell.Components;
 using RalneNix.AppShell.Helpers;
 using RalneNix.AppShell.ViewModels.Member;
-using RalneNix.AppShell.Views.Base;
 using RalneNix.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -11,11 +10,6 @@ namespace RalneNix.AppShell.Benefits
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BenefitsDetailPage : BaseMemberShellPage
     {
-        private BaseMemberShellPage BenefitsPage;
-        private MemberSelector MemberSelector;
-        private ScrollView PlanInfoData;
-        private CollectionView CoverageListView;
-
         /// <summary>
         /// Gives the base page this page's member selector.
         /// </summary>

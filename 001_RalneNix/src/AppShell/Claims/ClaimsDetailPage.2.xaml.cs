@@ -3,16 +3,12 @@ using RalneNix.AppShell.ViewModels.Member;
 using RalneNix.Models;
 using RalneNix.Models.Claims;
 using RalneNix.Properties;
-using RalneNix.Services;
-using RalneNix.Services.Api;
 using Refit;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace RalneNix.AppShell.Claims
 {
-  [QueryProperty (nameof (qpClaimDetail), "claimdetail")]
-  [XamlCompilation (XamlCompilationOptions.Compile)]
   public partial class ClaimsDetailPage : BaseShellPage
   {
     /// <summary>
@@ -22,14 +18,9 @@ namespace RalneNix.AppShell.Claims
     private static readonly FlexBasis FullWidth = new FlexBasis (1f, true);
     private static readonly FlexBasis HalfWidth = new FlexBasis (0.5f, true);
 
-    public ClaimsDetailPage() : base()
-    {
-      InitializeComponent();
-    }
-
     private void InitializeComponent()
     {
-      SetBinding (TitleProperty, "PageTitle");
+      this.SetBinding (TitleProperty, "PageTitle");
 
       var layout = new FlexLayout
       {

@@ -1,6 +1,5 @@
 using RalneNix.AppShell.Components;
 using RalneNix.AppShell.ViewModels.Member;
-using RalneNix.Helpers;
 using RalneNix.Models.Flex;
 using RalneNix.Properties;
 using Xamarin.Forms;

@@ -5,7 +5,6 @@ using System.Windows.Input;
 using RalneNix.AppShell.Navigation;
 using RalneNix.AppShell.Services;
 using RalneNix.Models;
-using RalneNix.Models.Extensions;
 using RalneNix.Models.Flex;
 using Newtonsoft.Json;
 using Xamarin.Forms;

@@ -1,5 +1,6 @@
 using RalneNix.Api;
 using RalneNix.AppShell.Claims;
+using RalneNix.AppShell.Helpers;
 using RalneNix.AppShell.Navigation;
 using RalneNix.AppShell.Services;
 using RalneNix.Models;

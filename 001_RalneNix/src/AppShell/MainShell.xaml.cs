@@ -1,3 +1,5 @@
+using RalneNix.AppShell.Claims;
+using RalneNix.AppShell.Flex;
 using RalneNix.AppShell.Navigation;
 using RalneNix.AppShell.Services;
 using RalneNix.Pages;
@@ -18,6 +20,10 @@ namespace RalneNix.AppShell
 
             // Global routes of Routes whose pages are in the app; the tab routes are Shell elements.
             Routing.RegisterRoute(Routes.ProfileFullPath, typeof(ChangeProfilePage));
+            Routing.RegisterRoute(Routes.ClaimsDetailFullPath, typeof(ClaimsDetailPage));
+            Routing.RegisterRoute(Routes.ClaimsLinesFullPath, typeof(ClaimsLinesPage));
+            Routing.RegisterRoute(Routes.FlexDetailFullPath, typeof(FlexDetailPage));
+            Routing.RegisterRoute(Routes.FlexTransactionsFullPath, typeof(FlexTransactionListPage));
         }
 
         protected override async void OnNavigated(ShellNavigatedEventArgs args)

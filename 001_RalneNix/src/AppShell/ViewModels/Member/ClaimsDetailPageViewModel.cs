@@ -62,9 +62,9 @@ namespace RalneNix.AppShell.ViewModels.Member
         }
 
         /// <summary>
-        /// Reads Claim.ClaimNum, so Claim must be set before the title is bound.
+        /// Reads Claim.ClaimNum; blank until the claim is set.
         /// </summary>
-        public string PageTitle => string.Format(HxResources.ClaimsTitle, Claim.ClaimNum);
+        public string PageTitle => string.Format(HxResources.ClaimsTitle, Claim?.ClaimNum);
 
         public ICommand ClaimLinesSelectedCommand
         {

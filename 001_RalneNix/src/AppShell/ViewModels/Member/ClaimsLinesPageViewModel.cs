@@ -30,9 +30,9 @@ namespace RalneNix.AppShell.ViewModels.Member
         }
 
         /// <summary>
-        /// Claim must be set before this title is read.
+        /// Reads Claim.ClaimNum; blank until the claim is set.
         /// </summary>
-        public string PageTitle => string.Format(HxResources.ClaimLinesTitle, Claim.ClaimNum);
+        public string PageTitle => string.Format(HxResources.ClaimLinesTitle, Claim?.ClaimNum);
 
         public ClaimsLinesPageViewModel()
         { 

@@ -99,7 +99,7 @@ namespace RalneNix.AppShell.Messaging
 
         protected override async System.Threading.Tasks.Task LoadDataAsync()
         {
-            // Without a service id, every call below would fail on its int cast, so nothing loads.
+            // Without a service id, every call below would fail on its Value, so nothing loads.
             if (ServiceHelper.MessageServiceId == null) return;
             if (string.IsNullOrEmpty(qpMessageDetail)) return;
 
@@ -128,7 +128,7 @@ namespace RalneNix.AppShell.Messaging
 
         public async System.Threading.Tasks.Task LoadV3Thread()
         {
-            var thread = await ApiManager.Messaging.GetSecureMessagingThread((int)ServiceHelper.MessageServiceId, ViewModel.TrackingID);            
+            var thread = await ApiManager.Messaging.GetSecureMessagingThread(ServiceHelper.MessageServiceId.Value, ViewModel.TrackingID);            
             ViewModel.ThreadStatus = thread.Status;
 
             // The same list instance is reused across reloads and handed to the view model, so it
@@ -140,7 +140,7 @@ namespace RalneNix.AppShell.Messaging
 
             foreach(MessageThreadItem item in thread.ThreadItems)
             {
-                if(item.ThreadItemType == ThreadItemType.MessageTransaction) // Transaction
+                if(item.ThreadItemType == ThreadItemType.Transaction) // Transaction
                 {
                     // We need initial transaction ID for reply function. The first transaction is always the original message thread.
                     if(ViewModel.TransactionID == null)
@@ -171,7 +171,7 @@ namespace RalneNix.AppShell.Messaging
             if (ViewModel.MessageID != null)
             {
                 // The message can only be marked read when the query carried its MessageID.
-                await ApiManager.Messaging.MarkMessageRead((int)ServiceHelper.MessageServiceId, (int)ViewModel.MessageID);
+                await ApiManager.Messaging.MarkMessageRead(ServiceHelper.MessageServiceId.Value, ViewModel.MessageID.Value);
             }
 
             // Bind transaction summaries.
@@ -182,7 +182,7 @@ namespace RalneNix.AppShell.Messaging
         public async System.Threading.Tasks.Task LoadV2Thread()
         {
             var transactionSummaries = await ApiManager.Messaging.GetThreadTransactionSummaries(
-                (int)ServiceHelper.MessageServiceId,
+                ServiceHelper.MessageServiceId.Value,
                 ViewModel.TrackingID);
 
             SummaryModels.Clear();
@@ -203,13 +203,13 @@ namespace RalneNix.AppShell.Messaging
             await ProcessTransactionSummaries();
             // V2 never assigns TransactionID here, so the cast relies on the query JSON supplying
             // it.
-            await ApiManager.Messaging.MarkRead((int)ServiceHelper.MessageServiceId, ViewModel.TrackingID, (Guid)ViewModel.TransactionID);
+            await ApiManager.Messaging.MarkRead(ServiceHelper.MessageServiceId.Value, ViewModel.TrackingID, (Guid)ViewModel.TransactionID);
         }
 
         // Build transaction view for V3 and V2
         private async System.Threading.Tasks.Task<ThreadTransactionSummaryViewModel> BuildTransactionSummary(int trackingId, Guid transactionId, string sender, DateTime dateSent)
         {
-            var transaction = await ApiManager.Messaging.GetTransaction((int)ServiceHelper.MessageServiceId, trackingId, transactionId);
+            var transaction = await ApiManager.Messaging.GetTransaction(ServiceHelper.MessageServiceId.Value, trackingId, transactionId);
 
             ThreadTransactionSummaryViewModel summary = new ThreadTransactionSummaryViewModel()
             {
@@ -257,7 +257,7 @@ namespace RalneNix.AppShell.Messaging
             
             if(ServiceHelper.MessageServiceVersion == 2)
             {
-                processStep = await ApiManager.Messaging.RetrieveThreadNextStep((int)ServiceHelper.MessageServiceId, ViewModel.TrackingID);
+                processStep = await ApiManager.Messaging.RetrieveThreadNextStep(ServiceHelper.MessageServiceId.Value, ViewModel.TrackingID);
 
                 replyFormExists = processStep != null;
                 // Check if we need to show and enable Reply functionality.
@@ -285,7 +285,7 @@ namespace RalneNix.AppShell.Messaging
             {
                 // This finds the original notification from browser (Secure Messaging old) through to Xamarin and then
                 // marks it as read - hiding it from the indicator tab indicator count.
-                await ApiManager.Messaging.MarkNotificationViewed((int)ServiceHelper.MessageServiceId, ViewModel.TrackingID, (Guid)ViewModel.TransactionID, ViewModel.NotificationID, true);
+                await ApiManager.Messaging.MarkNotificationViewed(ServiceHelper.MessageServiceId.Value, ViewModel.TrackingID, (Guid)ViewModel.TransactionID, ViewModel.NotificationID, true);
             }
         }
 
@@ -303,7 +303,7 @@ namespace RalneNix.AppShell.Messaging
             {
                 ExrReply reply = new ExrReply()
                 {
-                    serviceId = (int)ServiceHelper.MessageServiceId,
+                    serviceId = ServiceHelper.MessageServiceId.Value,
                     TrackingID = ViewModel.TrackingID,
                     TransactionID = ViewModel.TransactionID,
                     objectId = processStep.ObjectID
@@ -318,7 +318,7 @@ namespace RalneNix.AppShell.Messaging
         {
             if (ServiceHelper.MessageServiceVersion == 3)
             {
-                var didSend = await ApiManager.Messaging.CreateMessage((int)ServiceHelper.MessageServiceId, ViewModel.TrackingID, ViewModel.ReplyText);
+                var didSend = await ApiManager.Messaging.CreateMessage(ServiceHelper.MessageServiceId.Value, ViewModel.TrackingID, ViewModel.ReplyText);
 
                 if (didSend)
                 {

@@ -1,15 +1,12 @@
 using RalneNix.Api;
-using RalneNix.AppShell.Constants;
 using RalneNix.AppShell.Helpers;
 using RalneNix.AppShell.ViewModels.Messaging;
 using RalneNix.Core;
-using RalneNix.Core.Entities;
 using RalneNix.Models.Messaging;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Threading.Tasks;
-using RalneNix.AppShell.DependencyServices.Interfaces;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -80,7 +77,7 @@ namespace RalneNix.AppShell.Messaging
         /// </summary>
         private void Form_Changed(object sender, EventArgs e)
         {
-            ((MessageSendViewModel)BindingContext).SendMessageCommand.ChangeCanExecute();
+            ((Command)((MessageSendViewModel)BindingContext).SendMessageCommand).ChangeCanExecute();
         }
         
         private void AssignPickerValues(object sender, EventArgs e)

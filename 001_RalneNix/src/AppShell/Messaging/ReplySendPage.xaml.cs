@@ -78,9 +78,7 @@ namespace RalneNix.AppShell.Messaging
 
         protected override async Task LoadDataAsync()
         {
-            // The constructor's view model must also be a MessageSendViewModel, or this cast
-            // throws InvalidCastException.
-            await ((MessageSendViewModel)BindingContext).InitForm();
+            await ((ReplySendViewModel)BindingContext).InitForm();
         }
 
         /// <summary>
@@ -89,7 +87,7 @@ namespace RalneNix.AppShell.Messaging
         /// </summary>
         private void Form_Changed(object sender, EventArgs e)
         {
-            ((ReplySendViewModel) BindingContext).ReplyCommand.ChangeCanExecute();
+            ((Command)((ReplySendViewModel) BindingContext).ReplyCommand).ChangeCanExecute();
         }
 
         private void AssignPickerValues(object sender, EventArgs e)

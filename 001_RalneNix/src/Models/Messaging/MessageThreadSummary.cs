@@ -10,6 +10,11 @@ namespace RalneNix.Models.Messaging
     {
         public int TrackingID { get; set; }
 
+        /// <summary>
+        /// The id that SetMessagesReadUnread marks.
+        /// </summary>
+        public Guid? MessageID { get; set; }
+
         public Guid? TransactionID { get; set; }
 
         public Guid? NotificationID { get; set; }

@@ -17,7 +17,7 @@ namespace RalneNix.AppShell.ViewModels.Messaging
 		private string _replyText;
 		private bool _allowReply;
 		private bool _isReplying;
-		private IList<SecureMessage> _secureMessageSummaries;
+		private IList<MessageThreadItem> _secureMessageSummaries;
 		private int _trackingID;
 		private Guid? _messageID;
 		private Guid? _transactionID;
@@ -118,7 +118,7 @@ namespace RalneNix.AppShell.ViewModels.Messaging
 
 		public bool IsNotReplying => IsReplying == false;
 
-		public IList<SecureMessage> SecureMessageSummaries
+		public IList<MessageThreadItem> SecureMessageSummaries
 		{
 			get { return _secureMessageSummaries; }
 			set

@@ -9,6 +9,7 @@ using Pal = RalneNix.Pages.ErrorHandlingPage;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Microsoft.AppCenter.Analytics;
@@ -40,6 +41,7 @@ namespace RalneNix.AppShell.ViewModels.Messaging
 		private Form _form;
 
 		private ICommand _replyCommand;
+		private ICommand _openWebLinkCommand;
 		private bool isValidating = false;
 
 		public string qpReplySendParam
@@ -160,6 +162,24 @@ namespace RalneNix.AppShell.ViewModels.Messaging
 			}
 		}
 
+		public ICommand OpenWebLinkCommand
+		{
+			get
+			{
+				return _openWebLinkCommand;
+			}
+			set
+			{
+				ReplySendViewModel vm = this;
+				if (Equals(_openWebLinkCommand, value))
+				{
+					return;
+				}
+				_openWebLinkCommand = value;
+				vm.OnPropertyChanged("OpenWebLinkCommand");
+			}
+		}
+
 		public ReplySendViewModel(MessagingApiManager _messagingApiManager, IPageDialogService alertHelper)
 		{
 			navigationService = DependencyService.Get<IShellNavigationService>();
@@ -170,6 +190,7 @@ namespace RalneNix.AppShell.ViewModels.Messaging
 				await SendReplyMessage();
 
 			});
+			OpenWebLinkCommand = new Command(url => OpenWebLink(url));
 
 			messagingApiManager = _messagingApiManager;
 			this.alertHelper = alertHelper;
@@ -293,6 +314,18 @@ namespace RalneNix.AppShell.ViewModels.Messaging
 			}
 
 			return fIsValid;
+		}
+
+		/// <summary>
+		/// Opens the first http or https address in the link's value; text without one opens
+		/// nothing.
+		/// </summary>
+		void OpenWebLink(object url)
+		{
+			var webLink = Regex.Match((string)url, @"http(s)?://([\w-]+\.)+[\w-]+(/[\w- ./?%&=]*)?")?.ToString();
+			if (string.IsNullOrWhiteSpace(webLink))
+				return;
+			Xamarin.Essentials.Browser.OpenAsync(webLink);
 		}
 
 		void AddFieldTagToDropDowns(Form form)

@@ -1,3 +1,4 @@
+using RalneNix.AppShell.Messaging;
 using RalneNix.AppShell.Navigation;
 using RalneNix.AppShell.Services;
 using RalneNix.Pages;
@@ -18,6 +19,9 @@ namespace RalneNix.AppShell
 
             // Global routes of Routes whose pages are in the app; the tab routes are Shell elements.
             Routing.RegisterRoute(Routes.ProfileFullPath, typeof(ChangeProfilePage));
+            Routing.RegisterRoute(Routes.MessageSendFullPath, typeof(MessagingSendPage));
+            Routing.RegisterRoute(Routes.ExpressRequestFullPath, typeof(ExrListingPage));
+            Routing.RegisterRoute(Routes.ExpressReplyFullPath, typeof(ReplySendPage));
         }
 
         protected override async void OnNavigated(ShellNavigatedEventArgs args)

@@ -78,6 +78,7 @@ namespace RalneNix.AppShell.Messaging
 
         protected override async Task LoadDataAsync()
         {
+            // Shell has set the ids from the query (ApplyQueryAttributes) before the page appears.
             await ((ReplySendViewModel)BindingContext).InitForm();
         }
 

@@ -19,7 +19,8 @@ namespace RalneNix.AppShell.ViewModels.Messaging
 {
 	/// <summary>
 	/// Shell navigation sets qpReplySendParam from the "replysend" query key, but
-	/// ApplyQueryAttributes reads that same key itself and does all the loading.
+	/// ApplyQueryAttributes reads that same key itself and sets the ids; the page's load then runs
+	/// InitForm.
 	/// </summary>
 	[QueryProperty("qpReplySendParam", "replysend")]
 	public class ReplySendViewModel : BaseViewModel, IQueryAttributable
@@ -198,10 +199,9 @@ namespace RalneNix.AppShell.ViewModels.Messaging
 
 		/// <summary>
 		/// The "replysend" value is URL-escaped JSON of an ExrReply. It is unescaped before
-		/// parsing, and a missing key throws. When the JSON parses to null, nothing is loaded and
-		/// the form stays null.
+		/// parsing, and a missing key throws. When the JSON parses to null, the ids stay unset.
 		/// </summary>
-		public async void ApplyQueryAttributes(IDictionary<string, string> query)
+		public void ApplyQueryAttributes(IDictionary<string, string> query)
 		{
 			
 			var replystruct = query["replysend"];
@@ -215,10 +215,6 @@ namespace RalneNix.AppShell.ViewModels.Messaging
 			serviceId = exrReply.serviceId;
 			objectId = exrReply.objectId;
 			TransactionID = exrReply.TransactionID;
-
-			// The ids must be set before InitForm runs, because the form request uses serviceId
-			// and objectId.
-			await InitForm();			
 		}
 		public async Task InitForm()
 		{

@@ -1,5 +1,6 @@
 using RalneNix.AppShell.Claims;
 using RalneNix.AppShell.Flex;
+using RalneNix.AppShell.Messaging;
 using RalneNix.AppShell.Navigation;
 using RalneNix.AppShell.Services;
 using RalneNix.Pages;
@@ -24,6 +25,9 @@ namespace RalneNix.AppShell
             Routing.RegisterRoute(Routes.ClaimsLinesFullPath, typeof(ClaimsLinesPage));
             Routing.RegisterRoute(Routes.FlexDetailFullPath, typeof(FlexDetailPage));
             Routing.RegisterRoute(Routes.FlexTransactionsFullPath, typeof(FlexTransactionListPage));
+            Routing.RegisterRoute(Routes.MessageSendFullPath, typeof(MessagingSendPage));
+            Routing.RegisterRoute(Routes.ExpressRequestFullPath, typeof(ExrListingPage));
+            Routing.RegisterRoute(Routes.ExpressReplyFullPath, typeof(ReplySendPage));
         }
 
         protected override async void OnNavigated(ShellNavigatedEventArgs args)

@@ -78,9 +78,8 @@ namespace RalneNix.AppShell.Messaging
 
         protected override async Task LoadDataAsync()
         {
-            // The constructor's view model must also be a MessageSendViewModel, or this cast
-            // throws InvalidCastException.
-            await ((MessageSendViewModel)BindingContext).InitForm();
+            // Shell has set the ids from the query (ApplyQueryAttributes) before the page appears.
+            await ((ReplySendViewModel)BindingContext).InitForm();
         }
 
         /// <summary>
@@ -89,7 +88,7 @@ namespace RalneNix.AppShell.Messaging
         /// </summary>
         private void Form_Changed(object sender, EventArgs e)
         {
-            ((ReplySendViewModel) BindingContext).ReplyCommand.ChangeCanExecute();
+            ((Command)((ReplySendViewModel) BindingContext).ReplyCommand).ChangeCanExecute();
         }
 
         private void AssignPickerValues(object sender, EventArgs e)

@@ -9,6 +9,7 @@ using Pal = RalneNix.Pages.ErrorHandlingPage;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Microsoft.AppCenter.Analytics;
@@ -18,7 +19,8 @@ namespace RalneNix.AppShell.ViewModels.Messaging
 {
 	/// <summary>
 	/// Shell navigation sets qpReplySendParam from the "replysend" query key, but
-	/// ApplyQueryAttributes reads that same key itself and does all the loading.
+	/// ApplyQueryAttributes reads that same key itself and sets the ids; the page's load then runs
+	/// InitForm.
 	/// </summary>
 	[QueryProperty("qpReplySendParam", "replysend")]
 	public class ReplySendViewModel : BaseViewModel, IQueryAttributable
@@ -40,6 +42,7 @@ namespace RalneNix.AppShell.ViewModels.Messaging
 		private Form _form;
 
 		private ICommand _replyCommand;
+		private ICommand _openWebLinkCommand;
 		private bool isValidating = false;
 
 		public string qpReplySendParam
@@ -160,6 +163,24 @@ namespace RalneNix.AppShell.ViewModels.Messaging
 			}
 		}
 
+		public ICommand OpenWebLinkCommand
+		{
+			get
+			{
+				return _openWebLinkCommand;
+			}
+			set
+			{
+				ReplySendViewModel vm = this;
+				if (Equals(_openWebLinkCommand, value))
+				{
+					return;
+				}
+				_openWebLinkCommand = value;
+				vm.OnPropertyChanged("OpenWebLinkCommand");
+			}
+		}
+
 		public ReplySendViewModel(MessagingApiManager _messagingApiManager, IPageDialogService alertHelper)
 		{
 			navigationService = DependencyService.Get<IShellNavigationService>();
@@ -170,6 +191,7 @@ namespace RalneNix.AppShell.ViewModels.Messaging
 				await SendReplyMessage();
 
 			});
+			OpenWebLinkCommand = new Command(url => OpenWebLink(url));
 
 			messagingApiManager = _messagingApiManager;
 			this.alertHelper = alertHelper;
@@ -177,10 +199,9 @@ namespace RalneNix.AppShell.ViewModels.Messaging
 
 		/// <summary>
 		/// The "replysend" value is URL-escaped JSON of an ExrReply. It is unescaped before
-		/// parsing, and a missing key throws. When the JSON parses to null, nothing is loaded and
-		/// the form stays null.
+		/// parsing, and a missing key throws. When the JSON parses to null, the ids stay unset.
 		/// </summary>
-		public async void ApplyQueryAttributes(IDictionary<string, string> query)
+		public void ApplyQueryAttributes(IDictionary<string, string> query)
 		{
 			
 			var replystruct = query["replysend"];
@@ -194,10 +215,6 @@ namespace RalneNix.AppShell.ViewModels.Messaging
 			serviceId = exrReply.serviceId;
 			objectId = exrReply.objectId;
 			TransactionID = exrReply.TransactionID;
-
-			// The ids must be set before InitForm runs, because the form request uses serviceId
-			// and objectId.
-			await InitForm();			
 		}
 		public async Task InitForm()
 		{
@@ -293,6 +310,18 @@ namespace RalneNix.AppShell.ViewModels.Messaging
 			}
 
 			return fIsValid;
+		}
+
+		/// <summary>
+		/// Opens the first http or https address in the link's value; text without one opens
+		/// nothing.
+		/// </summary>
+		void OpenWebLink(object url)
+		{
+			var webLink = Regex.Match((string)url, @"http(s)?://([\w-]+\.)+[\w-]+(/[\w- ./?%&=]*)?")?.ToString();
+			if (string.IsNullOrWhiteSpace(webLink))
+				return;
+			Xamarin.Essentials.Browser.OpenAsync(webLink);
 		}
 
 		void AddFieldTagToDropDowns(Form form)

@@ -1,5 +1,6 @@
 using RalneNix.AppShell.Navigation;
 using RalneNix.AppShell.Services;
+using RalneNix.AppShell.Settings;
 using RalneNix.Pages;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -18,6 +19,10 @@ namespace RalneNix.AppShell
 
             // Global routes of Routes whose pages are in the app; the tab routes are Shell elements.
             Routing.RegisterRoute(Routes.ProfileFullPath, typeof(ChangeProfilePage));
+            Routing.RegisterRoute(Routes.SettingsFullPath, typeof(SettingsLandingPage));
+            Routing.RegisterRoute(Routes.AccountInfoFullPath, typeof(AccountInfoPage));
+            Routing.RegisterRoute(Routes.ContactOptionsFullPath, typeof(ContactOptionsPage));
+            Routing.RegisterRoute(Routes.SecurityFullPath, typeof(SecurityPage));
         }
 
         protected override async void OnNavigated(ShellNavigatedEventArgs args)

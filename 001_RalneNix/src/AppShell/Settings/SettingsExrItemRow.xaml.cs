@@ -1,5 +1,3 @@
-using RalneNix.AppShell.Goals;
-using RalneNix.ViewModels.AppSettings;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using RalneNix.Api;
 using RalneNix.AppShell.Helpers;
 using RalneNix.Core;
 using RalneNix.Models;

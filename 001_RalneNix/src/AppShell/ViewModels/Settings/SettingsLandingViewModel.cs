@@ -155,7 +155,9 @@ namespace RalneNix.AppShell.ViewModels.Settings
 			if (keyValues == null) return;
 
 			var value = keyValues.FirstOrDefault(x => x.Name == "PROFILE_EXR_PROCESSES")
-				.Value;
+				?.Value;
+
+			if (value == null) return;
 
 			// The setting value holds a JSON array of ExpressRequest objects.
 			var processes = JsonConvert.DeserializeObject<List<ExpressRequest>>(value);

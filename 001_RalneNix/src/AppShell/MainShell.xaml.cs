@@ -3,6 +3,7 @@ using RalneNix.AppShell.Flex;
 using RalneNix.AppShell.Messaging;
 using RalneNix.AppShell.Navigation;
 using RalneNix.AppShell.Services;
+using RalneNix.AppShell.Settings;
 using RalneNix.Pages;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -28,6 +29,10 @@ namespace RalneNix.AppShell
             Routing.RegisterRoute(Routes.MessageSendFullPath, typeof(MessagingSendPage));
             Routing.RegisterRoute(Routes.ExpressRequestFullPath, typeof(ExrListingPage));
             Routing.RegisterRoute(Routes.ExpressReplyFullPath, typeof(ReplySendPage));
+            Routing.RegisterRoute(Routes.SettingsFullPath, typeof(SettingsLandingPage));
+            Routing.RegisterRoute(Routes.AccountInfoFullPath, typeof(AccountInfoPage));
+            Routing.RegisterRoute(Routes.ContactOptionsFullPath, typeof(ContactOptionsPage));
+            Routing.RegisterRoute(Routes.SecurityFullPath, typeof(SecurityPage));
         }
 
         protected override async void OnNavigated(ShellNavigatedEventArgs args)

@@ -15,7 +15,20 @@ namespace ElviniaServer
         /// <summary>
         /// ELVINIA_MOBILEX=off answers the runtime setting EnableMobileX as false (the web-page interface).
         /// </summary>
-        public bool MobileXOff { get; init; }
+        public bool MobileXOff { get; set; }
+
+        /// <summary>
+        /// ELVINIA_LOGIN=web gives the public Login service the web sign-in (autologin) type, so the
+        /// app signs in on the portal's sign-in page.
+        /// </summary>
+        public bool WebSignIn
+        {
+            get => (string?)Site["PublicServices"]!["Login"]!["ServiceTypeId"] == AutologinServiceTypeId;
+            set => Site["PublicServices"]!["Login"]!["ServiceTypeId"] = value ? AutologinServiceTypeId : LoginServiceTypeId;
+        }
+
+        public const string LoginServiceTypeId = "50a77126-6d82-43c7-8dba-70dfc2268dcb";
+        public const string AutologinServiceTypeId = "afffc19f-9d44-4590-af0c-e028bbfc6b78";
 
         public string DataDirectory { get; init; } = "";
 
@@ -54,7 +67,10 @@ namespace ElviniaServer
                 dataDirectory = Path.Combine(AppContext.BaseDirectory, "data");
             }
             var mobileX = Environment.GetEnvironmentVariable("ELVINIA_MOBILEX");
-            return new StandIn(dataDirectory, string.Equals(mobileX, "off", StringComparison.OrdinalIgnoreCase));
+            return new StandIn(dataDirectory, string.Equals(mobileX, "off", StringComparison.OrdinalIgnoreCase))
+            {
+                WebSignIn = string.Equals(Environment.GetEnvironmentVariable("ELVINIA_LOGIN"), "web", StringComparison.OrdinalIgnoreCase),
+            };
         }
 
         /// <summary>

@@ -33,7 +33,7 @@ namespace PhoneHost
             public Func<int, string, bool> Answer;
         }
 
-        public const string Help = "commands: tap N | type N text | enter N | pick N i | toggle N | answer N|text | web N url"
+        public const string Help = "commands: tap N | type N text | enter N | pick N i | toggle N | answer N|text | web N url | web N submit a=b&c=d"
             + " | back | goto route | wait text | show | help | quit   (N: the number on the screen, or a control's text)";
 
         public static Phone Current { get; private set; }
@@ -355,6 +355,7 @@ namespace PhoneHost
                     foreach (var page in now)
                     {
                         page.IsPlatformEnabled = true;
+                        AttachWebViews(page);
                     }
                     var gone = shown.Where(p => !now.Contains(p)).Reverse().ToList();
                     var come = now.Where(p => !shown.Contains(p)).ToList();
@@ -537,7 +538,7 @@ namespace PhoneHost
                 case "pick":
                     return Act(first, t => Pick(t, more));
                 case "web":
-                    return Act(first, t => t.Element is WebView web ? Load(web, more) : "not a web view");
+                    return Act(first, t => t.Element is WebView web ? (browsers.TryGetValue(web, out var browser) ? WebCommand(browser, more) : Load(web, more)) : "not a web view");
                 default:
                     return $"unknown command \"{verb}\"; {Help}";
             }
@@ -857,6 +858,10 @@ namespace PhoneHost
         /// <summary>A web view on screen whose Source changed loads it, as on the phone.</summary>
         string WebUrl(WebView web)
         {
+            if (browsers.TryGetValue(web, out var browser))
+            {
+                return browser.Url ?? "(loading)";
+            }
             var source = web.Source;
             if (source != null && (!webSources.TryGetValue(web, out var loaded) || loaded != source))
             {

@@ -124,7 +124,9 @@ namespace PhoneHost
             var tools = chain.SelectMany(p => p.ToolbarItems).Distinct().ToList();
             if (tools.Count > 0)
             {
-                bar.Add("toolbar: " + string.Join(" | ", tools.Select(t => Numbered(new Target { Kind = "control", Element = t, Text = t.Text }, t.Text + (t.IsEnabled ? "" : " (disabled)")))));
+                // An item with only an icon goes by the icon's file name.
+                var toolText = tools.ToDictionary(t => t, t => string.IsNullOrEmpty(t.Text) ? (t.IconImageSource as FileImageSource)?.File : t.Text);
+                bar.Add("toolbar: " + string.Join(" | ", tools.Select(t => Numbered(new Target { Kind = "control", Element = t, Text = toolText[t] }, toolText[t] + (t.IsEnabled ? "" : " (disabled)")))));
             }
             if (bar.Count > 0)
             {
@@ -260,6 +262,10 @@ namespace PhoneHost
                     return;
                 case WebView web:
                     Control(o, web, null, "web: " + WebUrl(web));
+                    foreach (var line in browsers.TryGetValue(web, out var browser) ? PageLines(browser.Html, browser.Frames) : Enumerable.Empty<string>())
+                    {
+                        o.Lines.Add(o.Indent + "    " + line);
+                    }
                     return;
                 case ActivityIndicator busy:
                     if (busy.IsRunning)

@@ -66,7 +66,8 @@ namespace RalneNix.Core
             }
             else
             {
-                SetPrivateMasterPage();
+                // The portal's sign-in steps first; LoginStepsWebView.FinishLogin then opens the private pages.
+                App.MainPage = new NavigationPage(new LoginStepsPage());
             }
         }
 

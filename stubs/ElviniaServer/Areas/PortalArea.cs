@@ -72,18 +72,42 @@ namespace ElviniaServer.Areas
 
             Private("/Profile", (http, user) => Page("My profile", $"<p>{Html(user["FirstName"])} {Html(user["LastName"])}<br>Username: {Html(user["UserName"])}<br>E-mail: {Html(user["EmailAddress"])}<br>Mobile: {Html(user["MobileNumber"])}</p>"));
 
-            // Steps after sign-in (us = the user's status): none are pending here, so it links on to Home.
-            Private("/publicservice/loginv1/loginsteps.aspx", (http, user) => Page("Sign-in steps",
-                $"<p>Status {Html(http.Request.Query["us"].ToString())}: no further steps are needed for {Html(user["UserName"])}.</p><p><a href=\"/Home\">Continue</a></p>"));
-
-            // The frame of a service named by serviceid: the service's own page inside an iframe.
-            Private("/SubscriptionService/RedirectV3/Frame.aspx", (http, user) =>
+            // Steps after sign-in (us = the user's status at sign-in): a user whose status is not 1 (active) accepts
+            // the terms of use first; with no step pending, or once accepted, the page goes on to Home.
+            Private("/publicservice/loginv1/loginsteps.aspx", (http, user) => (int?)user["Status"] == 1 ? Results.Redirect("/Home")
+                : Page("Terms of use", $"<p>Status {Html(http.Request.Query["us"].ToString())}: {Html(user["FirstName"])}, please accept the member terms of use to go on.</p>"
+                    + "<form method=\"post\"><button type=\"submit\">Accept</button></form>"));
+            app.MapPost("/publicservice/loginv1/loginsteps.aspx", (HttpContext http) =>
             {
-                var serviceId = http.Request.Query["serviceid"].ToString();
-                var service = new[] { "PublicServices", "SystemServices" }.SelectMany(g => ((JObject)standIn.Site[g]!).Properties()).Select(p => p.Value)
-                    .FirstOrDefault(s => string.Equals((string?)s["ServiceId"], serviceId, StringComparison.OrdinalIgnoreCase));
-                return service == null ? Page("Service not found", $"<p>No service {Html(serviceId)}.</p>")
-                    : Page((string)service["ServiceName"]!, $"<iframe src=\"{Html(service["Url"])}\" style=\"width:100%;height:80vh;border:0\"></iframe><p><a href=\"{Html(service["Url"])}\">Open {Html(service["ServiceName"])}</a></p>");
+                lock (standIn.Sync)
+                {
+                    var session = standIn.Sessions.Find(http);
+                    if (session == null || standIn.FindUser(session.UserId) is not JObject user)
+                    {
+                        return Results.Redirect("/Login");
+                    }
+                    user["Status"] = 1;
+                    Console.WriteLine($"[elvinia] {user["UserName"]} accepted the terms of use");
+                    return Results.Redirect("/Home");
+                }
+            });
+
+            // The frame of a service named by serviceid: the service's own page inside an iframe. A system service's
+            // frame needs a session; a public service's (Forgot, Signup) does not.
+            app.MapGet("/SubscriptionService/RedirectV3/Frame.aspx", (HttpContext http) =>
+            {
+                lock (standIn.Sync)
+                {
+                    var serviceId = http.Request.Query["serviceid"].ToString();
+                    var (group, service) = new[] { "PublicServices", "SystemServices" }.SelectMany(g => ((JObject)standIn.Site[g]!).Properties().Select(p => (g, p.Value)))
+                        .FirstOrDefault(s => string.Equals((string?)s.Value["ServiceId"], serviceId, StringComparison.OrdinalIgnoreCase));
+                    if (group != "PublicServices" && standIn.Sessions.Find(http) == null)
+                    {
+                        return Results.Redirect("/Login?returnUrl=" + Uri.EscapeDataString(http.Request.Path + http.Request.QueryString));
+                    }
+                    return service == null ? Page("Service not found", $"<p>No service {Html(serviceId)}.</p>")
+                        : Page((string)service["ServiceName"]!, $"<iframe src=\"{Html(service["Url"])}\" style=\"width:100%;height:80vh;border:0\"></iframe><p><a href=\"{Html(service["Url"])}\">Open {Html(service["ServiceName"])}</a></p>");
+                }
             });
 
             IResult SignInPage(string? returnUrl, string? error) => Results.Content("<!DOCTYPE html><html><head><meta charset=\"utf-8\"><title>Sign in</title></head><body><h1>Sign in</h1>"

@@ -54,8 +54,9 @@ namespace ElviniaServer.Areas
                         ["Order"] = (++order).ToString(),
                         ["ServiceID"] = service["ServiceId"],
                         ["ServiceTypeID"] = service["ServiceTypeId"],
-                        ["Status"] = 1,
-                        ["MobileStatus"] = 1,
+                        // NavSubItemStatus (Normal = 0) and ServiceStatusType (Active = 0) as numbers.
+                        ["Status"] = 0,
+                        ["MobileStatus"] = Array.IndexOf(new[] { "Active", "InactiveInvisible", "InactiveGrayOut", "InactiveMessage" }, (string?)service["ServiceMobileStatus"]),
                         ["Url"] = absolute ? Api.Absolute(http.Request, (string?)service["Url"]) : service["Url"],
                     })),
                 })));

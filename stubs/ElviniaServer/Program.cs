@@ -59,14 +59,14 @@ ProviderDirectoryArea.Map(publicApi, privateApi, standIn);
 PortalArea.Map(app, standIn);
 
 // The stand-in's own settings (ELVINIA_MOBILEX, ELVINIA_LOGIN), changed for the rest of the run; the tests switch the
-// web-page interface on and off with it. Answers the settings now in force.
+// web-page interface on and off with it. Answers the settings now in force, in the same query form.
 app.MapPost("/StandIn/Settings", (string? mobilex, string? login) =>
 {
     lock (standIn.Sync)
     {
         standIn.MobileXOff = mobilex == null ? standIn.MobileXOff : mobilex == "off";
         standIn.WebSignIn = login == null ? standIn.WebSignIn : login == "web";
-        return Results.Text($"mobilex={(standIn.MobileXOff ? "off" : "on")} login={(standIn.WebSignIn ? "web" : "password")}");
+        return Results.Text($"mobilex={(standIn.MobileXOff ? "off" : "on")}&login={(standIn.WebSignIn ? "web" : "password")}");
     }
 });
 

@@ -96,6 +96,11 @@ namespace PhoneHost
                 DependencyService.Register<INavigationService, RalneNix.Droid.Core.NavigationService>();
                 DependencyService.Register<IBiometricAuthentication, HostBiometricAuthentication>();
                 DependencyService.Register<IEmptyStackNavigationHandler, HostEmptyStackNavigationHandler>();
+                // A new phone shows no popup, even when an earlier phone of this process was switched off with one open.
+                foreach (var popup in Popups())
+                {
+                    PopPopup();
+                }
                 MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, OnAlert);
                 MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, OnActionSheet);
                 MessagingCenter.Subscribe<Page, PromptArguments>(this, Page.PromptSignalName, OnPrompt);

@@ -18,6 +18,14 @@ namespace RalneNix.AppShell
 
             // Global routes of Routes whose pages are in the app; the tab routes are Shell elements.
             Routing.RegisterRoute(Routes.ProfileFullPath, typeof(ChangeProfilePage));
+
+            // The Find Care, Coverage and Messaging tabs follow the services of the signed-in user.
+            var tabManager = DependencyService.Get<ITabManager>();
+            tabManager.TabReset(MainTabBar);
+            tabManager.ConfigureFindCareTab(MainTabBar);
+            tabManager.ConfigureCoverageTab(MainTabBar);
+            tabManager.ConfigureMessagingTab(MainTabBar);
+            tabManager.UpdateMessagingTabInboxCount();
         }
 
         protected override async void OnNavigated(ShellNavigatedEventArgs args)

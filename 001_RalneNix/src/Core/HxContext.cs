@@ -71,6 +71,31 @@ namespace RalneNix.Core
         public bool HasBalanceTab => MobileServices.Any(x => x.ServiceType == MobileServiceType.Accumulators);
 
         /// <summary>
+        /// Coverage tab titles: the display name the site gives the service. A tab whose service has
+        /// none keeps the app's own title (IsEditable*).
+        /// </summary>
+        public string TabIDCard => ServiceDisplayName(MobileServiceType.IDCard);
+        public string TabClaims => ServiceDisplayName(MobileServiceType.Claims);
+        public string TabEligibility => ServiceDisplayName(MobileServiceType.Eligibility);
+        public string TabBalance => ServiceDisplayName(MobileServiceType.Accumulators);
+        public string TabFlex => ServiceDisplayName(MobileServiceType.Flex);
+
+        /// <summary>
+        /// Gaps in care has no service of its own, so its tab always keeps the app's title.
+        /// </summary>
+        public string TabGapsInCare => null;
+
+        public bool IsEditableIDCard => string.IsNullOrWhiteSpace(TabIDCard);
+        public bool IsEditableClaims => string.IsNullOrWhiteSpace(TabClaims);
+        public bool IsEditableEligibility => string.IsNullOrWhiteSpace(TabEligibility);
+        public bool IsEditableBalance => string.IsNullOrWhiteSpace(TabBalance);
+        public bool IsEditableGapsInCare => string.IsNullOrWhiteSpace(TabGapsInCare);
+        public bool IsEditableFlex => string.IsNullOrWhiteSpace(TabFlex);
+
+        private string ServiceDisplayName(MobileServiceType serviceType)
+            => MobileServices.FirstOrDefault(x => x.ServiceType == serviceType)?.Service?.DisplayName;
+
+        /// <summary>
         /// Drops what was loaded from the server; the flags kept on the device stay.
         /// </summary>
         public void Reset()

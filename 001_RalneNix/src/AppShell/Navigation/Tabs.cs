@@ -5,7 +5,6 @@ using RalneNix.AppShell.Claims;
 using System;
 using RalneNix.AppShell.Messaging;
 using RalneNix.AppShell.Navigation;
-using RalneNix.Data;
 using RalneNix.Properties;
 using Xamarin.Forms;
 using RalneNix.AppShell.IDCard;

@@ -2,19 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using RalneNix.AppShell.Navigation.Tabs;
-using RalneNix.Common;
+using static RalneNix.AppShell.Navigation.Tabs;
 using RalneNix.Models;
-using RalneNix.Resources;
-using RalneNix.Resources.Icons;
-using RalneNix.Resources.Utilities;
-using RalneNix.AppShell.Views.AccountServices;
-using RalneNix.AppShell.Views.ProviderDirectory;
-using RalneNix.AppShell.Views.AccountServices.Claims;
-using RalneNix.AppShell.Views.AccountServices.ExplanationOfBenefits;
-using RalneNix.AppShell.Views.AccountServices.PlanDocuments;
-using RalneNix.AppShell.Views.Messaging;
-using RalneNix.AppShell.Views.Settings;
 using Xamarin.Forms;
 
 namespace RalneNix.AppShell.Services

@@ -1,0 +1,1 @@
+[assembly: Xamarin.Forms.Dependency(typeof(RalneNix.AppShell.Services.TabManager))]

@@ -33,6 +33,14 @@ namespace RalneNix.AppShell
             Routing.RegisterRoute(Routes.AccountInfoFullPath, typeof(AccountInfoPage));
             Routing.RegisterRoute(Routes.ContactOptionsFullPath, typeof(ContactOptionsPage));
             Routing.RegisterRoute(Routes.SecurityFullPath, typeof(SecurityPage));
+
+            // The Find Care, Coverage and Messaging tabs follow the services of the signed-in user.
+            var tabManager = DependencyService.Get<ITabManager>();
+            tabManager.TabReset(MainTabBar);
+            tabManager.ConfigureFindCareTab(MainTabBar);
+            tabManager.ConfigureCoverageTab(MainTabBar);
+            tabManager.ConfigureMessagingTab(MainTabBar);
+            tabManager.UpdateMessagingTabInboxCount();
         }
 
         protected override async void OnNavigated(ShellNavigatedEventArgs args)

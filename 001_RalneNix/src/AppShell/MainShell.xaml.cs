@@ -26,6 +26,7 @@ namespace RalneNix.AppShell
             Routing.RegisterRoute(Routes.ClaimsLinesFullPath, typeof(ClaimsLinesPage));
             Routing.RegisterRoute(Routes.FlexDetailFullPath, typeof(FlexDetailPage));
             Routing.RegisterRoute(Routes.FlexTransactionsFullPath, typeof(FlexTransactionListPage));
+            Routing.RegisterRoute(Routes.MessageDetailFullPath, typeof(MessagingDetailPage));
             Routing.RegisterRoute(Routes.MessageSendFullPath, typeof(MessagingSendPage));
             Routing.RegisterRoute(Routes.ExpressRequestFullPath, typeof(ExrListingPage));
             Routing.RegisterRoute(Routes.ExpressReplyFullPath, typeof(ReplySendPage));

@@ -18,6 +18,7 @@ namespace RalneNix.AppShell
 
             // Global routes of Routes whose pages are in the app; the tab routes are Shell elements.
             Routing.RegisterRoute(Routes.ProfileFullPath, typeof(ChangeProfilePage));
+            Routing.RegisterRoute(Routes.LogoutFullPath, typeof(LogoutPage));
         }
 
         protected override async void OnNavigated(ShellNavigatedEventArgs args)

@@ -239,6 +239,8 @@ namespace RalneNix.Pages
         async Task FinishLogin()
         {
             UsernameChanged = false;
+            HxContext.Current.Username = LoginRequest.Username;
+            await SecureStorage.SetAsync(PreviousUsernameStorageKey, LoginRequest.Username);
             if (HxContext.Current.BiometricAuthEnabled && !HxContext.Current.IsImitatedLogin)
             {
                 await MaybeRequestEnableBiometricAuthentication();

@@ -17,6 +17,12 @@ namespace ElviniaServer
         /// </summary>
         public bool MobileXOff { get; init; }
 
+        /// <summary>
+        /// ELVINIA_PROFILES=personas or responsibleparty answers the site setting EnableProfileSelector
+        /// or EnableResponsibleParty as true (the profile choice after sign-in).
+        /// </summary>
+        public string? ProfileSetting { get; init; }
+
         public string DataDirectory { get; init; } = "";
 
         public Dictionary<string, JToken> Data { get; } = new Dictionary<string, JToken>(StringComparer.OrdinalIgnoreCase);
@@ -54,7 +60,11 @@ namespace ElviniaServer
                 dataDirectory = Path.Combine(AppContext.BaseDirectory, "data");
             }
             var mobileX = Environment.GetEnvironmentVariable("ELVINIA_MOBILEX");
-            return new StandIn(dataDirectory, string.Equals(mobileX, "off", StringComparison.OrdinalIgnoreCase));
+            var profiles = Environment.GetEnvironmentVariable("ELVINIA_PROFILES")?.ToLowerInvariant();
+            return new StandIn(dataDirectory, string.Equals(mobileX, "off", StringComparison.OrdinalIgnoreCase))
+            {
+                ProfileSetting = profiles == "personas" ? "EnableProfileSelector" : profiles == "responsibleparty" ? "EnableResponsibleParty" : null,
+            };
         }
 
         /// <summary>

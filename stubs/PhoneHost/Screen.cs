@@ -284,6 +284,10 @@ namespace PhoneHost
                     {
                         Control(o, image, Source(image.Source), $"tap: (image {Source(image.Source)})");
                     }
+                    else if (image.Source is UriImageSource)
+                    {
+                        o.Lines.Add($"image: {Source(image.Source)}");
+                    }
                     return;
             }
             if (e is View view && Taps(view).Any())

@@ -29,12 +29,6 @@ namespace RalneNix.Core
             var context = HxContext.Current;
             context.ApiManagerConnectionInfo.LoginResult = loginResult;
 
-            if (loginResult.PromptForSetup)
-            {
-                App.MainPage = new NavigationPage(new TwoFactorSetupPage(loginResult));
-                return;
-            }
-
             var api = context.ApiManager;
             context.SystemServices = await api.Navigation.GetSystemServicesAsync(context.PublicServices.Login.ServiceId);
             if (context.SystemServices == null || !context.SystemServices.IsValid)
@@ -45,6 +39,12 @@ namespace RalneNix.Core
 
             context.MobileServices = await api.Navigation.GetAppServicesAsync(context.SystemServices.Home.ServiceId)
                 ?? new List<MobileService>();
+            // The setup page reads the Logout service (Cancel) and the profile service (e-mail).
+            if (loginResult.PromptForSetup)
+            {
+                App.MainPage = new NavigationPage(new TwoFactorSetupPage(loginResult));
+                return;
+            }
             context.UserEligibilityRecords = await api.Eligibility.GetFamilyAsync(context.SystemServices.Home.ServiceId)
                 ?? new List<EligibilityRecord>();
             context.ApplicationState = ApplicationState.Private;

@@ -11,7 +11,12 @@ namespace ElviniaServer.Areas
             {
                 lock (standIn.Sync)
                 {
-                    return Api.CheckSite(request, standIn, siteId) ?? Api.Json(standIn.Site["MobileSettings"]!.DeepClone());
+                    var settings = (JArray)standIn.Site["MobileSettings"]!.DeepClone();
+                    foreach (var setting in settings.OfType<JObject>().Where(s => (string?)s["Name"] == standIn.ProfileSetting))
+                    {
+                        setting["Value"] = "true";
+                    }
+                    return Api.CheckSite(request, standIn, siteId) ?? Api.Json(settings);
                 }
             });
 

@@ -30,6 +30,19 @@ namespace ElviniaServer
         public const string LoginServiceTypeId = "50a77126-6d82-43c7-8dba-70dfc2268dcb";
         public const string AutologinServiceTypeId = "afffc19f-9d44-4590-af0c-e028bbfc6b78";
 
+        /// <summary>
+        /// ELVINIA_PROFILES=personas or responsibleparty answers the site setting EnableProfileSelector
+        /// or EnableResponsibleParty as true (the profile choice after sign-in).
+        /// </summary>
+        public string? ProfileSetting { get; set; }
+
+        public static string? ProfileSettingFor(string? profiles) => profiles?.ToLowerInvariant() switch
+        {
+            "personas" => "EnableProfileSelector",
+            "responsibleparty" => "EnableResponsibleParty",
+            _ => null,
+        };
+
         public string DataDirectory { get; init; } = "";
 
         public Dictionary<string, JToken> Data { get; } = new Dictionary<string, JToken>(StringComparer.OrdinalIgnoreCase);
@@ -70,6 +83,7 @@ namespace ElviniaServer
             return new StandIn(dataDirectory, string.Equals(mobileX, "off", StringComparison.OrdinalIgnoreCase))
             {
                 WebSignIn = string.Equals(Environment.GetEnvironmentVariable("ELVINIA_LOGIN"), "web", StringComparison.OrdinalIgnoreCase),
+                ProfileSetting = ProfileSettingFor(Environment.GetEnvironmentVariable("ELVINIA_PROFILES")),
             };
         }
 

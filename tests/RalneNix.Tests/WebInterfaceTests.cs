@@ -19,7 +19,7 @@ namespace RalneNix.Tests
 
         public void Dispose() => ServerSettings(serverSettings);
 
-        private static string ServerSettings(string query)
+        internal static string ServerSettings(string query)
         {
             using var client = new HttpClient();
             var response = client.PostAsync("https://secure.portal.example/StandIn/Settings?" + query, null).Result;

@@ -42,6 +42,7 @@ namespace RalneNix.AppShell
             tabManager.ConfigureCoverageTab(MainTabBar);
             tabManager.ConfigureMessagingTab(MainTabBar);
             tabManager.UpdateMessagingTabInboxCount();
+            Routing.RegisterRoute(Routes.LogoutFullPath, typeof(LogoutPage));
         }
 
         protected override async void OnNavigated(ShellNavigatedEventArgs args)

@@ -1,21 +1,19 @@
-// Phone stand-in: the phone's contact book for the app's IContactsService, kept as contacts.json in the host
-// data folder (left out of the build while the app library keeps IContactsService out of its own).
+// Phone stand-in: the phone's contact book for the app's IContactsService (the Android head's
+// ContactsService), kept as contacts.json in the host data folder.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
 using System.Text.RegularExpressions;
-using System.Threading.Tasks;
 using RalneNix.Core;
 using RalneNix.Models;
 using RalneNix.Properties;
 
 namespace PhoneHost
 {
-    // TODO: derive from ContactsServiceBase once RalneNix.Core provides it.
     /// <summary>The phone's contact book: contacts.json in the host data folder.</summary>
-    public sealed class HostContactsService : IContactsService
+    public sealed class HostContactsService : ContactsServiceBase
     {
         public sealed record Contact(string Name, string Phone, string Street, string City, string State, string Zip);
 
@@ -26,7 +24,7 @@ namespace PhoneHost
         // The Android head matches the first ten digits in the form the contact book stores: (555)-123-4567.
         static string Number(string phone) => Regex.Replace(phone ?? "", @"(\d{3})(\d{3})(\d{4})", "($1)-$2-$3");
 
-        public Task<string> AddContact(PhoneContact provider)
+        protected override string _AddContact(PhoneContact provider)
         {
             try
             {
@@ -35,23 +33,23 @@ namespace PhoneHost
                 Directory.CreateDirectory(Phone.DataDir);
                 File.WriteAllText(FilePath, JsonSerializer.Serialize(contacts, new JsonSerializerOptions { WriteIndented = true }));
                 Phone.Current?.Log($"contact saved: {provider.Name}, {provider.Phone}");
-                return Task.FromResult(HxResources.Contacts_SuccessfullyAdded);
+                return HxResources.Contacts_SuccessfullyAdded;
             }
             catch (Exception e)
             {
-                return Task.FromResult(e.Message);
+                return e.Message;
             }
         }
 
-        public Task<bool> ContactExists(PhoneContact provider)
+        protected override bool _ContactExists(PhoneContact provider)
         {
             try
             {
-                return Task.FromResult(Load().Any(c => c.Name == provider.Name && Number(c.Phone) == Number(provider.Phone)));
+                return Load().Any(c => c.Name == provider.Name && Number(c.Phone) == Number(provider.Phone));
             }
             catch (Exception)
             {
-                return Task.FromResult(false);
+                return false;
             }
         }
     }

@@ -89,9 +89,7 @@ namespace PhoneHost
                 DependencyService.Register<ISystemResourcesProvider, HostSystemResources>();
                 DependencyService.Register<IDeserializer, HostDeserializer>();
                 DependencyService.Register<ICookieService, HostCookieService>();
-#if !NO_APP_CONTACTS
                 DependencyService.Register<IContactsService, HostContactsService>();
-#endif
                 DependencyService.Register<IMimeTypeService, HostMimeTypeService>();
                 DependencyService.Register<INavigationService, RalneNix.Droid.Core.NavigationService>();
                 DependencyService.Register<IBiometricAuthentication, HostBiometricAuthentication>();

@@ -1,4 +1,5 @@
 using RalneNix.AppShell.Navigation;
+using RalneNix.AppShell.ProviderDirectory;
 using RalneNix.AppShell.Services;
 using RalneNix.Pages;
 using Xamarin.Forms;
@@ -18,6 +19,10 @@ namespace RalneNix.AppShell
 
             // Global routes of Routes whose pages are in the app; the tab routes are Shell elements.
             Routing.RegisterRoute(Routes.ProfileFullPath, typeof(ChangeProfilePage));
+            Routing.RegisterRoute(Routes.PractitionerResultsFullPath, typeof(PractitionerResultsPage));
+            Routing.RegisterRoute(Routes.PractitionerDetailFullPath, typeof(PractitionerDetailPage));
+            Routing.RegisterRoute(Routes.FacilityResultsFullPath, typeof(FacilityResultsPage));
+            Routing.RegisterRoute(Routes.FacilityDetailFullPath, typeof(FacilityDetailPage));
         }
 
         protected override async void OnNavigated(ShellNavigatedEventArgs args)

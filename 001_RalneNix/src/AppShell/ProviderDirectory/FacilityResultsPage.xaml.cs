@@ -1,5 +1,4 @@
 using RalneNix.AppShell.ViewModels;
-using RalneNix.Services;
 using Microsoft.AppCenter.Analytics;
 using Newtonsoft.Json;
 using System;

@@ -2,8 +2,8 @@
 using System;
 using RalneNix.AppShell.Helpers;
 using RalneNix.AppShell.Notifications;
-using RalneNix.AppShell.Providers;
 using RalneNix.AppShell.ViewModels;
+using RalneNix.Models;
 using RalneNix.Models.ProviderDirectory;
 using Microsoft.AppCenter.Analytics;
 using Xamarin.Forms;

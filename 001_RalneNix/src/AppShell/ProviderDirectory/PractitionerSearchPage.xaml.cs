@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using RalneNix.AppShell.Helpers;
 using RalneNix.AppShell.Navigation;
 using RalneNix.Models;
-using RalneNix.Models.Permissions;
 using RalneNix.Models.ProviderDirectory;
 using RalneNix.Pages;
 using RalneNix.Properties;
@@ -111,7 +110,7 @@ namespace RalneNix.AppShell.ProviderDirectory
                 // FormatException for any text other than "true" or "false", ignoring case.
                 if (Convert.ToBoolean(mobileService.Service.Settings.FirstOrDefault(item => item.Name == Keys.PopulateFiltersFromSolr)?.Value))
                 {
-                    FilterSearchRequest request = new FilterSearchRequest(addLocationToRequest: true);
+                    FilterSearchRequest request = new FilterSearchRequest();
                     List<KeyValuePair<string, ListItem[]>> filters = await ApiManager.ProviderDirectory.GetAllOptionsAsync(request, mobileService.Service.ServiceID);
 
                     // A missing key yields a default pair whose Value is null, so an empty array
@@ -121,7 +120,7 @@ namespace RalneNix.AppShell.ProviderDirectory
                 }
                 else
                 {
-                    FilterSearchRequest request = new FilterSearchRequest(addLocationToRequest: true);
+                    FilterSearchRequest request = new FilterSearchRequest();
                     this.SpecialtyOptions = await ApiManager.ProviderDirectory.GetSpecialtyOptionsAsync(request, mobileService.Service.ServiceID);
                     this.NetworkOptions = await ApiManager.ProviderDirectory.GetNetworkOptionsAsync(request, mobileService.Service.ServiceID);
                 }

@@ -1,5 +1,4 @@
 using RalneNix.Models;
-using RalneNix.Resources.Utilities;
 using Xamarin.Essentials;
 
 namespace RalneNix.AppShell.ViewModels

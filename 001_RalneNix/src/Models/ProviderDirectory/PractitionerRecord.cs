@@ -38,6 +38,10 @@ namespace RalneNix.Models.ProviderDirectory
 
 
         public string Gender { get; set; }
+        /// <summary>
+        /// Whether the practitioner serves as a primary care provider.
+        /// </summary>
+        public bool IsPrimaryCare { get; set; }
         public string LanguagesCombined { get; set; }
         public string Specialty { get; set; }
         public string NPIN { get; set; }

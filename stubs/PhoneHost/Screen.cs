@@ -470,6 +470,11 @@ namespace PhoneHost
         void DrawItems(ItemsView view, Out o)
         {
             var structured = view as StructuredItemsView;
+            // As the platform renderers do, a header, footer or empty view joins the list and so takes its binding context.
+            foreach (var part in new[] { structured?.Header, structured?.Footer, view.EmptyView }.OfType<View>().Where(v => v.Parent == null))
+            {
+                view.AddLogicalChild(part);
+            }
             DrawHeader(structured?.Header, structured?.HeaderTemplate, o);
             var grouped = view is GroupableItemsView groupable && groupable.IsGrouped ? groupable : null;
             var sources = grouped != null ? view.ItemsSource?.Cast<object>().ToList() : new List<object> { view.ItemsSource };

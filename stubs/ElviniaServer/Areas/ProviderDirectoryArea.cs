@@ -70,7 +70,7 @@ namespace ElviniaServer.Areas
         }
 
         /// <summary>
-        /// Filters by the modifiers (specialty, providertype, network, orgproviderid, lat/lon/radius
+        /// Filters by the modifiers (specialty, providertype, network, orgproviderid, part of the fullname, lat/lon/radius
         /// in miles), sorts by sortfield (Distance, LastName, FacilityName) and sortdir, and pages by start/count.
         /// </summary>
         private static IResult Search(JObject? body, IEnumerable<JObject> records, bool facilities)
@@ -93,7 +93,8 @@ namespace ElviniaServer.Areas
 
             var found = records.Where(r => Has(r["Specialties"], Modifier("specialty")) && Has(r["ProviderTypes"], Modifier("providertype"))
                     && (Modifier("network") is not string network || Places(r).Any(f => Has(f["Networks"], network)))
-                    && (Modifier("orgproviderid") is not string id || string.Equals((string?)r["OrgProviderID"], id, StringComparison.OrdinalIgnoreCase)))
+                    && (Modifier("orgproviderid") is not string id || string.Equals((string?)r["OrgProviderID"], id, StringComparison.OrdinalIgnoreCase))
+                    && (Modifier("fullname") is not string name || ((string?)r["FullName"] ?? "").Contains(name, StringComparison.OrdinalIgnoreCase)))
                 .Select(r => (Record: r, Miles: Distance(r)))
                 .Where(x => lat == null || lon == null || x.Miles <= radius)
                 .ToList();

@@ -2,6 +2,7 @@ using RalneNix.AppShell.Claims;
 using RalneNix.AppShell.Flex;
 using RalneNix.AppShell.Messaging;
 using RalneNix.AppShell.Navigation;
+using RalneNix.AppShell.ProviderDirectory;
 using RalneNix.AppShell.Services;
 using RalneNix.AppShell.Settings;
 using RalneNix.Pages;
@@ -43,6 +44,10 @@ namespace RalneNix.AppShell
             tabManager.ConfigureMessagingTab(MainTabBar);
             tabManager.UpdateMessagingTabInboxCount();
             Routing.RegisterRoute(Routes.LogoutFullPath, typeof(LogoutPage));
+            Routing.RegisterRoute(Routes.PractitionerResultsFullPath, typeof(PractitionerResultsPage));
+            Routing.RegisterRoute(Routes.PractitionerDetailFullPath, typeof(PractitionerDetailPage));
+            Routing.RegisterRoute(Routes.FacilityResultsFullPath, typeof(FacilityResultsPage));
+            Routing.RegisterRoute(Routes.FacilityDetailFullPath, typeof(FacilityDetailPage));
         }
 
         protected override async void OnNavigated(ShellNavigatedEventArgs args)

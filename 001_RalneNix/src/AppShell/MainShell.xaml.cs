@@ -50,6 +50,16 @@ namespace RalneNix.AppShell
             Routing.RegisterRoute(Routes.FacilityDetailFullPath, typeof(FacilityDetailPage));
         }
 
+        /// <summary>
+        /// The device's back button goes back through the app's history, across tabs, and to the
+        /// phone's home screen once the history is empty.
+        /// </summary>
+        protected override bool OnBackButtonPressed()
+        {
+            DependencyService.Get<IShellNavigationService>().GoBackOrHome();
+            return true;
+        }
+
         protected override async void OnNavigated(ShellNavigatedEventArgs args)
         {
             base.OnNavigated(args);

@@ -71,7 +71,9 @@ namespace RalneNix.AppShell.Services
                 return;
             }
 
-            await NavigateToRoute(entry.NormalizedRoute);
+            // Shell can't make a global route the root of an absolute route, so it is pushed on
+            // the current page.
+            await NavigateToRoute(entry.RoutingTableEntry.IsGlobalRoute ? entry.NormalizedRoute.TrimStart('/') : entry.NormalizedRoute);
         }
 
         private async Task NavigateToRoute(string route)

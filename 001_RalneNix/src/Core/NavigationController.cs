@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using RalneNix.AppShell;
+using RalneNix.AppShell.Services;
 using RalneNix.Models;
 using RalneNix.Pages;
 using Xamarin.Forms;
@@ -62,6 +63,8 @@ namespace RalneNix.Core
             }
             else if (context.MobileXEnabled)
             {
+                // A new sign-in starts the back history afresh.
+                await DependencyService.Get<IShellNavigationService>().Reset();
                 App.MainPage = new MainShell();
             }
             else

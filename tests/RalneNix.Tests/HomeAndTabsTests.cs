@@ -1,0 +1,78 @@
+using System;
+using System.IO;
+using PhoneHost;
+using Xunit;
+
+namespace RalneNix.Tests
+{
+    /// <summary>
+    /// The Shell after sign-in: the home cards, the tabs the TabManager makes, and back through
+    /// ShellNavigationService's history.
+    /// </summary>
+    public class HomeAndTabsTests
+    {
+        private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(60);
+
+        private static Phone SignedIn()
+        {
+            var phone = StartTests.NewPhone();
+            phone.Start();
+            Assert.True(phone.WaitFor("Login to your Elvinia account", Timeout), phone.Screen);
+            phone.Execute("type Username jdoe");
+            phone.Execute("type Password Passw0rd!");
+            phone.Execute("tap Login");
+            Assert.True(phone.WaitFor("Validate Fingerprint", Timeout), phone.Screen);
+            phone.Execute("answer 0");
+            Assert.True(phone.WaitFor("Find a Doctor", Timeout), phone.Screen);
+            return phone;
+        }
+
+        [Fact]
+        public void CardsOpenTheirRoutesAndAnAuthenticatedLinkCarriesALoginToken()
+        {
+            using var phone = SignedIn();
+
+            // The browser stand-in prints what it opens.
+            var console = Console.Out;
+            var printed = new StringWriter();
+            Console.SetOut(printed);
+            try
+            {
+                phone.Execute("tap Wellness Portal");
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            Assert.Matches(@"\[browser\] open https://secure\.portal\.example/Wellness\?ltoken=[0-9A-F]+", printed.ToString());
+
+            phone.Execute("tap Deductible");
+            Assert.True(phone.WaitFor("Out of Pocket - Individual", Timeout), phone.Screen);
+            Assert.Contains("Balances*", phone.Screen);
+        }
+
+        [Fact]
+        public void BackGoesThroughTheHistoryAcrossTabsThenToThePhonesHomeScreen()
+        {
+            using var phone = SignedIn();
+            Assert.Contains("Messaging (1)", phone.Screen);
+
+            phone.Execute("tap Claims");
+            Assert.True(phone.WaitFor("Claim Number", Timeout), phone.Screen);
+            phone.Execute("tap Find Care");
+            Assert.True(phone.WaitFor("Providers*", Timeout), phone.Screen);
+
+            phone.Execute("back");
+            Assert.True(phone.WaitFor("Claims*", Timeout), phone.Screen);
+            phone.Execute("back");
+            Assert.True(phone.WaitFor("Home*", Timeout), phone.Screen);
+
+            // The history is empty now: the phone stand-in's IEmptyStackNavigationHandler says so.
+            var said = new StringWriter();
+            phone.Output = said.WriteLine;
+            phone.Execute("back");
+            phone.WaitFor("Home*", Timeout);
+            Assert.Contains("home screen opened", said.ToString());
+        }
+    }
+}

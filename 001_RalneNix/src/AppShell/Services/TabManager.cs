@@ -80,12 +80,17 @@ namespace RalneNix.AppShell.Services
 
         public TabState ConfigServiceSubTabVisibility(Tab parent, MainTabs parentKey, SecondaryTabs targetSubTab, MobileServiceType dependentService)
         {
-            CreateSubTab(parentKey, targetSubTab);
             if (ServiceHelper.HasService(dependentService))
             {
+                CreateSubTab(parentKey, targetSubTab);
                 return TabState.Shown;
             }
-            RemoveSubTab(parent, parentKey, targetSubTab);
+            // Xamarin.Forms can't take an item out of a tab that is not on the Shell yet; such a tab
+            // is not shown at all when none of its sub-tabs is.
+            if (parent.Parent != null)
+            {
+                RemoveSubTab(parent, parentKey, targetSubTab);
+            }
             return TabState.Hidden;
         }
 
@@ -98,36 +103,35 @@ namespace RalneNix.AppShell.Services
                 [SecondaryTabs.CoverageBenefits] = ConfigServiceSubTabVisibility(tab, MainTabs.Coverage, SecondaryTabs.CoverageBenefits, MobileServiceType.Eligibility),
                 [SecondaryTabs.CoverageClaims] = ConfigServiceSubTabVisibility(tab, MainTabs.Coverage, SecondaryTabs.CoverageClaims, MobileServiceType.Claims),
                 [SecondaryTabs.CoverageBalances] = ConfigServiceSubTabVisibility(tab, MainTabs.Coverage, SecondaryTabs.CoverageBalances, MobileServiceType.Accumulators),
-                [SecondaryTabs.CoverageGapsInCare] = ConfigServiceSubTabVisibility(tab, MainTabs.Coverage, SecondaryTabs.CoverageGapsInCare, MobileServiceType.Eligibility),
+                // As on the home page, gaps in care only shows for a family that has records.
+                [SecondaryTabs.CoverageGapsInCare] = HxContext.Current.HasGapsInCareRecords
+                    ? ConfigServiceSubTabVisibility(tab, MainTabs.Coverage, SecondaryTabs.CoverageGapsInCare, MobileServiceType.Eligibility)
+                    : TabState.Hidden,
                 [SecondaryTabs.CoverageFlex] = ConfigServiceSubTabVisibility(tab, MainTabs.Coverage, SecondaryTabs.CoverageFlex, MobileServiceType.Flex),
                 [SecondaryTabs.CoveragePlanDocuments] = ConfigServiceSubTabVisibility(tab, MainTabs.Coverage, SecondaryTabs.CoveragePlanDocuments, MobileServiceType.PlanDocuments),
             };
-
-            // As on the home page, gaps in care only shows for a family that has records.
-            if (!HxContext.Current.HasGapsInCareRecords)
-            {
-                RemoveSubTab(tab, MainTabs.Coverage, SecondaryTabs.CoverageGapsInCare);
-                subState[SecondaryTabs.CoverageGapsInCare] = TabState.Hidden;
-            }
-
-            return (ShowWhenItHasItems(targetNavBar, tab, MainTabs.Coverage), subState);
+            return (ShowWhenAnyShown(targetNavBar, tab, MainTabs.Coverage, subState.Values), subState);
         }
 
         public TabState ConfigureFindCareTab(TabBar targetNavBar)
         {
             var tab = GetOrCreateTab(MainTabs.FindCare);
-            ConfigServiceSubTabVisibility(tab, MainTabs.FindCare, SecondaryTabs.FindCareProvider, MobileServiceType.ProviderDirectory);
-            ConfigServiceSubTabVisibility(tab, MainTabs.FindCare, SecondaryTabs.FindCareFacility, MobileServiceType.ProviderDirectory);
-            return ShowWhenItHasItems(targetNavBar, tab, MainTabs.FindCare);
+            return ShowWhenAnyShown(targetNavBar, tab, MainTabs.FindCare, new[]
+            {
+                ConfigServiceSubTabVisibility(tab, MainTabs.FindCare, SecondaryTabs.FindCareProvider, MobileServiceType.ProviderDirectory),
+                ConfigServiceSubTabVisibility(tab, MainTabs.FindCare, SecondaryTabs.FindCareFacility, MobileServiceType.ProviderDirectory),
+            });
         }
 
         public TabState ConfigureMessagingTab(TabBar targetNavBar)
         {
             var tab = GetOrCreateTab(MainTabs.Contact);
             var messagingService = ServiceHelper.HasService(MobileServiceType.MessagingV3) ? MobileServiceType.MessagingV3 : MobileServiceType.MessagingV2;
-            ConfigServiceSubTabVisibility(tab, MainTabs.Contact, SecondaryTabs.ContactInbox, messagingService);
-            ConfigServiceSubTabVisibility(tab, MainTabs.Contact, SecondaryTabs.ContactSent, messagingService);
-            return ShowWhenItHasItems(targetNavBar, tab, MainTabs.Contact);
+            return ShowWhenAnyShown(targetNavBar, tab, MainTabs.Contact, new[]
+            {
+                ConfigServiceSubTabVisibility(tab, MainTabs.Contact, SecondaryTabs.ContactInbox, messagingService),
+                ConfigServiceSubTabVisibility(tab, MainTabs.Contact, SecondaryTabs.ContactSent, messagingService),
+            });
         }
 
         public async Task UpdateMessagingTabInboxCount()
@@ -164,9 +168,9 @@ namespace RalneNix.AppShell.Services
             _subTabs.Clear();
         }
 
-        private TabState ShowWhenItHasItems(TabBar targetNavBar, Tab tab, MainTabs key)
+        private TabState ShowWhenAnyShown(TabBar targetNavBar, Tab tab, MainTabs key, IEnumerable<TabState> subStates)
         {
-            if (tab.Items.Count == 0)
+            if (!subStates.Contains(TabState.Shown))
             {
                 return RemoveMainTab(targetNavBar, key);
             }

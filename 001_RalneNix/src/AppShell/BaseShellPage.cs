@@ -1,9 +1,11 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using RalneNix.AppShell.Helpers;
 using RalneNix.AppShell.Navigation;
 using RalneNix.AppShell.Services;
 using RalneNix.Core;
+using RalneNix.Models;
 using RalneNix.Pages;
 using RalneNix.Properties;
 using Xamarin.Forms;
@@ -32,7 +34,7 @@ namespace RalneNix.AppShell
         protected ColorManager CurrentColorManager => (ColorManager)Application.Current.Resources["ColorManager"];
 
         /// <summary>
-        /// Whether the page shows the navigation bar icons (logout). Pages deeper in a tab hide them.
+        /// Whether the page shows the navigation bar icons (settings, logout). Pages deeper in a tab hide them.
         /// </summary>
         protected virtual bool RequiresNavbarIcons => true;
 
@@ -92,20 +94,32 @@ namespace RalneNix.AppShell
 
             _navbarIconsAdded = true;
 
-            var fontFamily = Application.Current.Resources["ElviNiaFontFamily"];
-            var logoutItem = new ToolbarItem
+            // The settings landing (the profile service's pages) comes first, as the profile icon
+            // did on the session pages; then logout.
+            if (ServiceHelper.HasService(MobileServiceType.ProfileV2))
             {
-                Text = HxResources.SettingsLogoutLabel,
+                AddNavbarIcon(HxResources.SettingsTitle, "\ue931", Routes.SettingsFullPath, "SettingsIcon");
+            }
+
+            AddNavbarIcon(HxResources.SettingsLogoutLabel, (string)Application.Current.Resources["logoutIcon"], Routes.LogoutFullPath, "LogoutIcon");
+        }
+
+        private void AddNavbarIcon(string text, string glyph, string route, string automationId)
+        {
+            var fontFamily = Application.Current.Resources["ElviNiaFontFamily"];
+            var item = new ToolbarItem
+            {
+                Text = text,
                 IconImageSource = new FontImageSource
                 {
                     FontFamily = fontFamily is OnPlatform<string> onPlatform ? onPlatform : fontFamily as string,
-                    Glyph = (string)Application.Current.Resources["logoutIcon"]
+                    Glyph = glyph
                 },
                 Order = ToolbarItemOrder.Primary,
-                AutomationId = "LogoutIcon"
+                AutomationId = automationId
             };
-            logoutItem.Clicked += async (sender, e) => await _navigationService.GoToPageAsync(Routes.LogoutFullPath);
-            ToolbarItems.Add(logoutItem);
+            item.Clicked += async (sender, e) => await _navigationService.GoToPageAsync(route);
+            ToolbarItems.Add(item);
         }
     }
 }

@@ -117,27 +117,31 @@ namespace ElviniaServer.Areas
                 {
                     return Api.Error(StatusCodes.Status400BadRequest, "BadRequest", "The request has no contactProfile.");
                 }
+                // An e-mail that is not one is not saved: the reply carries it with EmailAddressException.
                 var email = Api.Text(update, "EmailAddress");
-                if (!string.IsNullOrEmpty(email) && !Email.IsMatch(email))
-                {
-                    return Api.Error(StatusCodes.Status400BadRequest, "InvalidContact", "Enter a valid e-mail address.");
-                }
+                var badEmail = !string.IsNullOrEmpty(email) && !Email.IsMatch(email);
                 var contact = (JObject)(user["Contact"] ??= new JObject());
-                foreach (var name in new[] { "VoiceNumber", "MobileNumber", "FaxNumber" })
+                var phones = new[] { "VoiceNumber", "MobileNumber", "FaxNumber" }.ToDictionary(name => name, name => new string((Api.Text(update, name) ?? "").Where(char.IsDigit).ToArray()));
+                if (phones.FirstOrDefault(p => p.Value.Length != 0 && p.Value.Length != 10).Key is string wrong)
                 {
-                    var digits = new string((Api.Text(update, name) ?? "").Where(char.IsDigit).ToArray());
-                    if (digits.Length != 0 && digits.Length != 10)
-                    {
-                        return Api.Error(StatusCodes.Status400BadRequest, "InvalidContact", $"{name} must have 10 digits.");
-                    }
+                    return Api.Error(StatusCodes.Status400BadRequest, "InvalidContact", $"{wrong} must have 10 digits.");
+                }
+                foreach (var (name, digits) in phones)
+                {
                     (name == "MobileNumber" ? user : contact)[name] = digits.Length == 0 ? null : digits;
                 }
-                user["EmailAddress"] = string.IsNullOrEmpty(email) ? user["EmailAddress"] : email;
+                user["EmailAddress"] = string.IsNullOrEmpty(email) || badEmail ? user["EmailAddress"] : email;
                 foreach (var name in new[] { "Email", "Voice", "Mobile", "Fax", "USMail" })
                 {
                     contact[name + "ContactPermission"] = (bool?)update.GetValue(name + "ContactPermission", StringComparison.OrdinalIgnoreCase) ?? false;
                 }
-                return Api.Json(Contact(standIn, user));
+                var reply = Contact(standIn, user);
+                if (badEmail)
+                {
+                    reply["EmailAddress"] = email;
+                    reply["EmailAddressException"] = "Enter a valid e-mail address.";
+                }
+                return Api.Json(reply);
             });
 
             Get("/ProfileV1/JSON/Profile/Security", (http, user) => Api.Json(standIn.Site["SecurityQuestions"]!.DeepClone()));
@@ -148,19 +152,19 @@ namespace ElviniaServer.Areas
                 return Api.Json(new JArray(((JArray)standIn.Site["SecurityQuestions"]!).Where(q => answered.Contains((string)q["QuestionID"]!, StringComparer.OrdinalIgnoreCase))));
             });
 
-            // A new password needs the current one, a confirmation and 8+ characters with a letter and
-            // a digit; answers need a known question, a text and no question twice. Refusals come in
-            // the portal's error shape; success answers a text.
+            // Every change needs the current password; a new password needs a confirmation and 8+ characters
+            // with a letter and a digit; answers need a known question, a text (or an answer kept from
+            // before) and no question twice. Refusals come in the portal's error shape; success answers a text.
             Post("/ProfileV1/JSON/Security/Update", (http, user, body) =>
             {
                 IResult Refuse(string message) => Api.Error(StatusCodes.Status400BadRequest, "SecurityUpdateRefused", message);
                 var newPassword = Api.Text(body, "newpass");
+                if (Api.Text(body, "oldpass") != (string?)user["Password"])
+                {
+                    return Refuse("The current password is incorrect.");
+                }
                 if (!string.IsNullOrEmpty(newPassword))
                 {
-                    if (Api.Text(body, "oldpass") != (string?)user["Password"])
-                    {
-                        return Refuse("The current password is incorrect.");
-                    }
                     if (newPassword != Api.Text(body, "confpass"))
                     {
                         return Refuse("The new password and its confirmation do not match.");
@@ -181,6 +185,10 @@ namespace ElviniaServer.Areas
                 {
                     return Refuse("Choose a different question for each answer.");
                 }
+                // A question answered before and sent without a text keeps its answer (the app shows it
+                // masked); a newly chosen question needs one.
+                var previous = (JObject?)user["SecurityAnswers"] ?? new JObject();
+                answers = answers.Select(a => string.IsNullOrEmpty(a.Answer) ? (a.Id, (string?)previous[a.Id.ToLowerInvariant()]) : a).ToList();
                 if (answers.Any(a => string.IsNullOrEmpty(a.Answer)))
                 {
                     return Refuse("Answer each chosen security question.");

@@ -1,6 +1,7 @@
 // Stand-in for the portal server: starts the minimal API, loads the sample data and maps the /API routes of every area.
 using ElviniaServer;
 using ElviniaServer.Areas;
+using Newtonsoft.Json.Linq;
 
 var builder = WebApplication.CreateBuilder(args);
 
@@ -58,12 +59,21 @@ MemberArea.MapFiles(app);
 ProviderDirectoryArea.Map(publicApi, privateApi, standIn);
 PortalArea.Map(app, standIn);
 
-// The stand-in's own settings (ELVINIA_MOBILEX, ELVINIA_LOGIN), changed for the rest of the run; the tests switch the
+// The stand-in's own settings (ELVINIA_MOBILEX, ELVINIA_LOGIN, an app service's setting), changed for the rest of the run; the tests switch the
 // web-page interface on and off with it. Answers the settings now in force, in the same query form.
-app.MapPost("/StandIn/Settings", (string? mobilex, string? login, string? profiles) =>
+app.MapPost("/StandIn/Settings", (string? mobilex, string? login, string? profiles, string? service, string? setting, string? value) =>
 {
     lock (standIn.Sync)
     {
+        // service=ProfileV2&setting=NAME&value=V sets an app service's setting (an empty value removes it).
+        if (((JArray)standIn.Data["appservices"]).FirstOrDefault(s => (string?)s["ServiceType"] == service)?["Service"]?["Settings"] is JArray settings && setting != null)
+        {
+            settings.Where(s => (string?)s["Name"] == setting).ToList().ForEach(s => s.Remove());
+            if (!string.IsNullOrEmpty(value))
+            {
+                settings.Add(new JObject { ["Name"] = setting, ["Value"] = value });
+            }
+        }
         standIn.MobileXOff = mobilex == null ? standIn.MobileXOff : mobilex == "off";
         standIn.WebSignIn = login == null ? standIn.WebSignIn : login == "web";
         standIn.ProfileSetting = profiles == null ? standIn.ProfileSetting : StandIn.ProfileSettingFor(profiles);

@@ -494,7 +494,8 @@ namespace PhoneHost
             var count = 0;
             foreach (var group in sources ?? new List<object>())
             {
-                if (grouped != null)
+                // As the platform renderers do, a group shows a header only through its template.
+                if (grouped?.GroupHeaderTemplate != null)
                 {
                     DrawHeader(group, grouped.GroupHeaderTemplate, o);
                 }

@@ -8,6 +8,8 @@ namespace Xamarin.Essentials
     public static class FileSystem
     {
         public static string CacheDirectory => HostData.Folder("cache");
+
+        public static string AppDataDirectory => HostData.Folder("files");
     }
 
     public readonly struct DisplayInfo

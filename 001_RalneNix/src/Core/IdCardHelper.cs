@@ -1,5 +1,5 @@
-using System;
 using System.IO;
+using Xamarin.Essentials;
 
 namespace RalneNix.Core
 {
@@ -10,11 +10,9 @@ namespace RalneNix.Core
     {
         private const string IdCardFileName = "idcard.png";
 
-        private const Environment.SpecialFolder IdCardFolder = Environment.SpecialFolder.LocalApplicationData;
+        private readonly FileDownloadHelper fileDownloadHelper = new FileDownloadHelper(FileSystem.AppDataDirectory);
 
-        private readonly FileDownloadHelper fileDownloadHelper = new FileDownloadHelper(IdCardFolder);
-
-        public string IdCardLocation => Path.Combine(Environment.GetFolderPath(IdCardFolder), IdCardFileName);
+        public string IdCardLocation => Path.Combine(FileSystem.AppDataDirectory, IdCardFileName);
 
         public bool IsIdCardSaved()
         {

@@ -154,7 +154,7 @@ namespace RalneNix.Models
             // Newest DateRange and ModDateTime come first so FirstOrDefault in each group takes
             // the latest row per network. DateRange sorts as a string.
             return (from x in Accumulators
-                   where (planYear == int.MinValue || planYear == x.PlanYear) &&
+                   where x.SpecificType != "GC" && (planYear == int.MinValue || planYear == x.PlanYear) &&
                          (string.IsNullOrEmpty(coverageType) || x.CoverageType == coverageType) &&
                          (string.IsNullOrEmpty(specificType) || x.SpecificType == specificType) &&
                          (string.IsNullOrEmpty(networkType) || x.InNetworkDisplay == networkType)

@@ -1,4 +1,4 @@
-// Stand-in for the portal server: the member data routes (ID card link and image, ID card e-mail, claims, original claim view, flex accounts, plan documents) on data/eligibility.json, claims.json, flex.json, documents.json and data/files/.
+// Stand-in for the portal server: the member data routes (ID card link and image, content images, ID card e-mail, claims, original claim view, flex accounts, plan documents) on data/eligibility.json, claims.json, flex.json, documents.json and data/files/.
 using System.Globalization;
 using Newtonsoft.Json.Linq;
 
@@ -161,6 +161,9 @@ namespace ElviniaServer.Areas
                     return files.TryGetValue(token, out var file) ? Results.File(file.Content(), file.Type, file.Name) : Results.NotFound();
                 }
             });
+
+            // The portal's content images (banner logos, the images of a client-rendered ID card): a generated PNG named by the file.
+            app.MapGet("/Content/Images/{name}", (string name) => Results.File(Api.BlockImage(name, "Image", 21, 4), "image/png"));
         }
 
         private static string Link(HttpRequest request, string name, string type, Func<byte[]> content)

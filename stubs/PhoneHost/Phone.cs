@@ -34,7 +34,7 @@ namespace PhoneHost
         }
 
         public const string Help = "commands: tap N | type N text | enter N | pick N i | toggle N | answer N|text | web N url | web N submit a=b&c=d"
-            + " | back | goto route | wait text | show | help | quit   (N: the number on the screen, or a control's text)";
+            + " | pinch N scale | pan N dx dy | back | goto route | wait text | show | help | quit   (N: the number on the screen, or a control's text)";
 
         public static Phone Current { get; private set; }
 
@@ -540,6 +540,10 @@ namespace PhoneHost
                     return Act(first, t => Type(t, more));
                 case "pick":
                     return Act(first, t => Pick(t, more));
+                case "pinch":
+                    return Act(first, t => Pinch(t, more));
+                case "pan":
+                    return Act(first, t => Pan(t, more));
                 case "web":
                     return Act(first, t => t.Element is WebView web ? (browsers.TryGetValue(web, out var browser) ? WebCommand(browser, more) : Load(web, more)) : "not a web view");
                 default:
@@ -786,6 +790,43 @@ namespace PhoneHost
             Focus(picker);
             picker.SelectedIndex = index;
             Focus(null);
+            return null;
+        }
+
+        /// <summary>A two-finger pinch, as the renderers report it: started at the middle, one update with the scale, ended.</summary>
+        string Pinch(Target t, string scale)
+        {
+            var pinches = (t.Element as View)?.GestureRecognizers.OfType<IPinchGestureController>().ToList() ?? new List<IPinchGestureController>();
+            if (pinches.Count == 0 || !double.TryParse(scale, NumberStyles.Float, CultureInfo.InvariantCulture, out var factor) || factor <= 0)
+            {
+                return pinches.Count == 0 ? "nothing to pinch" : "pinch N scale (a number above 0)";
+            }
+            var middle = new Point(0.5, 0.5);
+            foreach (var pinch in pinches)
+            {
+                pinch.SendPinchStarted(t.Element, middle);
+                pinch.SendPinch(t.Element, factor, middle);
+                pinch.SendPinchEnded(t.Element);
+            }
+            return null;
+        }
+
+        /// <summary>A one-finger drag by dx, dy: started, one update with the total distance, completed.</summary>
+        string Pan(Target t, string distance)
+        {
+            var pans = (t.Element as View)?.GestureRecognizers.OfType<IPanGestureController>().ToList() ?? new List<IPanGestureController>();
+            var parts = distance.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (pans.Count == 0 || parts.Length != 2 || !double.TryParse(parts[0], NumberStyles.Float, CultureInfo.InvariantCulture, out var dx)
+                || !double.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var dy))
+            {
+                return pans.Count == 0 ? "nothing to pan" : "pan N dx dy";
+            }
+            foreach (var pan in pans)
+            {
+                pan.SendPanStarted(t.Element, 1);
+                pan.SendPan(t.Element, dx, dy, 1);
+                pan.SendPanCompleted(t.Element, 1);
+            }
             return null;
         }
 

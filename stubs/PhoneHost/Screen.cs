@@ -290,11 +290,18 @@ namespace PhoneHost
                     {
                         Control(o, image, Source(image.Source), $"tap: (image {Source(image.Source)})");
                     }
-                    else if (image.Source is UriImageSource)
+                    else if (image.Source is UriImageSource || image.Source is FileImageSource file && System.IO.Path.IsPathRooted(file.File))
                     {
-                        o.Lines.Add($"image: {Source(image.Source)}");
+                        var moved = image.Scale != 1 || image.TranslationX != 0 || image.TranslationY != 0;
+                        o.Lines.Add($"image: {Source(image.Source)}" + (moved ? $" (zoom {image.Scale:0.##}x, moved {image.TranslationX:0},{image.TranslationY:0})" : ""));
                     }
                     return;
+            }
+            if (e is View zoomable && zoomable.GestureRecognizers.Any(g => g is PinchGestureRecognizer || g is PanGestureRecognizer))
+            {
+                Control(o, zoomable, "zoom", "zoom and pan: pinch N scale | pan N dx dy");
+                WalkChildren(zoomable, o);
+                return;
             }
             if (e is View view && Taps(view).Any())
             {

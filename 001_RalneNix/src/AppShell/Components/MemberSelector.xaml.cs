@@ -91,7 +91,10 @@ namespace RalneNix.AppShell.Components
 
             if (IncludeFamily && userRecord != null && userRecord.HasFamilyAccumulators)
             {
-                members.Add(userRecord.GetFamilyRecord(FamilyDisplayName));
+                // The family entry holds the records of every member shown: the family's balances and all the gaps in care.
+                var familyRecord = userRecord.GetFamilyRecord(FamilyDisplayName);
+                familyRecord.Accumulators = members.Where(x => x.IsAuthorizedToView).SelectMany(x => x.Accumulators ?? Enumerable.Empty<Accumulator>()).ToList();
+                members.Add(familyRecord);
             }
 
             _viewModel.Members = members;

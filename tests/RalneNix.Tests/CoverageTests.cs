@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Text.RegularExpressions;
 using System.Threading;
 using PhoneHost;
 using RalneNix.Models;
@@ -24,6 +25,12 @@ namespace RalneNix.Tests
         private static readonly int Year = DateTime.Now.Year;
 
         private static void Show(Phone phone, string text) => Assert.True(phone.WaitFor(text, Timeout), phone.Screen);
+
+        /// <summary>Picks the item in the picker of that title (the pick command takes its number).</summary>
+        private static void Pick(Phone phone, string picker, string item)
+        {
+            phone.Execute($"pick {Regex.Match(phone.Screen, $@"\[(\d+)\] picker \({picker}\)").Groups[1].Value} {item}");
+        }
 
         private static Phone AtLogin()
         {
@@ -56,10 +63,10 @@ namespace RalneNix.Tests
             using var phone = Coverage(AtLogin(), "jdoe");
             Show(phone, "idcard.png?member=ELV100200301&dispositionOverride=view");
 
-            phone.Execute("pick Member Selector 1");
+            Pick(phone, "Member Selector", "Jane M Doe");
             Show(phone, "idcard.png?member=ELV100200302&dispositionOverride=view");
 
-            phone.Execute("pick ID Card Selector Pharmacy Card");
+            Pick(phone, "ID Card Selector", "Pharmacy Card");
             Show(phone, "Subscriber:");
             Assert.Contains("image: https://secure.portal.example/Content/Images/idcard-top.png", phone.Screen);
             Assert.Contains("Rx-PCN", phone.Screen);
@@ -149,7 +156,7 @@ namespace RalneNix.Tests
             Assert.DoesNotContain("Care Reminders", phone.Screen);
 
             phone.Execute("tap Coverage");
-            phone.Execute("pick Member Selector Leo Gray");
+            Pick(phone, "Member Selector", "Leo Gray");
             Show(phone, "You are not authorized to view this content.");
             phone.Execute("tap Benefits");
             Show(phone, "You are not authorized to view this content.");
@@ -162,13 +169,15 @@ namespace RalneNix.Tests
             using var phone = Coverage(AtLogin(), "jdoe", "Balances");
             Show(phone, "Deductible - Individual");
             Assert.Contains($"picker: {Year}   {{0 All | 1 {Year} | 2 {Year - 1}}}", phone.Screen);
-            Assert.Contains("Chiropractic visits - Individual", phone.Screen);
+            Assert.Contains("Chiropractic visits - Limit", phone.Screen);
             Assert.DoesNotContain("- GC", phone.Screen);
 
-            phone.Execute("pick Member Selector Family Member");
+            Pick(phone, "Member Selector", "Family Member");
             Show(phone, "Deductible - Family");
             Assert.Contains("¤900.00", phone.Screen);
 
+            // As a claim's Deductible button does: the balances open from another tab for the claim's patient.
+            phone.Execute("tap Home");
             phone.Execute("goto //main/coverage/balances?member=ELV100200303");
             Show(phone, "¤85.00");
             Assert.Contains("Member Selector): Sam Doe", phone.Screen);
@@ -185,7 +194,7 @@ namespace RalneNix.Tests
             Assert.Equal(Color.FromHex("#E10B30"), colours["Flu vaccine"]);
             Assert.Equal(Color.FromHex("#138568"), colours["Annual wellness exam"]);
 
-            phone.Execute("pick Member Selector Family Member");
+            Pick(phone, "Member Selector", "Family Member");
             Show(phone, "Well child visit | Status:Needed");
             Assert.Contains("Status:Overdue", phone.Screen);
         }

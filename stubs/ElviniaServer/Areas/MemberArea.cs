@@ -25,11 +25,11 @@ namespace ElviniaServer.Areas
             });
 
             // The card of a family member: options is the member identifier, or query-style text
-            // ("memberid=..&rcimageformat=png"); without one the user's own card. Answers the link as text.
+            // ("memberIdentifier=..&rcimageformat=png"; memberid also); without one the user's own card. Answers the link as text.
             Post("/EligibilityV1/JSON/MemberIDCardLink", (http, user, body) =>
             {
                 var options = ParseOptions(Api.Text(body, "options"));
-                var id = options.GetValueOrDefault("memberid") ?? options.GetValueOrDefault("recordidentifier") ?? options.GetValueOrDefault("") ?? (string?)user["MemberID"];
+                var id = options.GetValueOrDefault("memberidentifier") ?? options.GetValueOrDefault("memberid") ?? options.GetValueOrDefault("recordidentifier") ?? options.GetValueOrDefault("") ?? (string?)user["MemberID"];
                 if (Member(standIn, user, id) is not JObject record)
                 {
                     return Api.Error(StatusCodes.Status403Forbidden, "NotAuthorized", "You are not authorized to view this member's ID card.");
@@ -43,7 +43,7 @@ namespace ElviniaServer.Areas
             Post("/EligibilityV1/JSON/EmailIDCard", (http, user, body) =>
             {
                 var email = Api.Text(body, "email") ?? Api.Text(body, "emailAddress");
-                var id = Api.Text(body, "recordIdentifier") ?? Api.Text(body, "memberId") ?? (string?)user["MemberID"];
+                var id = Api.Text(body, "memberIdentifier") ?? Api.Text(body, "recordIdentifier") ?? Api.Text(body, "memberId") ?? (string?)user["MemberID"];
                 if (email == null || !System.Text.RegularExpressions.Regex.IsMatch(email, @"^[^@\s]+@[^@\s]+\.[^@\s]+$"))
                 {
                     return Api.Error(StatusCodes.Status400BadRequest, "InvalidEmail", "Enter a valid e-mail address.");

@@ -42,7 +42,7 @@ namespace RalneNix.Tests
         /// <summary>
         /// The code the server stand-in "sends" (writes to its log) for the user during the action.
         /// </summary>
-        private static string SentCode(string user, Action action)
+        internal static string SentCode(string user, Action action)
         {
             var pattern = new Regex($@"two-factor (code|TOTP key) for {user}\b.*?(\d{{6}})\)?$");
             List<Match> Codes() => File.ReadAllLines(Environment.GetEnvironmentVariable("ELVINIA_LOG")).Select(l => pattern.Match(l)).Where(m => m.Success).ToList();

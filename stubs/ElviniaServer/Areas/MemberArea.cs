@@ -1,4 +1,4 @@
-// Stand-in for the portal server: the member data routes (ID card link and image, ID card e-mail, claims, original claim view, flex accounts, plan documents) on data/eligibility.json, claims.json, flex.json, documents.json and data/files/.
+// Stand-in for the portal server: the member data routes (ID card link and image, content images, ID card e-mail, claims, original claim view, flex accounts, plan documents) on data/eligibility.json, claims.json, flex.json, documents.json and data/files/.
 using System.Globalization;
 using Newtonsoft.Json.Linq;
 
@@ -25,11 +25,11 @@ namespace ElviniaServer.Areas
             });
 
             // The card of a family member: options is the member identifier, or query-style text
-            // ("memberid=..&rcimageformat=png"); without one the user's own card. Answers the link as text.
+            // ("memberIdentifier=..&rcimageformat=png"; memberid also); without one the user's own card. Answers the link as text.
             Post("/EligibilityV1/JSON/MemberIDCardLink", (http, user, body) =>
             {
                 var options = ParseOptions(Api.Text(body, "options"));
-                var id = options.GetValueOrDefault("memberid") ?? options.GetValueOrDefault("recordidentifier") ?? options.GetValueOrDefault("") ?? (string?)user["MemberID"];
+                var id = options.GetValueOrDefault("memberidentifier") ?? options.GetValueOrDefault("memberid") ?? options.GetValueOrDefault("recordidentifier") ?? options.GetValueOrDefault("") ?? (string?)user["MemberID"];
                 if (Member(standIn, user, id) is not JObject record)
                 {
                     return Api.Error(StatusCodes.Status403Forbidden, "NotAuthorized", "You are not authorized to view this member's ID card.");
@@ -43,7 +43,7 @@ namespace ElviniaServer.Areas
             Post("/EligibilityV1/JSON/EmailIDCard", (http, user, body) =>
             {
                 var email = Api.Text(body, "email") ?? Api.Text(body, "emailAddress");
-                var id = Api.Text(body, "recordIdentifier") ?? Api.Text(body, "memberId") ?? (string?)user["MemberID"];
+                var id = Api.Text(body, "memberIdentifier") ?? Api.Text(body, "recordIdentifier") ?? Api.Text(body, "memberId") ?? (string?)user["MemberID"];
                 if (email == null || !System.Text.RegularExpressions.Regex.IsMatch(email, @"^[^@\s]+@[^@\s]+\.[^@\s]+$"))
                 {
                     return Api.Error(StatusCodes.Status400BadRequest, "InvalidEmail", "Enter a valid e-mail address.");
@@ -161,6 +161,9 @@ namespace ElviniaServer.Areas
                     return files.TryGetValue(token, out var file) ? Results.File(file.Content(), file.Type, file.Name) : Results.NotFound();
                 }
             });
+
+            // The portal's content images (banner logos, the images of a client-rendered ID card): a generated PNG named by the file.
+            app.MapGet("/Content/Images/{name}", (string name) => Results.File(Api.BlockImage(name, "Image", 21, 4), "image/png"));
         }
 
         private static string Link(HttpRequest request, string name, string type, Func<byte[]> content)

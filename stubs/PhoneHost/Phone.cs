@@ -34,7 +34,7 @@ namespace PhoneHost
         }
 
         public const string Help = "commands: tap N | type N text | enter N | pick N i | toggle N | answer N|text | web N url | web N submit a=b&c=d"
-            + " | back | goto route | wait text | show | help | quit   (N: the number on the screen, or a control's text)";
+            + " | scroll [N] | back | goto route | wait text | show | help | quit   (N: the number on the screen, or a control's text)";
 
         public static Phone Current { get; private set; }
 
@@ -81,6 +81,8 @@ namespace PhoneHost
         public string Start(Func<Application> createApp = null)
         {
             said.Clear();
+            // The app's own files folder (SpecialFolder.ApplicationData, as on Android) lies in the data folder.
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Directory.CreateDirectory(Path.Combine(DataDir, "files")).FullName);
             Main.Post(() =>
             {
                 Device.PlatformServices = new HostPlatformServices(this);
@@ -540,11 +542,29 @@ namespace PhoneHost
                     return Act(first, t => Type(t, more));
                 case "pick":
                     return Act(first, t => Pick(t, more));
+                case "scroll":
+                    return Scroll(rest);
                 case "web":
                     return Act(first, t => t.Element is WebView web ? (browsers.TryGetValue(web, out var browser) ? WebCommand(browser, more) : Load(web, more)) : "not a web view");
                 default:
                     return $"unknown command \"{verb}\"; {Help}";
             }
+        }
+
+        /// <summary>Scrolls a list (the one of row N, else the first on the screen) to its end: with a remaining-items
+        /// threshold set, the list asks for more as the platform's list does when its last rows come into view.</summary>
+        string Scroll(string name)
+        {
+            var row = name.Length == 0 ? targets.FirstOrDefault(t => t.Kind == "itemrow") : Find(name);
+            if (!(row?.Owner is ItemsView list))
+            {
+                return name.Length == 0 ? "no list on the screen" : $"\"{name}\" is not a row of a list";
+            }
+            if (list.RemainingItemsThreshold >= 0)
+            {
+                list.SendRemainingItemsThresholdReached();
+            }
+            return null;
         }
 
         string Act(string name, Func<Target, string> action)

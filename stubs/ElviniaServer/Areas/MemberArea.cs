@@ -139,7 +139,8 @@ namespace ElviniaServer.Areas
                 return Api.Json(new JArray(documents.OrderByDescending(d => (string?)d["Date"]).Select(d =>
                 {
                     var file = (string)d["File"]!;
-                    var type = Path.GetExtension(file) switch { ".pdf" => "application/pdf", ".png" => "image/png", _ => "text/plain" };
+                    var type = Path.GetExtension(file) switch { ".pdf" => "application/pdf", ".png" => "image/png",
+                        ".xlsx" => "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", _ => "text/plain" };
                     return new JObject
                     {
                         ["Id"] = d["Id"], ["Title"] = d["Title"], ["DocumentType"] = d["DocumentType"], ["Date"] = d["Date"], ["MimeType"] = type,

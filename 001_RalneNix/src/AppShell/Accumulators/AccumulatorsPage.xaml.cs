@@ -18,7 +18,23 @@ namespace RalneNix.AppShell.Accumulators
     [QueryProperty(nameof(qpMember), Routes.SelectedMemberParam)]
     public partial class AccumulatorsPage : BaseMemberShellPage
     {
-        public string qpMember { get; set; }
+        private string _qpMember;
+
+        public string qpMember
+        {
+            get => _qpMember;
+            set
+            {
+                _qpMember = value;
+
+                // Shell applies the query to a tab page it creates only after the page has appeared
+                // and loaded its first member, so a member asked for then is loaded now.
+                if (!string.IsNullOrEmpty(value) && MemberSelector?.CurrentSelection != null)
+                {
+                    _ = LoadDataAsync();
+                }
+            }
+        }
 
         protected override MemberSelector MemberSelectorComponent => MemberSelector;
 

@@ -58,16 +58,19 @@ MemberArea.MapFiles(app);
 ProviderDirectoryArea.Map(publicApi, privateApi, standIn);
 PortalArea.Map(app, standIn);
 
-// The stand-in's own settings (ELVINIA_MOBILEX, ELVINIA_LOGIN), changed for the rest of the run; the tests switch the
+// The stand-in's own settings (ELVINIA_MOBILEX, ELVINIA_LOGIN, ELVINIA_MESSAGING, ELVINIA_EXR), changed for the rest of the run; the tests switch the
 // web-page interface on and off with it. Answers the settings now in force, in the same query form.
-app.MapPost("/StandIn/Settings", (string? mobilex, string? login, string? profiles) =>
+app.MapPost("/StandIn/Settings", (string? mobilex, string? login, string? profiles, string? messaging, string? exr) =>
 {
     lock (standIn.Sync)
     {
         standIn.MobileXOff = mobilex == null ? standIn.MobileXOff : mobilex == "off";
         standIn.WebSignIn = login == null ? standIn.WebSignIn : login == "web";
         standIn.ProfileSetting = profiles == null ? standIn.ProfileSetting : StandIn.ProfileSettingFor(profiles);
-        return Results.Text($"mobilex={(standIn.MobileXOff ? "off" : "on")}&login={(standIn.WebSignIn ? "web" : "password")}");
+        standIn.MessagingV2 = messaging == null ? standIn.MessagingV2 : messaging == "v2";
+        standIn.ExrProcessOff = exr == null ? standIn.ExrProcessOff : exr == "off";
+        return Results.Text($"mobilex={(standIn.MobileXOff ? "off" : "on")}&login={(standIn.WebSignIn ? "web" : "password")}"
+            + $"&messaging={(standIn.MessagingV2 ? "v2" : "v3")}&exr={(standIn.ExrProcessOff ? "off" : "on")}");
     }
 });
 

@@ -43,6 +43,17 @@ namespace ElviniaServer
             _ => null,
         };
 
+        /// <summary>
+        /// ELVINIA_MESSAGING=v2 lists the site's messaging service as MessagingV2 instead of MessagingV3.
+        /// </summary>
+        public bool MessagingV2 { get; set; }
+
+        /// <summary>
+        /// ELVINIA_EXR=off leaves the runtime setting ExrProcessId (the site's mobile EXR process) out, so a
+        /// new message starts from the EXR process list.
+        /// </summary>
+        public bool ExrProcessOff { get; set; }
+
         public string DataDirectory { get; init; } = "";
 
         public Dictionary<string, JToken> Data { get; } = new Dictionary<string, JToken>(StringComparer.OrdinalIgnoreCase);
@@ -84,6 +95,8 @@ namespace ElviniaServer
             {
                 WebSignIn = string.Equals(Environment.GetEnvironmentVariable("ELVINIA_LOGIN"), "web", StringComparison.OrdinalIgnoreCase),
                 ProfileSetting = ProfileSettingFor(Environment.GetEnvironmentVariable("ELVINIA_PROFILES")),
+                MessagingV2 = string.Equals(Environment.GetEnvironmentVariable("ELVINIA_MESSAGING"), "v2", StringComparison.OrdinalIgnoreCase),
+                ExrProcessOff = string.Equals(Environment.GetEnvironmentVariable("ELVINIA_EXR"), "off", StringComparison.OrdinalIgnoreCase),
             };
         }
 

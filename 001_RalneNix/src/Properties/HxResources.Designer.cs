@@ -1114,7 +1114,7 @@ namespace RalneNix.Properties
 		/// <summary>
 		///   Looks up a localized string similar to Your message has been created and will be reviewed by our customer service representatives on staff. Most messages are handled within 24 to 48 business hours.
 		///
-		///Please allow three (3) full business days for a response to your inquiry.]]&gt;.
+		///Please allow three (3) full business days for a response to your inquiry..
 		/// </summary>
 		public static string MessageSendSuccessMessage
 		{
@@ -1136,9 +1136,9 @@ namespace RalneNix.Properties
 		}
 
 		/// <summary>
-		///   Looks up a localized string similar to &lt;![CDATA[No messages yet!
+		///   Looks up a localized string similar to No messages yet!
 		///
-		///Tap on the + icon at the bottom of the screen to start a new message.&gt;.
+		///Tap on the + icon at the bottom of the screen to start a new message..
 		/// </summary>
 		public static string NoMessages
 		{

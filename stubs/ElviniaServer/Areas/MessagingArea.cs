@@ -253,7 +253,7 @@ namespace ElviniaServer.Areas
             var data = item["Data"] as JArray ?? new JArray(new JObject { ["Name"] = "Message", ["Label"] = "Message", ["Value"] = item["Text"], ["Visible"] = true });
             return new JObject
             {
-                ["TrackingID"] = thread["TrackingID"], ["TransactionID"] = item["TransactionID"], ["Status"] = "Approved",
+                ["TrackingID"] = thread["TrackingID"], ["TransactionID"] = item["TransactionID"], ["Status"] = item["Status"] ?? "Approved",
                 ["ShouldDisplayStatusMessage"] = false, ["StatusMessage"] = null, ["Data"] = data.DeepClone(),
             };
         }
@@ -335,7 +335,8 @@ namespace ElviniaServer.Areas
         {
             return new JArray(Values(body).Select(v =>
             {
-                var item = form["Items"]!.FirstOrDefault(i => string.Equals((string?)i["FieldTag"], v.Key, StringComparison.OrdinalIgnoreCase));
+                var items = form["Items"]!.Where(i => string.Equals((string?)i["FieldTag"], v.Key, StringComparison.OrdinalIgnoreCase)).ToList();
+                var item = items.FirstOrDefault(i => (string?)i["Type"] == "FormItemRadioButton" && (string?)i["Value"] == v.Value) ?? items.FirstOrDefault();
                 var option = item?["Items"]?.FirstOrDefault(o => (string?)o["Value"] == v.Value);
                 return new JObject { ["Name"] = v.Key, ["Label"] = item?["Label"] ?? v.Key, ["Value"] = option?["Text"] ?? v.Value, ["Visible"] = (string?)item?["Type"] != "FormItemHidden" };
             }));

@@ -20,7 +20,7 @@ namespace ElviniaServer.Areas
                     {
                         return Api.Error(StatusCodes.Status404NotFound, "AppNotFound", $"Unknown app configuration {appId}.");
                     }
-                    var settings = (JArray)config["RuntimeSettings"]!.DeepClone();
+                    var settings = new JArray(config["RuntimeSettings"]!.DeepClone().Where(s => !standIn.ExrProcessOff || (string?)s["SettingKey"] != "ExrProcessId"));
                     foreach (var setting in settings.OfType<JObject>())
                     {
                         setting["AppId"] = appId;

@@ -17,6 +17,10 @@ namespace ElviniaServer.Areas
                         return wrongSite;
                     }
                     var services = (JArray)standIn.Data["appservices"].DeepClone();
+                    foreach (var messaging in services.Where(s => standIn.MessagingV2 && (string?)s["ServiceType"] == "MessagingV3"))
+                    {
+                        messaging["ServiceType"] = "MessagingV2";
+                    }
                     foreach (var service in services.Select(s => s["Service"]).OfType<JObject>())
                     {
                         service["MobileUIServiceName"] = Localized(service["MobileUIServiceName"], langCode);

@@ -10,6 +10,7 @@ namespace RalneNix.AppShell.Helpers
 	public static class ServiceHelper
 	{
 		private static MessageServiceValues _currentMessageService;
+		private static IEnumerable<MobileService> _messageServiceSource;
 
 		internal static Guid? ProvDirServiceId => GetService(MobileServiceType.ProviderDirectory)?.Service.ServiceID;
 		internal static Guid? EligServiceId => GetService(MobileServiceType.Eligibility)?.Service.ServiceID;
@@ -21,10 +22,13 @@ namespace RalneNix.AppShell.Helpers
 
 		private static (int Version, Guid? ServiceId) GetCurrentMessageService()
 		{
-			// Only a found ID is cached. When neither messaging version is listed, the lookup
+			// Only a found ID is cached, and only for the services it was found in (a new
+			// sign-in loads them again). When neither messaging version is listed, the lookup
 			// repeats on every call and Version stays 0.
-			if (!_currentMessageService.ServiceId.HasValue)
+			if (!_currentMessageService.ServiceId.HasValue || _messageServiceSource != HxContext.Current.MobileServices)
 			{
+				_messageServiceSource = HxContext.Current.MobileServices;
+				_currentMessageService = default;
 				// Version 3 wins, and version 2 is tried only when no V3 service exists.
 				_currentMessageService.ServiceId = GetService(MobileServiceType.MessagingV3)?.Service.ServiceID;
 				if (_currentMessageService.ServiceId.HasValue)
@@ -37,8 +41,6 @@ namespace RalneNix.AppShell.Helpers
 				}
 			}
 
-			// Nothing here clears the cached choice, so later changes to MobileServices are
-			// ignored.
 			return (_currentMessageService.Version, _currentMessageService.ServiceId);
 		}
 

@@ -237,6 +237,7 @@ namespace RalneNix.AppShell.ViewModels.Messaging
             if (marked)
             {
                 await ErrorHandlingPage.ShowLoaderAsync(() => LoadData(sortItem));
+                await DependencyService.Get<ITabManager>().UpdateMessagingTabInboxCount();
                 return;
             }
 

@@ -238,6 +238,10 @@ namespace RalneNix.AppShell.ViewModels.Messaging
 		{
 			Analytics.TrackEvent("Reply.Send.Send");
 			MessageTransaction transaction = null;
+			if (!ValidateForm())
+			{
+				return;
+			}
 			await Pal.ShowLoaderAsync(async () =>
 			{
 				MessageData data = new MessageData();

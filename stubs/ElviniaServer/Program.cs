@@ -59,9 +59,9 @@ MemberArea.MapFiles(app);
 ProviderDirectoryArea.Map(publicApi, privateApi, standIn);
 PortalArea.Map(app, standIn);
 
-// The stand-in's own settings (ELVINIA_MOBILEX, ELVINIA_LOGIN, an app service's setting), changed for the rest of the run; the tests switch the
-// web-page interface on and off with it. Answers the settings now in force, in the same query form.
-app.MapPost("/StandIn/Settings", (string? mobilex, string? login, string? profiles, string? service, string? setting, string? value) =>
+// The stand-in's own settings (ELVINIA_MOBILEX, ELVINIA_LOGIN, ELVINIA_MESSAGING, ELVINIA_EXR, an app service's setting), changed for the rest of the
+// run; the tests switch the web-page interface on and off with it. Answers the settings now in force, in the same query form.
+app.MapPost("/StandIn/Settings", (string? mobilex, string? login, string? profiles, string? messaging, string? exr, string? service, string? setting, string? value) =>
 {
     lock (standIn.Sync)
     {
@@ -77,7 +77,10 @@ app.MapPost("/StandIn/Settings", (string? mobilex, string? login, string? profil
         standIn.MobileXOff = mobilex == null ? standIn.MobileXOff : mobilex == "off";
         standIn.WebSignIn = login == null ? standIn.WebSignIn : login == "web";
         standIn.ProfileSetting = profiles == null ? standIn.ProfileSetting : StandIn.ProfileSettingFor(profiles);
-        return Results.Text($"mobilex={(standIn.MobileXOff ? "off" : "on")}&login={(standIn.WebSignIn ? "web" : "password")}");
+        standIn.MessagingV2 = messaging == null ? standIn.MessagingV2 : messaging == "v2";
+        standIn.ExrProcessOff = exr == null ? standIn.ExrProcessOff : exr == "off";
+        return Results.Text($"mobilex={(standIn.MobileXOff ? "off" : "on")}&login={(standIn.WebSignIn ? "web" : "password")}"
+            + $"&messaging={(standIn.MessagingV2 ? "v2" : "v3")}&exr={(standIn.ExrProcessOff ? "off" : "on")}");
     }
 });
 

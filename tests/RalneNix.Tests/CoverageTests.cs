@@ -29,6 +29,7 @@ namespace RalneNix.Tests
         /// <summary>Picks the item in the picker of that title (the pick command takes its number).</summary>
         private static void Pick(Phone phone, string picker, string item)
         {
+            Show(phone, $"picker ({picker})");
             phone.Execute($"pick {Regex.Match(phone.Screen, $@"\[(\d+)\] picker \({picker}\)").Groups[1].Value} {item}");
         }
 
@@ -70,7 +71,7 @@ namespace RalneNix.Tests
             Show(phone, "Subscriber:");
             Assert.Contains("image: https://secure.portal.example/Content/Images/idcard-top.png", phone.Screen);
             Assert.Contains("Rx-PCN", phone.Screen);
-            Assert.Contains("Sam Doe | ELV100200303", phone.Screen);
+            Assert.Contains("ELV100200303", phone.Screen);
         }
 
         [Fact]

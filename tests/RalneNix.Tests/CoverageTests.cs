@@ -164,7 +164,7 @@ namespace RalneNix.Tests
             Assert.Contains("Member Selector): Carol Gray", phone.Screen);
         }
 
-        [Fact(Skip = "TabManager.RemoveSubTab throws inside ShellSection.OnChildRemoved (the removed tab's page was never made), so a family without gaps in care cannot sign in; the lead mends TabManager")]
+        [Fact]
         public void FamilyWithoutGapsHasNeitherTheGapsCardNorTheTab()
         {
             using var phone = AtLogin();

@@ -147,6 +147,20 @@ namespace RalneNix.Tests
         }
 
         [Fact]
+        public void PendingClaimOffersNoExplanationOfBenefits()
+        {
+            // The server has no original view of a claim still being processed (404).
+            using var phone = OpenCard("Claims", $"C{Year}0120-003");
+            phone.Execute($"tap C{Year}0120-003");
+            Show(phone, "Payor Paid");
+            Assert.True(SpinWait.SpinUntil(() => !phone.Screen.Contains("LoadingPopup"), Timeout), phone.Screen);
+
+            Assert.Contains("Pending", phone.Screen);
+            Assert.Contains("<View Claim Lines>", phone.Screen);
+            Assert.DoesNotContain("Explanation of Benefits", phone.Screen);
+        }
+
+        [Fact]
         public void FlexAccountShowsItsMemberIdAndTransactionsWithChecks()
         {
             using var phone = OpenCard("Flex Accounts", "Dependent Care FSA");

@@ -94,6 +94,10 @@ namespace ElviniaServer.Areas
                     {
                         return Api.Error(StatusCodes.Status404NotFound, "ClaimNotFound", $"No claim {claimNum} that you may view.");
                     }
+                    if ((string?)claim["SystemClaimStatusDesc"] == "Pending")
+                    {
+                        return Api.Error(StatusCodes.Status404NotFound, "NoOriginalView", $"Claim {claimNum} is still being processed; its explanation of benefits is not ready.");
+                    }
                     var lines = new List<string> { "Explanation of Benefits", $"Claim {claimNum}", $"Patient: {claim["PTName"]} ({claim["MemberID"]})", $"Provider: {claim["ProvName"]}",
                         $"Service date: {((string?)claim["DOSStart"])?[..10]}   Status: {claim["SystemClaimStatusDesc"]}",
                         $"Charged {claim["TotalChg"]:0.00}  Allowed {claim["AllwChg"]:0.00}  Plan paid {claim["PayorPaid"]:0.00}  You owe {claim["EERespOn"]:0.00}" };

@@ -71,9 +71,10 @@ namespace RalneNix.AppShell.Services
                 return;
             }
 
-            // Shell can't make a global route the root of an absolute route, so it is pushed on
-            // the current page.
-            await NavigateToRoute(entry.RoutingTableEntry.IsGlobalRoute ? entry.NormalizedRoute.TrimStart('/') : entry.NormalizedRoute);
+            // Shell can't make a global route of one segment (send) the root of an absolute
+            // route, so it is pushed on the current page.
+            var global = entry.RoutingTableEntry.IsGlobalRoute && !entry.RoutingTableEntry.StandardizedRoute.Contains('/');
+            await NavigateToRoute(global ? entry.NormalizedRoute.TrimStart('/') : entry.NormalizedRoute);
         }
 
         private async Task NavigateToRoute(string route)

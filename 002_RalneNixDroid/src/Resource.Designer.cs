@@ -13,6 +13,48 @@ namespace RalneNix.Droid {
 			global::Android.Runtime.ResourceIdManager.UpdateIdValues();
 		}
 
+		public partial class Animation {
+
+			// aapt resource value: 0x7f010000
+			public const int shake = 2130771968;
+
+			static Animation() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+
+			private Animation() {
+			}
+		}
+
+		public partial class Id {
+
+			// aapt resource value: 0x7f080000
+			public const int cancel_button = 2131230720;
+
+			// aapt resource value: 0x7f080001
+			public const int error = 2131230721;
+
+			static Id() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+
+			private Id() {
+			}
+		}
+
+		public partial class Layout {
+
+			// aapt resource value: 0x7f0b0000
+			public const int FingerprintDialog = 2131427328;
+
+			static Layout() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+
+			private Layout() {
+			}
+		}
+
 		public partial class Style {
 			static Style() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
@@ -23,6 +65,25 @@ namespace RalneNix.Droid {
 		}
 
 		public partial class Styleable {
+			public static int[] ActionBar, ActionBarLayout, ActionMenuItemView, ActionMenuView,
+				ActionMode, ActivityChooserView, AlertDialog, AnimatedStateListDrawableCompat,
+				AnimatedStateListDrawableItem, AnimatedStateListDrawableTransition, AppBarLayout,
+				AppBarLayoutStates, AppBarLayout_Layout, AppCompatImageView, AppCompatSeekBar,
+				AppCompatTextHelper, AppCompatTextView, AppCompatTheme, BottomAppBar,
+				BottomNavigationView, BottomSheetBehavior_Layout, ButtonBarLayout, CardView, Chip,
+				ChipGroup, CollapsingToolbarLayout, CollapsingToolbarLayout_Layout, ColorStateListItem,
+				CompoundButton, CoordinatorLayout, CoordinatorLayout_Layout, DesignTheme,
+				DrawerArrowToggle, FloatingActionButton, FloatingActionButton_Behavior_Layout,
+				FlowLayout, FontFamily, FontFamilyFont, ForegroundLinearLayout, GradientColor,
+				GradientColorItem, LinearLayoutCompat, LinearLayoutCompat_Layout, ListPopupWindow,
+				LottieAnimationView, MaterialButton, MaterialCardView, MaterialComponentsTheme,
+				MediaRouteButton, MenuGroup, MenuItem, MenuView, NavigationView, PopupWindow,
+				PopupWindowBackgroundState, RecycleListView, RecyclerView, ScrimInsetsFrameLayout,
+				ScrollingViewBehavior_Layout, SearchView, Snackbar, SnackbarLayout, Spinner,
+				StateListDrawable, StateListDrawableItem, SwitchCompat, TabItem, TabLayout,
+				TextAppearance, TextInputLayout, ThemeEnforcement, Toolbar, View, ViewBackgroundHelper,
+				ViewStubCompat;
+
 			static Styleable() {
 				ActionBar = new int[] { 2130903089, 2130903090, 2130903091, 2130903186, 2130903187, 2130903188, 2130903189, 2130903190, 2130903191, 2130903205, 2130903210, 2130903211, 2130903230, 2130903274, 2130903279, 2130903284, 2130903285, 2130903287, 2130903297, 2130903307, 2130903346, 2130903395, 2130903412, 2130903416, 2130903417, 2130903464, 2130903467, 2130903537, 2130903547 };
 				ActionBarLayout = new int[] { 16842931 };

@@ -74,5 +74,28 @@ namespace RalneNix.Tests
             phone.WaitFor("Home*", Timeout);
             Assert.Contains("home screen opened", said.ToString());
         }
+
+        [Fact]
+        public void ATabShownAgainKeepsThePageItWasLeftOnForTheWayBack()
+        {
+            using var phone = SignedIn();
+            var claim = $"C{DateTime.Today.Year}0120-003";
+            phone.Execute("tap Claims");
+            Assert.True(phone.WaitFor(claim, Timeout), phone.Screen);
+            phone.Execute("tap " + claim);
+            Assert.True(phone.WaitFor("Payor Paid", Timeout), phone.Screen);
+
+            phone.Execute("tap Home");
+            Assert.True(phone.WaitFor("Home*", Timeout), phone.Screen);
+            phone.Execute("tap Coverage");
+            Assert.True(phone.WaitFor("View Claim Lines", Timeout), phone.Screen);
+            phone.Execute("tap View Claim Lines");
+            Assert.True(phone.WaitFor("Annual wellness exam", Timeout), phone.Screen);
+
+            // The claim's page comes back with its claim, not as an empty page that can't load.
+            phone.Execute("back");
+            Assert.True(phone.WaitFor("Payor Paid", Timeout), phone.Screen);
+            Assert.Contains(claim, phone.Screen);
+        }
     }
 }

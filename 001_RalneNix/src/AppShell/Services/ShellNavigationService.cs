@@ -172,7 +172,11 @@ namespace RalneNix.AppShell.Services
 
             if (IsNewRouteRequest(args.Source, currentUri))
             {
-                await TryAddToHistory(currentUri);
+                // A tab shown again shows the page it was left on, which the Shell's location puts
+                // under the tab's content, so that page's entry is repeated with its arguments.
+                var page = Routes.StandardizeRoute(currentUri)?.Split('/').Last();
+                var shown = RouteHistory.FirstOrDefault(entry => entry.RoutingTableEntry.StandardizedRoute.Split('/').Last() == page);
+                await TryAddToHistory(shown?.AbsoluteRawUri ?? currentUri, shown?.RouteArgs ?? new object[0]);
             }
             else if (IsBackNavRequest(args.Source, previousUri, currentUri))
             {

@@ -178,7 +178,7 @@ namespace RalneNix.Tests
             try
             {
                 using var phone = Inbox("messaging=v3&exr=on");
-                phone.Execute("goto send");
+                phone.Execute("tap add");
                 Show(phone, "<Submit>");
                 foreach (var field in new[] { "Send us a question", "picker (Please Select)", "entry:", "editor:", "radio: (o) Reply by secure message", "checkbox: [ ]", "link: Frequently asked questions" })
                 {
@@ -215,7 +215,7 @@ namespace RalneNix.Tests
             Show(phone, "row: Request a new ID card");
             Assert.Contains("row: Ask a question", phone.Screen);
 
-            phone.Execute("goto send?processdetail=6c2f9e14-3b7d-4a85-9e01-d4a7c3b52f61");
+            phone.Execute("tap Request a new ID card");
             Show(phone, "Ask for a new ID card");
             Assert.Contains("entry: Replacement ID card", phone.Screen);
         }

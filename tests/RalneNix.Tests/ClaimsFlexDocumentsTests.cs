@@ -26,15 +26,7 @@ namespace RalneNix.Tests
         /// </summary>
         private static Phone OpenCard(string card, string shows)
         {
-            var phone = StartTests.NewPhone();
-            phone.Start();
-            Show(phone, "Login to your Elvinia account");
-            phone.Execute("type Username jdoe");
-            phone.Execute("type Password Passw0rd!");
-            phone.Execute("tap Login");
-            Show(phone, "Validate Fingerprint");
-            phone.Execute("answer 0");
-            Show(phone, "Find a Doctor");
+            var phone = StartTests.SignedIn();
             phone.Execute("tap " + card);
             Show(phone, shows);
             return phone;

@@ -13,24 +13,10 @@ namespace RalneNix.Tests
     {
         private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(60);
 
-        private static Phone SignedIn()
-        {
-            var phone = StartTests.NewPhone();
-            phone.Start();
-            Assert.True(phone.WaitFor("Login to your Elvinia account", Timeout), phone.Screen);
-            phone.Execute("type Username jdoe");
-            phone.Execute("type Password Passw0rd!");
-            phone.Execute("tap Login");
-            Assert.True(phone.WaitFor("Validate Fingerprint", Timeout), phone.Screen);
-            phone.Execute("answer 0");
-            Assert.True(phone.WaitFor("Find a Doctor", Timeout), phone.Screen);
-            return phone;
-        }
-
         [Fact]
         public void CardsOpenTheirRoutesAndAnAuthenticatedLinkCarriesALoginToken()
         {
-            using var phone = SignedIn();
+            using var phone = StartTests.SignedIn();
 
             // The browser stand-in prints what it opens.
             var console = Console.Out;
@@ -54,7 +40,7 @@ namespace RalneNix.Tests
         [Fact]
         public void BackGoesThroughTheHistoryAcrossTabsThenToThePhonesHomeScreen()
         {
-            using var phone = SignedIn();
+            using var phone = StartTests.SignedIn();
             Assert.Contains("Messaging (1)", phone.Screen);
 
             phone.Execute("tap Claims");
@@ -78,7 +64,7 @@ namespace RalneNix.Tests
         [Fact]
         public void ATabShownAgainKeepsThePageItWasLeftOnForTheWayBack()
         {
-            using var phone = SignedIn();
+            using var phone = StartTests.SignedIn();
             var claim = $"C{DateTime.Today.Year}0120-003";
             phone.Execute("tap Claims");
             Assert.True(phone.WaitFor(claim, Timeout), phone.Screen);

@@ -33,15 +33,7 @@ namespace RalneNix.Tests
         private static Phone Inbox(string settings, string user = "jdoe")
         {
             WebInterfaceTests.ServerSettings(settings);
-            var phone = StartTests.NewPhone();
-            phone.Start();
-            Show(phone, "Login to your Elvinia account");
-            phone.Execute("type Username " + user);
-            phone.Execute("type Password Passw0rd!");
-            phone.Execute("tap Login");
-            Show(phone, "Validate Fingerprint");
-            phone.Execute("answer 0");
-            Show(phone, "Find a Doctor");
+            var phone = StartTests.SignedIn(user);
             phone.Execute("tap Messaging");
             Show(phone, "<SORT>");
             return phone;

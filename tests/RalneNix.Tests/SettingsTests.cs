@@ -19,15 +19,7 @@ namespace RalneNix.Tests
 
         private static Phone OpenSettings(string page, string shows)
         {
-            var phone = StartTests.NewPhone();
-            phone.Start();
-            Show(phone, "Login to your Elvinia account");
-            phone.Execute("type Username jdoe");
-            phone.Execute("type Password Passw0rd!");
-            phone.Execute("tap Login");
-            Show(phone, "Validate Fingerprint");
-            phone.Execute("answer 0");
-            Show(phone, "Find a Doctor");
+            var phone = StartTests.SignedIn();
             phone.Execute("tap Settings");
             Show(phone, "Account Info");
             if (page != null)

@@ -26,6 +26,23 @@ namespace RalneNix.Tests
             return new Phone { Output = null };
         }
 
+        /// <summary>
+        /// A new phone signed in with the user's password (no fingerprint), on the home screen.
+        /// </summary>
+        internal static Phone SignedIn(string user = "jdoe")
+        {
+            var phone = NewPhone();
+            phone.Start();
+            Assert.True(phone.WaitFor("Login to your Elvinia account", Timeout), phone.Screen);
+            phone.Execute("type Username " + user);
+            phone.Execute("type Password Passw0rd!");
+            phone.Execute("tap Login");
+            Assert.True(phone.WaitFor("Validate Fingerprint", Timeout), phone.Screen);
+            phone.Execute("answer 0");
+            Assert.True(phone.WaitFor("Find a Doctor", Timeout), phone.Screen);
+            return phone;
+        }
+
         [Fact]
         public void StartShowsTheLoginPage()
         {

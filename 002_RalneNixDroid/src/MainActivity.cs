@@ -8,7 +8,8 @@ using Xamarin.Forms.Platform.Android;
 namespace RalneNix.Droid
 {
     /// <summary>
-    /// The launcher activity: starts Essentials and Forms, publishes itself in
+    /// The launcher activity: starts Essentials, Forms and the plug-ins' Android side (XF.Material, which
+    /// also starts Rg.Plugins.Popup; FFImageLoading; ButtonCircle), publishes itself in
     /// <see cref="Globals.MainActivty"/> (EmptyStackNavigationHandler, BiometricAuthentication) and
     /// as Forms.Context (the web-view renderers), then loads the shared app.
     /// </summary>
@@ -22,6 +23,9 @@ namespace RalneNix.Droid
 
             Xamarin.Essentials.Platform.Init(this, savedInstanceState);
             Forms.Init(this, savedInstanceState);
+            XF.Material.Droid.Material.Init(this, savedInstanceState);
+            FFImageLoading.Forms.Platform.CachedImageRenderer.Init(enableFastRenderer: true);
+            ButtonCircle.FormsPlugin.Droid.ButtonCircleRenderer.Init();
             Globals.MainActivty = this;
             LoadApplication(new App());
         }

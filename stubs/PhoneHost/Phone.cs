@@ -74,6 +74,8 @@ namespace PhoneHost
         public Phone()
         {
             Current = this;
+            // A phone has a locale: amounts and dates as a US phone shows them.
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = new CultureInfo("en-US");
             Main = new MainThread { Error = Crash, AfterWork = Sync };
         }
 

@@ -116,7 +116,8 @@ namespace PhoneHost
             {
                 bar.Add("< back");
             }
-            var menu = shell != null && shell.FlyoutBehavior == FlyoutBehavior.Flyout ? (Element)shell : chain.OfType<FlyoutPage>().FirstOrDefault();
+            // A Shell whose item is a TabBar has no flyout on a phone.
+            var menu = shell != null && shell.FlyoutBehavior == FlyoutBehavior.Flyout && shell.CurrentItem is not TabBar ? (Element)shell : chain.OfType<FlyoutPage>().FirstOrDefault();
             if (menu != null)
             {
                 bar.Add(Numbered(new Target { Kind = "menu", Element = menu, Text = "menu" }, "menu"));

@@ -149,7 +149,7 @@ namespace RalneNix.Tests
         }
 
         [Fact]
-        public void MemberHiddenFromTheUserShowsTheNotAuthorizedMessageAndAMemberWithoutGapsNoData()
+        public void MemberHiddenFromTheUserShowsTheNotAuthorizedMessage()
         {
             using var phone = Coverage(AtLogin(), "cgray");
             Pick(phone, "Member Selector", "Leo Gray");
@@ -158,23 +158,15 @@ namespace RalneNix.Tests
             Show(phone, "PLAN INFO");
             Pick(phone, "Member Selector", "Leo Gray");
             Show(phone, "You are not authorized to view this content.");
-
-            phone.Execute("tap Gaps In Care");
-            Show(phone, "No data");
-            Assert.Contains("Member Selector): Carol Gray", phone.Screen);
         }
 
+        /// <summary>cgray's gaps are all Leo's, whom the user may not view.</summary>
         [Fact]
-        public void FamilyWithoutGapsHasNeitherTheGapsCardNorTheTab()
+        public void FamilyWithoutViewableGapsHasNeitherTheGapsCardNorTheTab()
         {
             using var phone = AtLogin();
-            phone.Execute("type Username asmith");
+            phone.Execute("type Username cgray");
             phone.Execute("type Password Passw0rd!");
-            phone.Execute("tap Login");
-            Show(phone, "row: Text");
-            phone.Execute("tap Text");
-            var code = SignInTests.SentCode("asmith", () => phone.Execute("tap NEXT"));
-            phone.Execute("type Verification " + code);
             phone.Execute("tap Login");
             Show(phone, "Validate Fingerprint");
             phone.Execute("answer 0");
@@ -182,6 +174,7 @@ namespace RalneNix.Tests
             Show(phone, "Flex Accounts");
             Assert.DoesNotContain("Care Reminders", phone.Screen);
             phone.Execute("tap Coverage");
+            Show(phone, "Member Selector");
             Assert.DoesNotContain("Gaps In Care", phone.Screen);
         }
 
@@ -196,12 +189,12 @@ namespace RalneNix.Tests
 
             Pick(phone, "Member Selector", "Family Member");
             Show(phone, "Deductible - Family");
-            Assert.Contains("¤900.00", phone.Screen);
+            Assert.Contains("$900.00", phone.Screen);
 
             // As a claim's Deductible button does: the balances open from another tab for the claim's patient.
             phone.Execute("tap Home");
             phone.Execute("goto //main/coverage/balances?member=ELV100200303");
-            Show(phone, "¤85.00");
+            Show(phone, "$85.00");
             Assert.Contains("Member Selector): Sam Doe", phone.Screen);
         }
 

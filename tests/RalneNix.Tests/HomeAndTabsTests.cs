@@ -13,6 +13,21 @@ namespace RalneNix.Tests
     {
         private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(60);
 
+        private static readonly string Claim = $"C{DateTime.Today.Year}0120-003";
+
+        /// <summary>Opens a claim from the Claims card, then the Home tab.</summary>
+        private static Phone ClaimLeftForHome()
+        {
+            var phone = StartTests.SignedIn();
+            phone.Execute("tap Claims");
+            Assert.True(phone.WaitFor(Claim, Timeout), phone.Screen);
+            phone.Execute("tap " + Claim);
+            Assert.True(phone.WaitFor("Payor Paid", Timeout), phone.Screen);
+            phone.Execute("tap Home");
+            Assert.True(phone.WaitFor("Home*", Timeout), phone.Screen);
+            return phone;
+        }
+
         [Fact]
         public void CardsOpenTheirRoutesAndAnAuthenticatedLinkCarriesALoginToken()
         {
@@ -35,6 +50,11 @@ namespace RalneNix.Tests
             phone.Execute("tap Deductible");
             Assert.True(phone.WaitFor("Out of Pocket - Individual", Timeout), phone.Screen);
             Assert.Contains("Balances*", phone.Screen);
+
+            phone.Execute("tap Home");
+            Assert.True(phone.WaitFor("Home*", Timeout), phone.Screen);
+            phone.Execute("tap Request a Replacement Card");
+            Assert.True(phone.WaitFor("Ask for a new ID card", Timeout), phone.Screen);
         }
 
         [Fact]
@@ -64,15 +84,7 @@ namespace RalneNix.Tests
         [Fact]
         public void ATabShownAgainKeepsThePageItWasLeftOnForTheWayBack()
         {
-            using var phone = StartTests.SignedIn();
-            var claim = $"C{DateTime.Today.Year}0120-003";
-            phone.Execute("tap Claims");
-            Assert.True(phone.WaitFor(claim, Timeout), phone.Screen);
-            phone.Execute("tap " + claim);
-            Assert.True(phone.WaitFor("Payor Paid", Timeout), phone.Screen);
-
-            phone.Execute("tap Home");
-            Assert.True(phone.WaitFor("Home*", Timeout), phone.Screen);
+            using var phone = ClaimLeftForHome();
             phone.Execute("tap Coverage");
             Assert.True(phone.WaitFor("View Claim Lines", Timeout), phone.Screen);
             phone.Execute("tap View Claim Lines");
@@ -81,7 +93,22 @@ namespace RalneNix.Tests
             // The claim's page comes back with its claim, not as an empty page that can't load.
             phone.Execute("back");
             Assert.True(phone.WaitFor("Payor Paid", Timeout), phone.Screen);
-            Assert.Contains(claim, phone.Screen);
+            Assert.Contains(Claim, phone.Screen);
+        }
+
+        [Fact]
+        public void ACardIntoATabShowsTheTabsOwnPageAndBackStillReachesTheClaim()
+        {
+            using var phone = ClaimLeftForHome();
+            phone.Execute("tap Plan Documents");
+            Assert.True(phone.WaitFor("Member Handbook", Timeout), phone.Screen);
+            Assert.DoesNotContain("Payor Paid", phone.Screen);
+
+            phone.Execute("back");
+            Assert.True(phone.WaitFor("Home*", Timeout), phone.Screen);
+            phone.Execute("back");
+            Assert.True(phone.WaitFor("Payor Paid", Timeout), phone.Screen);
+            Assert.Contains(Claim, phone.Screen);
         }
     }
 }

@@ -18,7 +18,6 @@ namespace RalneNix.Tests
     /// <summary>
     /// Secure messaging (issue 10) as jdoe, on the site's V3 or V2 messaging service and with or
     /// without its mobile EXR process: the stand-in's settings are switched per test and put back.
-    /// The "+" button's global route "send" is reached with goto while Shell navigation cannot.
     /// </summary>
     public class MessagingTests : IDisposable
     {
@@ -170,6 +169,7 @@ namespace RalneNix.Tests
             try
             {
                 using var phone = Inbox("messaging=v3&exr=on");
+                Show(phone, "<add>");
                 phone.Execute("tap add");
                 Show(phone, "<Submit>");
                 foreach (var field in new[] { "Send us a question", "picker (Please Select)", "entry:", "editor:", "radio: (o) Reply by secure message", "checkbox: [ ]", "link: Frequently asked questions" })
@@ -203,6 +203,7 @@ namespace RalneNix.Tests
         public void WithoutAMobileProcessTheProcessListLeadsToItsForm()
         {
             using var phone = Inbox("exr=off");
+            Show(phone, "<add>");
             phone.Execute("tap add");
             Show(phone, "row: Request a new ID card");
             Assert.Contains("row: Ask a question", phone.Screen);

@@ -112,7 +112,7 @@ namespace RalneNix.Tests
         }
 
         [Fact]
-        public void TypedPlaceIsGeocodedAndSearchedByDistance()
+        public void TypedPlaceIsGeocodedAndSearchedByDistanceAndAClearedOneNotAtAll()
         {
             using var phone = AtSearch();
             phone.Execute("type Zip 62629");
@@ -122,6 +122,12 @@ namespace RalneNix.Tests
             Show(phone, "row: Helen Park, DO");
             Assert.True(phone.Screen.IndexOf("Helen Park") < phone.Screen.IndexOf("Maria Lopez"), phone.Screen);
             Assert.DoesNotContain("Ana Silva", phone.Screen);
+
+            // A cleared entry searches with no location again.
+            phone.Execute("back");
+            phone.Execute("type Zip");
+            phone.Execute("tap SEARCH");
+            Show(phone, "row: Ana Silva");
         }
 
         [Fact]
@@ -204,19 +210,19 @@ namespace RalneNix.Tests
             Assert.Contains("Northside Clinic", phone.Screen);
             var printed = Printed(() =>
             {
+                phone.Execute("tap 3");
                 phone.Execute("tap 4");
-                phone.Execute("tap 5");
             });
             Assert.Contains("[phone] dial 555-010-2400", printed);
             Assert.Contains("[map] open Northside Clinic, 1500 Sangamon Ave, Springfield, IL 62702", printed);
 
-            phone.Execute("tap 6");
+            phone.Execute("tap 5");
             Show(phone, "The entry has been added to your contacts list.");
             phone.Execute("answer 0");
-            Assert.Contains("[6] <\uE9BB>", phone.Screen);
+            Assert.Contains("[5] <\uE9BB>", phone.Screen);
             Assert.Contains(HostContactsService.Load(), c => c.Name == "Northside Clinic" && c.Phone == "555-010-2400");
 
-            phone.Execute("tap 6");
+            phone.Execute("tap 5");
             Show(phone, "Contact already added.");
         }
     }

@@ -17,9 +17,9 @@ namespace RalneNix.Tests
 
         private static void Show(Phone phone, string text) => Assert.True(phone.WaitFor(text, Timeout), phone.Screen);
 
-        private static Phone OpenSettings(string page, string shows)
+        private static Phone OpenSettings(string page, string shows, string user = "jdoe")
         {
-            var phone = StartTests.SignedIn();
+            var phone = StartTests.SignedIn(user);
             phone.Execute("tap Settings");
             Show(phone, "Account Info");
             if (page != null)
@@ -101,20 +101,40 @@ namespace RalneNix.Tests
         }
 
         [Fact]
+        public void AccountInfoRefusesATakenUsernameAndTheNewOneSignsIn()
+        {
+            using (var phone = OpenSettings("Account Info", "jdoe@example.com"))
+            {
+                phone.Execute("type Username asmith");
+                phone.Execute("tap SAVE");
+                Show(phone, "The username 'asmith' is not available.");
+                phone.Execute("answer 0");
+                phone.Execute("type Username jdoe.new");
+                Assert.Equal("Saved successfully.", Snackbar(phone, "tap SAVE"));
+            }
+            using (var phone = OpenSettings("Account Info", "jdoe@example.com", "jdoe.new"))
+            {
+                // Back to the sample username for the other tests.
+                phone.Execute("type Username jdoe");
+                Assert.Equal("Saved successfully.", Snackbar(phone, "tap SAVE"));
+            }
+        }
+
+        [Fact]
         public void ContactOptionsSaveShowsTheSavedValuesOrTheEmailException()
         {
             using var phone = OpenSettings("Contact Options", "Fax Number");
             Assert.Contains("(555) 010-3300", phone.Screen);
             Assert.Contains("555-010-3344", phone.Screen);
 
-            phone.Execute("type 5 bad@");
-            phone.Execute("type 11 5550109999");
+            phone.Execute("type 4 bad@");
+            phone.Execute("type 10 5550109999");
             phone.Execute("tap SAVE");
             Show(phone, "* Enter a valid e-mail address.");
             Assert.Contains("(555) 010-9999", phone.Screen);
 
-            phone.Execute("type 5 jdoe@example.com");
-            phone.Execute("type 11 555");
+            phone.Execute("type 4 jdoe@example.com");
+            phone.Execute("type 10 555");
             phone.Execute("tap SAVE");
             Show(phone, "FaxNumber must have 10 digits.");
         }
@@ -123,27 +143,27 @@ namespace RalneNix.Tests
         public void SecurityKeepsTheAnsweredQuestionsAndShowsTheServersRefusal()
         {
             using var phone = OpenSettings("Security", "Question 1");
-            Assert.Contains("[8] entry (*****)", phone.Screen);
-            Assert.Contains("[10] entry (*****)", phone.Screen);
+            Assert.Contains("[7] entry (*****)", phone.Screen);
+            Assert.Contains("[9] entry (*****)", phone.Screen);
 
-            phone.Execute("type 4 Wrong1234");
+            phone.Execute("type 3 Wrong1234");
             phone.Execute("tap SAVE");
             Show(phone, "The current password is incorrect.");
             phone.Execute("answer 0");
 
             // The answered questions go with no answer and keep theirs; the third is new.
-            phone.Execute("type 4 Passw0rd!");
-            phone.Execute("pick 11 3");
-            phone.Execute("type 12 Roadster");
+            phone.Execute("type 3 Passw0rd!");
+            phone.Execute("pick 10 3");
+            phone.Execute("type 11 Roadster");
             Assert.Equal("Saved successfully.", Snackbar(phone, "tap SAVE"));
-            Show(phone, "[12] entry (*****)");
+            Show(phone, "[11] entry (*****)");
         }
 
         [Fact]
         public void BiometricSwitchAndRemoveChangeTheStoredSettings()
         {
             using var phone = OpenSettings("Security", "Question 1");
-            phone.Execute("toggle 13");
+            phone.Execute("toggle 12");
             Show(phone, "Success");
             phone.Execute("answer 0");
             Assert.True(phone.Run(() => HxContext.Current.BiometricUserSettingsEnabled));

@@ -1,11 +1,15 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Http;
+using System.Reflection;
 using PhoneHost;
 using Xunit;
+using Xunit.Sdk;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: RalneNix.Tests.RemovesPhoneData]
 
 namespace RalneNix.Tests
 {
@@ -17,12 +21,16 @@ namespace RalneNix.Tests
     {
         private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(60);
 
+        /// <summary>The data folders of the phones the running test started.</summary>
+        internal static readonly List<string> DataFolders = new List<string>();
+
         /// <summary>
         /// A phone with a data folder of its own, so nothing is remembered from another run.
         /// </summary>
         internal static Phone NewPhone()
         {
-            Environment.SetEnvironmentVariable("RALNENIX_DATA_DIR", Directory.CreateTempSubdirectory("ralnenix").FullName);
+            DataFolders.Add(Directory.CreateTempSubdirectory("ralnenix").FullName);
+            Environment.SetEnvironmentVariable("RALNENIX_DATA_DIR", DataFolders[^1]);
             return new Phone { Output = null };
         }
 
@@ -75,6 +83,16 @@ namespace RalneNix.Tests
             phone.Execute("tap Retry");
 
             Assert.True(phone.WaitFor("Login to your Elvinia account", Timeout), phone.Screen);
+        }
+    }
+
+    /// <summary>Removes the data folders of the phones a test started when the test ends.</summary>
+    internal sealed class RemovesPhoneDataAttribute : BeforeAfterTestAttribute
+    {
+        public override void After(MethodInfo methodUnderTest)
+        {
+            StartTests.DataFolders.ForEach(folder => Directory.Delete(folder, true));
+            StartTests.DataFolders.Clear();
         }
     }
 }

@@ -66,7 +66,7 @@ namespace RalneNix.Core
 
         public ServiceInfo DefaultPrivateService => SystemServices?.Home;
 
-        public bool HasGapsInCareRecords => UserEligibilityRecords.Any(x => x.GapsInCare?.Count > 0);
+        public bool HasGapsInCareRecords => UserEligibilityRecords.Any(x => x.IsAuthorizedToView && x.GapsInCare?.Count > 0);
 
         public bool HasBalanceTab => MobileServices.Any(x => x.ServiceType == MobileServiceType.Accumulators);
 

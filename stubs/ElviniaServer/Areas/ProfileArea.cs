@@ -204,17 +204,19 @@ namespace ElviniaServer.Areas
                 return Results.Text("Your security settings were saved.", "text/plain");
             });
 
-            // Personas: each names an eligibility record; _gdValue is the persona's summary as JSON text.
+            // Personas: each names an eligibility record; _gdValue is the summary of that record's family
+            // as JSON text: its subscriber, with the others as dependents.
             Get("/GlobalDetailsV1/json/RetrieveUserProfiles", (http, user) => Api.Json(new JArray(Personas(user).Select(persona =>
             {
                 var record = FindRecord(standIn, (string?)persona["MemberID"]);
-                var family = ((JArray)standIn.Data["eligibility"]).OfType<JObject>().Where(r => (string?)r["EligId"] == (string?)record?["EligId"] && r != record);
+                var family = ((JArray)standIn.Data["eligibility"]).OfType<JObject>().Where(r => (string?)r["EligId"] == (string?)record?["EligId"]).ToList();
+                var subscriber = family.FirstOrDefault(r => (bool?)r["IsDependent"] != true) ?? record;
                 return new JObject
                 {
                     ["_personaID"] = persona["PersonaID"],
                     ["_gdName"] = "PersonaEligibility",
                     ["_modDateTime"] = record?["OrigEffDte"],
-                    ["_gdValue"] = Summary(record, family).ToString(Formatting.None),
+                    ["_gdValue"] = Summary(subscriber, family.Where(r => r != subscriber)).ToString(Formatting.None),
                 };
             }))));
 

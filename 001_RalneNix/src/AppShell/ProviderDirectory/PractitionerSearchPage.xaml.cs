@@ -189,8 +189,8 @@ namespace RalneNix.AppShell.ProviderDirectory
         private async Task SetSearchRequest()
         {
             // The address is geocoded again at search time because the text may have been edited
-            // after the focus handler geocoded it.
-            if (this.CurrentSearchMode == SearchMode.Address && !string.IsNullOrWhiteSpace(this.PractitionerLocationEntry.Text))
+            // after the focus handler geocoded it; a cleared entry gives no location.
+            if (this.CurrentSearchMode == SearchMode.Address)
             {
                 this.CurrentLocation = await this.GeocodeAddress(this.PractitionerLocationEntry.Text);
             }

@@ -88,6 +88,13 @@ namespace RalneNix.AppShell.Services
 
             await Shell.Current.GoToAsync(route, true);
 
+            // Shell leaves the pages pushed on a section on top when a route goes to it, so a route
+            // to a tab's own page takes that section back to its root.
+            if (route.Split('?')[0].Split('/').Last() == Shell.Current.CurrentItem?.CurrentItem?.CurrentItem?.Route)
+            {
+                await ClearShellOverlays();
+            }
+
             IsNavigating = false;
         }
 

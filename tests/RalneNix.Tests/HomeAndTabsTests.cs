@@ -34,18 +34,8 @@ namespace RalneNix.Tests
             using var phone = StartTests.SignedIn();
 
             // The browser stand-in prints what it opens.
-            var console = Console.Out;
-            var printed = new StringWriter();
-            Console.SetOut(printed);
-            try
-            {
-                phone.Execute("tap Wellness Portal");
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
-            Assert.Matches(@"\[browser\] open https://secure\.portal\.example/Wellness\?ltoken=[0-9A-F]+", printed.ToString());
+            var printed = StartTests.Printed(() => phone.Execute("tap Wellness Portal"));
+            Assert.Matches(@"\[browser\] open https://secure\.portal\.example/Wellness\?ltoken=[0-9A-F]+", printed);
 
             phone.Execute("tap Deductible");
             Assert.True(phone.WaitFor("Out of Pocket - Individual", Timeout), phone.Screen);

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using PhoneHost;
 using RalneNix.Core;
 using Xamarin.Forms;
@@ -48,22 +47,6 @@ namespace RalneNix.Tests
             phone.Execute("tap " + name);
             Show(phone, "NPI:");
             return phone;
-        }
-
-        private static string Printed(Action action)
-        {
-            var console = Console.Out;
-            var printed = new StringWriter();
-            Console.SetOut(TextWriter.Synchronized(printed));
-            try
-            {
-                action();
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
-            return printed.ToString();
         }
 
         [Fact]
@@ -208,7 +191,7 @@ namespace RalneNix.Tests
 
             // The location row's buttons: call, map, add contact.
             Assert.Contains("Northside Clinic", phone.Screen);
-            var printed = Printed(() =>
+            var printed = StartTests.Printed(() =>
             {
                 phone.Execute("tap 3");
                 phone.Execute("tap 4");

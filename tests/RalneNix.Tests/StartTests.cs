@@ -51,6 +51,23 @@ namespace RalneNix.Tests
             return phone;
         }
 
+        /// <summary>What the stand-ins printed (what they would open or dial) while the action ran.</summary>
+        internal static string Printed(Action action)
+        {
+            var console = Console.Out;
+            var printed = new StringWriter();
+            Console.SetOut(TextWriter.Synchronized(printed));
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            return printed.ToString();
+        }
+
         [Fact]
         public void StartShowsTheLoginPage()
         {

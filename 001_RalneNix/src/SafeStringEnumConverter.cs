@@ -25,10 +25,11 @@ public class SafeStringEnumConverter<T> : StringEnumConverter where T : Enum
     }
 
     /// <summary>
-    /// Only claims enum types in which the fallback is a defined member. With the parameterless
+    /// Only claims T, and only when the fallback is a defined member. With the parameterless
     /// constructor, that means the zero value must be defined.
     /// </summary>
     public override bool CanConvert(Type objectType) => base.CanConvert(objectType) &&
                                                         objectType.GetTypeInfo().IsEnum &&
+                                                        objectType == typeof(T) &&
                                                         Enum.IsDefined(objectType, defaultValue);
 }

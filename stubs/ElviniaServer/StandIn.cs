@@ -174,12 +174,14 @@ namespace ElviniaServer
         }
 
         /// <summary>
-        /// The JSON body as an object, or null when it is missing or not a JSON object.
+        /// The JSON body as an object, or null when it is missing or not a JSON object. The text is
+        /// kept in the request's items under "body".
         /// </summary>
         public static async Task<JObject?> ReadBody(HttpRequest request)
         {
             using var text = new StreamReader(request.Body);
             var content = await text.ReadToEndAsync();
+            request.HttpContext.Items["body"] = content;
             if (string.IsNullOrWhiteSpace(content))
             {
                 return null;

@@ -115,7 +115,8 @@ namespace PhoneHost
                             controller.SendNavigated(Navigated(url));
                             return true;
                         }
-                        throw new Exception("Unhandled Android Webview Navigation");
+                        // LoggingIn or Error: the link is not loaded, as the renderer does.
+                        return true;
                     };
                     b.Started = url => controller.SendNavigating(Navigating(url));
                     b.Finished = url =>

@@ -75,6 +75,21 @@ namespace RalneNix.Tests
         }
 
         [Fact]
+        public void IdCardServiceWithoutACardTypeShowsTheClientCard()
+        {
+            WebInterfaceTests.ServerSettings("service=IDCard&setting=ID_CARD_TYPE&value=");
+            try
+            {
+                using var phone = Coverage(AtLogin(), "jdoe");
+                Show(phone, "Subscriber:");
+            }
+            finally
+            {
+                WebInterfaceTests.ServerSettings("service=IDCard&setting=ID_CARD_TYPE&value=Mobile");
+            }
+        }
+
+        [Fact]
         public void SavedIdCardOpensOnTheLoginPageWithoutAServerAndZoomsAndPans()
         {
             using var phone = AtLogin();
@@ -206,7 +221,7 @@ namespace RalneNix.Tests
             Assert.Contains("Annual wellness exam | Status:Complete", phone.Screen);
             var colours = phone.Run(() => All(Shell.Current.CurrentPage).OfType<Label>().Where(l => l.BindingContext is GapInCare && l.FormattedText != null)
                 .ToDictionary(l => ((GapInCare)l.BindingContext).Title, l => l.FormattedText.Spans[1].TextColor));
-            Assert.Equal(Color.FromHex("#E10B30"), colours["Flu vaccine"]);
+            Assert.Equal(Color.FromHex("#666666"), colours["Flu vaccine"]);
             Assert.Equal(Color.FromHex("#138568"), colours["Annual wellness exam"]);
 
             Pick(phone, "Member Selector", "Family Member");

@@ -8,6 +8,7 @@ using System.Threading;
 using PhoneHost;
 using RalneNix.AppShell.ViewModels.Messaging;
 using RalneNix.Core;
+using RalneNix.Models;
 using RalneNix.Models.Messaging;
 using Xamarin.Forms;
 using XF.Material.Forms.UI.Dialogs;
@@ -139,6 +140,18 @@ namespace RalneNix.Tests
                 client.PostAsync("SetMessagesReadUnread", new StringContent("{\"MessageIdList\":[\"7d000000-5001-4000-8000-000000000000\"],\"IsRead\":false}", Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
                 client.PostAsync("Thread/5001/Transaction/7e000000-5001-4000-8000-000000000001/notification/7f000000-5001-4000-8000-000000000001/viewed/false", null).Result.EnsureSuccessStatusCode();
             }
+        }
+
+        [Fact]
+        public void V3CreateMessageSendsItsTextAndTheThreadShowsIt()
+        {
+            // The detail page offers no V3 reply; the manager's call is what it would send.
+            using var phone = Inbox("messaging=v3");
+            var serviceId = phone.Run(() => HxContext.Current.MobileServices.First(s => s.ServiceType == MobileServiceType.MessagingV3).Service.ServiceID);
+            Assert.True(HxContext.Current.ApiManager.Messaging.CreateMessage(serviceId, 5004, "Does it reset in January?").Result);
+            phone.Execute("tap Sent");
+            phone.Execute("tap Re: Question about my deductible");
+            Show(phone, "Does it reset in January?");
         }
 
         [Fact]

@@ -86,12 +86,21 @@ namespace RalneNix.Tests
         [Fact]
         public void FacilitySearchWithoutTheRequiredLocationMarksIt()
         {
-            using var phone = AtSearch(facilities: true);
-            phone.Execute("tap SEARCH");
+            // Empty parts of the setting's list are skipped.
+            WebInterfaceTests.ServerSettings("service=ProviderDirectory&setting=PROVDIR3_FACILITY_REQUIRED_FIELDS&value=location%7C%7C");
+            try
+            {
+                using var phone = AtSearch(facilities: true);
+                phone.Execute("tap SEARCH");
 
-            Assert.Contains("Search Area", phone.Screen);
-            var color = phone.Run(() => Shell.Current.CurrentPage.FindByName<Entry>("FacilityLocationEntry").PlaceholderColor);
-            Assert.Equal(((ColorManager)Application.Current.Resources["ColorManager"]).FormErrorText, color);
+                Assert.Contains("Search Area", phone.Screen);
+                var color = phone.Run(() => Shell.Current.CurrentPage.FindByName<Entry>("FacilityLocationEntry").PlaceholderColor);
+                Assert.Equal(((ColorManager)Application.Current.Resources["ColorManager"]).FormErrorText, color);
+            }
+            finally
+            {
+                WebInterfaceTests.ServerSettings("service=ProviderDirectory&setting=PROVDIR3_FACILITY_REQUIRED_FIELDS&value=location");
+            }
         }
 
         [Fact]

@@ -87,7 +87,7 @@ namespace RalneNix.Api
         /// <remarks>API call will always return true</remarks>
         /// <returns>A Success or Failure message</returns>
         [Post("/API/SessionV1/JSON/Logout")]
-        Task Logout(AuthQueryParams authQueryParams);
+        Task Logout([Query] AuthQueryParams authQueryParams);
 
         /// <summary>
         /// Creates the login token.
@@ -561,7 +561,7 @@ namespace RalneNix.Api
         /// <param name="trackingId">Tracking identifier.</param>
         /// <param name="messageText">Message text object, which is an XPathObject that takes a single</param>
         [Post("/API/MessagingV3/JSON/Thread/{trackingid}/CreateMessage")]
-        Task<bool> CreateMessage(int trackingId, string messageText, AuthQueryParams queryParams);
+        Task<bool> CreateMessage(int trackingId, [Body] string messageText, AuthQueryParams queryParams);
 
         /// <summary>
         /// Retrieves the next step for an in-progress thread specified by a tracking ID.

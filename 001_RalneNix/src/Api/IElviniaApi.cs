@@ -77,7 +77,7 @@ namespace RalneNix.Api
         [Get("/Protected/Login/CreateLoginToken")]
         Task<LoginToken> CreateLoginToken([AliasAs("$")] AuthQueryParams authQueryParams);
 
-        [Get("/Protected/User/GetUserNav/{lang}")]
+        [Get("/Protected/User/GetUserNav/")]
         Task<IList<ProgramNavItem>> GetUserNav([AliasAs("$")] AuthQueryParams authQueryParams);
 
         [Get("/Protected/User/GetUser/")]
@@ -127,25 +127,25 @@ namespace RalneNix.Api
         [Post("/protected/Entmobs/Claims/GetClaims")]
         Task<SearchResponse<ClaimHeader>> GetClaims(ClaimsSearchRequest searchRequest, [AliasAs("$")] AuthQueryParams authQueryParams);
 
-        [Get("/Protected/Entmobs/GetSbcDocuments/{effectiveDate}")]
+        [Get("/Protected/Entmobs/GetSbcDocuments/")]
         Task<List<DocumentItem>> GetPlanDocuments(DocumentSearchRequest searchRequest, [AliasAs("$")] AuthQueryParams authQueryParams);
 
         [Get("/Protected/Entmobs/Claims/GetOriginalView/{claimNum}")]
         Task<OriginalView> GetOriginalView(string claimNum, [AliasAs("$")] AuthQueryParams authQueryParams);
 
-        [Get("/protected/Entmobs/Profiles/RetrieveUserProfiles/{method}")]
+        [Get("/protected/Entmobs/Profiles/RetrieveUserProfiles/")]
         Task<IList<UserPersonaDetail>> RetrieveUserProfiles([AliasAs("$")] AuthQueryParams authQueryParams);
 
-        [Post("/Protected/Entmobs/Profiles/ChangeUserProfile/{method}")]
+        [Post("/Protected/Entmobs/Profiles/ChangeUserProfile/")]
         Task<bool> ChangeUserProfile(PersonaChangeRequest changeRequest, [AliasAs("$")] AuthQueryParams authQueryParams);
 
-        [Get("/Protected/Entmobs/Profiles/RetrieveResponsibleParty/{method}")]
+        [Get("/Protected/Entmobs/Profiles/RetrieveResponsibleParty/")]
         Task<ResponsiblePartyDetail> RetrieveResponsibleParty([AliasAs("$")] AuthQueryParams authQueryParams);
 
-        [Post("/Protected/Entmobs/Profiles/ChangeResponsibleParty/{method}")]
+        [Post("/Protected/Entmobs/Profiles/ChangeResponsibleParty/")]
         Task ChangeResponsibleParty(ResponsiblePartyChangeRequest changeRequest, [AliasAs("$")] AuthQueryParams authQueryParams);
 
-        [Get("/Protected/Entmobs/Eligibility/GetFamilyEligibility/{method}")]
+        [Get("/Protected/Entmobs/Eligibility/GetFamilyEligibility/")]
         Task<IList<EligibilityRecord>> GetFamilyEligibility([AliasAs("$")] AuthQueryParams authQueryParams);
 
         [Post("/Protected/Entmobs/Eligibility/GetMemberIdCardLink/")]

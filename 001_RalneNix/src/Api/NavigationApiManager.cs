@@ -115,11 +115,18 @@ namespace RalneNix.Api
         private bool IsInvalidServiceUrlException(Exception e)
         {
             // Only a Refit ApiException with a response body is checked, and the body is read as
-            // HxException.
+            // HxException; a body that is not one (an HTML error page, null) is not that answer.
             if (e is Refit.ApiException apiException && apiException.HasContent)
             {
-                var exception = Newtonsoft.Json.JsonConvert.DeserializeObject<HxException>(apiException.Content);
-                return !exception.IsValid;
+                try
+                {
+                    var exception = Newtonsoft.Json.JsonConvert.DeserializeObject<HxException>(apiException.Content);
+                    return exception != null && !exception.IsValid;
+                }
+                catch (Newtonsoft.Json.JsonException)
+                {
+                    return false;
+                }
             }
 
             return false;

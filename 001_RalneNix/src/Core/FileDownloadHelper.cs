@@ -29,7 +29,7 @@ namespace RalneNix.Core
 
             try
             {
-                WebClient webClient = new WebClient();
+                using WebClient webClient = new WebClient();
                 byte[] data = webClient.DownloadData(fileUrl);
 
                 File.WriteAllBytes(fullFilePath, data);

@@ -213,17 +213,17 @@ namespace RalneNix.Models
             if (coverageTypes.Contains("Medical", StringComparer.OrdinalIgnoreCase))
             {
                 groupNames.Add("Medical");
-                coverageTypes.RemoveAll(c => c.Equals("Medical", StringComparison.OrdinalIgnoreCase));
+                coverageTypes.RemoveAll(c => string.Equals(c, "Medical", StringComparison.OrdinalIgnoreCase));
             }
             if (coverageTypes.Contains("dental", StringComparer.OrdinalIgnoreCase))
             {
                 groupNames.Add("Dental");
-                coverageTypes.RemoveAll(c => c.Equals("Dental", StringComparison.OrdinalIgnoreCase));
+                coverageTypes.RemoveAll(c => string.Equals(c, "Dental", StringComparison.OrdinalIgnoreCase));
             }
             if (coverageTypes.Contains("Vision", StringComparer.OrdinalIgnoreCase))
             {
                 groupNames.Add("Vision");
-                coverageTypes.RemoveAll(c => c.Equals("Vision", StringComparison.OrdinalIgnoreCase));
+                coverageTypes.RemoveAll(c => string.Equals(c, "Vision", StringComparison.OrdinalIgnoreCase));
             }
             groupNames.AddRange(coverageTypes);
             return groupNames;

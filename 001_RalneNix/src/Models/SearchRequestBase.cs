@@ -111,8 +111,8 @@ public class SearchRequestBase
     {
         if (searchModifierList.ContainsKey(key))
         {
-            // A key stored with a null value throws here.
-            return Uri.UnescapeDataString(searchModifierList[key]);
+            // A key stored with a null value gives "".
+            return Uri.UnescapeDataString(searchModifierList[key] ?? "");
         }
         return "";
     }

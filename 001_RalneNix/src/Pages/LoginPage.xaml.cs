@@ -330,11 +330,11 @@ namespace RalneNix.Pages
         public async void AutologinButton_Clicked(object sender, EventArgs e)
         {
             var loginServiceInfo = HxContext.Current.PublicServices.Login;
-            // An error is shown for other service types, but the web sign-in page is still pushed
-            // afterwards.
+            // An error is shown for other service types, and the web sign-in page is not pushed.
             if (!loginServiceInfo.ServiceTypeId.ToString().Equals("afffc19f-9d44-4590-af0c-e028bbfc6b78"))
             {
                 ShowError();
+                return;
             }
 
             var loginWebView = new LoginWebViewPage(loginServiceInfo);

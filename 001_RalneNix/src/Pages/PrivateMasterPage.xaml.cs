@@ -13,11 +13,17 @@ namespace RalneNix.Pages
 
             // Replaces the empty NavigationPage declared in XAML, making page the navigation root.
             Detail = new NavigationPage(page);
-
-            AddSubscriptions();
         }
 
         #region Methods
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+
+            // Subscribed on each appearance, as each disappearance removes the subscription.
+            AddSubscriptions();
+        }
 
         protected override void OnDisappearing()
         {

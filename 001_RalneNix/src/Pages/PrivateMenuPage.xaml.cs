@@ -75,16 +75,15 @@ namespace RalneNix.Pages
 
             Appearing += async (sender, args) =>
             {
+                // Every appearance subscribes again, since a disappearance unsubscribes;
+                // isInitialized keeps later appearances from reloading the menu.
+                MessagingCenter.Subscribe<ProfileManager>(this, Constants.MessageTypes.NavigationRefresh,
+                    async (s) => { await RefreshMenuAsync(); });
+
                 if (!isInitialized)
                 {
-                    // The first appearance loads the menu and subscribes; isInitialized keeps
-                    // later appearances from reloading, so after a disappearance the
-                    // NavigationRefresh subscription is not re-added and profile changes no longer
-                    // refresh the menu.
+                    // The first appearance loads the menu.
                     await RefreshMenuAsync();
-
-                    MessagingCenter.Subscribe<ProfileManager>(this, Constants.MessageTypes.NavigationRefresh,
-                        async (s) => { await RefreshMenuAsync(); });
 
                     isInitialized = true;
                 }

@@ -115,17 +115,18 @@ namespace RalneNix.Views
                         if (item is HxWebView hxWebView)
                             if (hxWebView.HxWebViewBrowser.ServiceInfo.ServiceId.Equals(pageServiceInfo.ServiceId))
                             {
-                                bool stop = true;
+                                bool stop = item == Navigation.NavigationStack[Navigation.NavigationStack.Count - 1];
                                 // Pops until the root is reached, the top is not an HxWebView, or
                                 // the top shows the target service. Example: with [root, A, B, C]
-                                // and target A, this pops C, then B, and stops on A.
-                                do
+                                // and target A, this pops C, then B, and stops on A; with target C
+                                // nothing is popped.
+                                while (!stop)
                                 {
                                     await NavigationController.Current.PopAsync();
                                     var nav = NavigationController.Current.GetCurrentNavigation().NavigationStack;
                                     hxWebView = nav[nav.Count - 1] as HxWebView;
                                     stop = nav.Count == 1 || hxWebView is null || hxWebView.HxWebViewBrowser.ServiceInfo.ServiceId.Equals(pageServiceInfo.ServiceId);
-                                } while (!stop);
+                                }
 
                                 return;
                             }

@@ -106,7 +106,14 @@ namespace RalneNix.Droid.Core
                 // LoadInBackground runs the query on the calling thread.
                 var cursor = loader.LoadInBackground().JavaCast<ICursor>();
 
-                return cursor.Count > 0;
+                try
+                {
+                    return cursor.Count > 0;
+                }
+                finally
+                {
+                    cursor.Close();
+                }
             }
             catch
             {

@@ -223,8 +223,9 @@ namespace RalneNix.Droid.ViewRenderers
                 }
 
                 // Reached for links seen in the LoggingIn or Error state, and for a same-service
-                // link while PageLoaded that gets past the first service id check.
-                throw new Exception("Unhandled Android Webview Navigation");
+                // link while PageLoaded that gets past the first service id check. The view does
+                // not load them, and the state is left as it is.
+                return true;
             }
 
             public override void OnPageStarted(Android.Webkit.WebView view, string url, Bitmap favicon)
@@ -261,8 +262,8 @@ namespace RalneNix.Droid.ViewRenderers
 
             public override void OnReceivedError(Android.Webkit.WebView view, IWebResourceRequest request, WebResourceError errorResponse)
             {
-                // Once in Error, every later link reaches the exception at the end of
-                // ShouldOverrideUrlLoading.
+                // Once in Error, every later link reaches the end of ShouldOverrideUrlLoading and
+                // is not loaded.
                 state = States.Error;
                 _renderer.OnRequestError();
             }

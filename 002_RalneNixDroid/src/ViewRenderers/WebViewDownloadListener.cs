@@ -97,6 +97,11 @@ namespace RalneNix.Droid.ViewRenderers
 
         private void LocalDownloadComplete(object sender, AsyncCompletedEventArgs e)
         {
+            if (e.Error != null || e.Cancelled)
+            {
+                Toast.MakeText(renderer.Context, "Unable to load document", ToastLength.Long).Show();
+                return;
+            }
             LoadLocalPdf(e.UserState as string);
 
         }

@@ -106,7 +106,7 @@ namespace ElviniaServer.Areas
                 }
             });
 
-            // Flex accounts of a family member (PatientId); payments and the balance come from the transactions.
+            // Flex accounts of a family member (PatientId), a page by Start (1-based) and Count; payments and the balance come from the transactions.
             Post("/FlexV1/JSON/Search", (http, user, body) =>
             {
                 var record = Member(standIn, user, Api.Text(body, "PatientId"));
@@ -124,7 +124,9 @@ namespace ElviniaServer.Areas
                         account["MiddleName"] = "";
                         return account;
                     }).ToList();
-                return Api.Json(new JObject { ["Records"] = new JArray(accounts), ["TotalRecordCount"] = accounts.Count, ["DeniedRecordCount"] = 0 });
+                var start = Math.Max(1, (int?)body?["Start"] ?? 1);
+                var count = Math.Max(1, (int?)body?["Count"] ?? 30);
+                return Api.Json(new JObject { ["Records"] = new JArray(accounts.Skip(start - 1).Take(count)), ["TotalRecordCount"] = accounts.Count, ["DeniedRecordCount"] = 0 });
             });
 
             // Documents by searchId "{eligId}" (the family's) or "{eligId}{dependentEligId}" (those and the member's own), within the dates.

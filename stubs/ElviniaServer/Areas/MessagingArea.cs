@@ -128,10 +128,11 @@ namespace ElviniaServer.Areas
                 });
             }
 
-            // A plain message from the user on an open thread (the text comes in the query).
+            // A plain message from the user on an open thread (the text is the body, plain or as a JSON string).
             Route("POST", "/MessagingV3/JSON/Thread/{trackingId}/CreateMessage", (http, session, body) =>
             {
-                var text = Query(http, "messageText");
+                var text = http.Items["body"] as string ?? "";
+                text = text.StartsWith('"') ? (string?)JToken.Parse(text) : text;
                 if (Thread(http, session) is not JObject thread || (string?)thread["Status"] != "Open" || string.IsNullOrWhiteSpace(text))
                 {
                     return Api.Json(new JValue(false));

@@ -47,9 +47,11 @@ namespace RalneNix.AppShell.Claims
             var totalChargeLabel = new Label();
             totalChargeLabel.SetBinding(Label.TextProperty, "Claim.TotalChg");
 
-            // Single selection is needed for SelectionChangedCommand to run at all. A row stays
-            // selected, so tapping the same line again raises no new change.
+            // Single selection is needed for SelectionChangedCommand to run at all. The selection is
+            // cleared after each change, so tapping the same line again raises a new change; the
+            // command run by the clearing asks for the same route again, which navigation ignores.
             var linesView = new CollectionView { SelectionMode = SelectionMode.Single };
+            linesView.SelectionChanged += (sender, e) => linesView.SelectedItem = null;
             linesView.SetBinding(SelectableItemsView.SelectionChangedCommandProperty, "ClaimLinesSelectedCommand");
             linesView.SetBinding(ItemsView.ItemsSourceProperty, "Claim.Lines");
 

@@ -110,14 +110,16 @@ namespace RalneNix.AppShell.Components
         }
 
         /// <summary>
-        /// ContactAdded is set right after AddContact returns and before the alert, so later taps
-        /// take the else branch and AddContact is not repeated.
+        /// ContactAdded is set before AddContact runs, so later taps take the else branch and
+        /// AddContact is not repeated.
         /// </summary>
         private async void AddToContacts()
         {
             // see if contact has already been added
             if (!ContactAdded)
             {
+                // Set before the add, so a second tap while it runs takes the else branch.
+                ContactAdded = true;
                 // add contact
                 var displayText = await DependencyService.Get<IContactsService>().AddContact(PhoneContact.Get());
                 // indicate contact has been added

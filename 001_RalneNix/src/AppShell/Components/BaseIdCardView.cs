@@ -191,10 +191,10 @@ namespace RalneNix.AppShell.Components
         {
             // Preference order is the member already chosen in the selector, then the signed-in
             // user's record, then the first record. With no current selection and an empty list,
-            // the indexer throws.
+            // the initial selection is null.
             return MemberSelectorElement?.CurrentSelection
                        ?? records.FirstOrDefault(record => record.IsCurrentUser)
-                       ?? records[0];
+                       ?? records.FirstOrDefault();
         }
     }
 }

@@ -32,7 +32,7 @@ namespace RalneNix.AppShell.GapsInCare
             {
                 case "DueSoon":
                 case "Needed":
-                    return ErrorGlyph;
+                    return WarningGlyph;
                 case "Overdue":
                     return ErrorGlyph;
                 case "Complete":

@@ -8,7 +8,7 @@ namespace RalneNix.AppShell.Home
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DemoHomeButton : ImageButton
     {
-        public static readonly BindableProperty RouteProperty = BindableProperty.Create("RouteProperty", typeof(string), typeof(DemoHomeButton), defaultBindingMode: BindingMode.TwoWay);
+        public static readonly BindableProperty RouteProperty = BindableProperty.Create(nameof(Route), typeof(string), typeof(DemoHomeButton), defaultBindingMode: BindingMode.TwoWay);
 
         private readonly IShellNavigationService _navigationService;
 

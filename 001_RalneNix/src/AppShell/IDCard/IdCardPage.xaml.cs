@@ -39,7 +39,7 @@ namespace RalneNix.AppShell.IDCard
 
         private static IIdCardViewModel BuildIdCardViewModel(Models.Service idCardService)
         {
-            var cardType = idCardService.Settings.GetStringOrNull("ID_CARD_TYPE");
+            var cardType = idCardService.Settings.GetStringOrNull("ID_CARD_TYPE") ?? "";
             if (cardType.ToLower().Equals("")) //client-rendered
             {
                 return new ClientRenderedCardViewModel

@@ -142,11 +142,9 @@ namespace RalneNix.AppShell.Messaging
             {
                 if(item.ThreadItemType == ThreadItemType.Transaction) // Transaction
                 {
-                    // We need initial transaction ID for reply function. The first transaction is always the original message thread.
-                    if(ViewModel.TransactionID == null)
-                    {
-                        ViewModel.TransactionID = (Guid)item.TransactionID;
-                    }
+                    // We need initial transaction ID for reply function. The first transaction is always the original message thread;
+                    // the list runs newest first, so the last one assigned here is that original.
+                    ViewModel.TransactionID = (Guid)item.TransactionID;
 
                     // Transactions are fetched one at a time, which keeps SummaryModels in thread
                     // order.

@@ -28,7 +28,7 @@ namespace RalneNix.AppShell.ProviderDirectory
             if (SearchRequest != null)
             {
                 await DoFacilitySearch();
-                PopulateMap();
+                await PopulateMap();
             }
         }
 
@@ -48,11 +48,11 @@ namespace RalneNix.AppShell.ProviderDirectory
             }
         }
 
-        private void PopulateMap()
+        private async System.Threading.Tasks.Task PopulateMap()
         {
             // Clearing first stops a refresh from adding the new results on top of the old pins.
             FacilityResultsMap.Pins.Clear();
-            AddPinsToMap();
+            await AddPinsToMap();
 
             if (FacilityResultsMap.Pins.Count > 0)
             {
@@ -61,7 +61,7 @@ namespace RalneNix.AppShell.ProviderDirectory
             }
         }
 
-        private async void AddPinsToMap()
+        private async System.Threading.Tasks.Task AddPinsToMap()
         {
             foreach (FacilitySummaryViewModel fac in FacilitySearchResults)
             {

@@ -31,7 +31,7 @@ namespace RalneNix.AppShell.ProviderDirectory
             if (SearchRequest != null)
             {
                 await DoPractitionerSearch();
-                PopulateMap();
+                await PopulateMap();
             }
         }
 
@@ -51,11 +51,11 @@ namespace RalneNix.AppShell.ProviderDirectory
             }
         }
 
-        private void PopulateMap()
+        private async System.Threading.Tasks.Task PopulateMap()
         {
             // Clearing first stops a refresh from adding the new results on top of the old pins.
             PractitionerResultsMap.Pins.Clear();
-            AddPinsToMap();
+            await AddPinsToMap();
 
             if (PractitionerResultsMap.Pins.Count > 0)
             {
@@ -64,7 +64,7 @@ namespace RalneNix.AppShell.ProviderDirectory
             }
         }
 
-        private async void AddPinsToMap()
+        private async System.Threading.Tasks.Task AddPinsToMap()
         {
             // Each practitioner gets one pin per facility, so a practitioner with no facilities
             // gets no pin.

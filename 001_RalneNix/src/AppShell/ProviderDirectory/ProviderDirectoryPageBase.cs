@@ -179,9 +179,9 @@ namespace RalneNix.AppShell.ProviderDirectory
 
             if (CurrentLocation != null)
             {
-                searchRequest.AddUpdateSearchModifier("lat", $"{CurrentLocation.Latitude}");
-                searchRequest.AddUpdateSearchModifier("lon", $"{CurrentLocation.Longitude}");
-                searchRequest.AddUpdateSearchModifier("radius", $"{MapRadius}");
+                searchRequest.AddUpdateSearchModifier("lat", FormattableString.Invariant($"{CurrentLocation.Latitude}"));
+                searchRequest.AddUpdateSearchModifier("lon", FormattableString.Invariant($"{CurrentLocation.Longitude}"));
+                searchRequest.AddUpdateSearchModifier("radius", FormattableString.Invariant($"{MapRadius}"));
                 searchRequest.AddUpdateSearchModifier("sortfield", "Distance");
             }
             else
@@ -294,11 +294,11 @@ namespace RalneNix.AppShell.ProviderDirectory
                 .GetService(MobileServiceType.ProviderDirectory)
                 .Service.Settings;
 
-            // The value is pipe-separated, so "specialty|location" gives two fields.
+            // The value is pipe-separated, so "specialty|location" gives two fields; empty parts are skipped.
             var selectedSetting = settings.FirstOrDefault(x => x.Name == GetRequiredFieldKey());
             if (selectedSetting?.Value != null)
                 requiredFields = selectedSetting.Value?
-                    .Split(new char[] { '|' })
+                    .Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries)
                     .ToList();
 
             return requiredFields;

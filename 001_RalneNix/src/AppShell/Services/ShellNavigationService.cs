@@ -86,16 +86,21 @@ namespace RalneNix.AppShell.Services
 
             IsNavigating = true;
 
-            await Shell.Current.GoToAsync(route, true);
-
-            // Shell leaves the pages pushed on a section on top when a route goes to it, so a route
-            // to a tab's own page takes that section back to its root.
-            if (route.Split('?')[0].Split('/').Last() == Shell.Current.CurrentItem?.CurrentItem?.CurrentItem?.Route)
+            try
             {
-                await ClearShellOverlays();
-            }
+                await Shell.Current.GoToAsync(route, true);
 
-            IsNavigating = false;
+                // Shell leaves the pages pushed on a section on top when a route goes to it, so a
+                // route to a tab's own page takes that section back to its root.
+                if (route.Split('?')[0].Split('/').Last() == Shell.Current.CurrentItem?.CurrentItem?.CurrentItem?.Route)
+                {
+                    await ClearShellOverlays();
+                }
+            }
+            finally
+            {
+                IsNavigating = false;
+            }
         }
 
         public async Task<ShellHistory> TryAddToHistory(string uriToAdd, params object[] args)

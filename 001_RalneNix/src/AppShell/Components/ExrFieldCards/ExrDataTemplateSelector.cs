@@ -40,9 +40,9 @@ namespace RalneNix.AppShell.Components.ExrFieldCards
                     return LinkLabelTemplate;
                 case "FormItemHidden":
                     return HiddenTemplate;
-                // An unrecognized field type gets no template, so the item has nothing to display.
+                // An unrecognized field type gets the hidden template, so the item has nothing to display.
                 default:
-                    return null;
+                    return HiddenTemplate;
             }
         }
     }

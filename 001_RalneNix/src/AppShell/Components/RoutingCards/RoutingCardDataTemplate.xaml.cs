@@ -1,5 +1,6 @@
 using System;
 
+using Microsoft.AppCenter.Crashes;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -22,7 +23,7 @@ namespace RalneNix.AppShell.Components.RoutingCards
         protected async void OnGridTapped(object sender, EventArgs args)
         {
             // An exception escaping an async void handler would crash the app, so cast and
-            // navigation failures are swallowed here.
+            // navigation failures are caught here and reported to Crashes.
             try
             {
                 var card = (RoutingCard)((Grid)sender).BindingContext;
@@ -33,8 +34,9 @@ namespace RalneNix.AppShell.Components.RoutingCards
                     await _navigationService.GoToPageAsync(card.DestinationRoute);
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                Crashes.TrackError(ex);
             }
         }
     }

@@ -173,15 +173,15 @@ namespace RalneNix.AppShell.ViewModels.Member
 
 		protected override void OnCurrentRecordChanged()
 		{
-			// When CurrentRecord is null this result is null, and both Where calls below throw.
-			var accumulatorGroups = CurrentRecord?.GetFilteredAccumulatorGroups(SelectedCoverage, null, null, PlanYearPairs[SelectedPlanYear]);
+			// When CurrentRecord is null there are no groups.
+			var accumulatorGroups = CurrentRecord?.GetFilteredAccumulatorGroups(SelectedCoverage, null, null, PlanYearPairs[SelectedPlanYear]) ?? new List<AccumulatorGroup>();
 			
 			// A group goes into LimitsGroups when it has a positive met or required count;
 			// otherwise it goes into AccumulatorGroups. Groups with no CountMet, or with both
-			// counts at 0, count as accumulators. For example, CountMet 0 with CountRequired 3 is
-			// a limit.
+			// counts at 0 or missing, count as accumulators. For example, CountMet 0 with
+			// CountRequired 3 is a limit.
 			AccumulatorGroups = accumulatorGroups
-				.Where((x) => !x.CountMet.HasValue || (x.CountMet == 0 && x.CountRequired == 0))
+				.Where((x) => !(x.CountMet > 0 || x.CountRequired > 0))
 				.ToList();
 			LimitsGroups = accumulatorGroups
 				.Where((x) => x.CountMet > 0 || x.CountRequired > 0)

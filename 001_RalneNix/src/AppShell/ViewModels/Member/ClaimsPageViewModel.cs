@@ -217,6 +217,7 @@ namespace RalneNix.AppShell.ViewModels.Member
                 if(searchResponse?.Records != null)
                 {
                     Claims.AddRange(searchResponse.Records);
+                    OnClaimsChanged();
                 }
 
                 if(searchResponse?.Records?.Count >= PAGE_SIZE)

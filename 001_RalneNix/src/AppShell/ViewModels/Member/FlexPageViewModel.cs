@@ -141,6 +141,8 @@ namespace RalneNix.AppShell.ViewModels.Member
 
             var searchRequest = new FlexSearchRequest
             {
+                Start = FlexAccounts.Count + 1,
+                Count = PAGE_SIZE,
                 PatientId = GetCurrentRecordIdentifier(FlexService.Service)
             };
 
@@ -149,6 +151,7 @@ namespace RalneNix.AppShell.ViewModels.Member
             if (searchResponse == null) { return; }
 
             FlexAccounts.AddRange(searchResponse.Records);
+            OnFlexAccountsChanged();
 
             // Only a full page of 30 or more turns paging back on; 29 records means the list is
             // complete.

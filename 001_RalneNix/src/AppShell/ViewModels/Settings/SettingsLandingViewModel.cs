@@ -150,7 +150,7 @@ namespace RalneNix.AppShell.ViewModels.Settings
 			// list is left empty.
 			ExrProcesses.Clear();
 
-			var keyValues = _profileService.Service.Settings;
+			var keyValues = _profileService?.Service.Settings;
 
 			if (keyValues == null) return;
 

@@ -39,7 +39,7 @@ namespace RalneNix.AppShell.ViewModels.Settings
 
 		private Guid? RecordedQuestionId { get; }
 
-		private bool HasExistingAnswer => RecordedQuestionId == SelectedQuestion.QuestionId;
+		private bool HasExistingAnswer => RecordedQuestionId != null && RecordedQuestionId == SelectedQuestion?.QuestionId;
 
 		#endregion
 	}

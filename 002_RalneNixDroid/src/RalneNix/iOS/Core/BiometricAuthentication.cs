@@ -124,6 +124,7 @@ namespace RalneNix.iOS.Core
                 catch (Exception e)
                 {
                     Console.WriteLine(e.Message);
+                    throw new Exception("Could not create the key for fingerprint authentication.", e);
                 }
             }
         }
@@ -201,7 +202,7 @@ namespace RalneNix.iOS.Core
             CryptoObject = CryptoObjectHelper.CreateCryptoObject();
             CancellationSignal = new AndroidX.Core.OS.CancellationSignal();
 
-            CallbackDirector callback = new CallbackDirector(TryAuthenticationSuccess, TryAuthenticationFailure);
+            CallbackDirector callback = new CallbackDirector(TryAuthenticationSuccess, TryAuthenticationFailure) { HelpCallback = Dialog.SetError };
 
             const int flags = 0;
             Handler handler = null;
@@ -256,6 +257,7 @@ namespace RalneNix.iOS.Core
         {
             private Action<FingerprintManagerCompat.AuthenticationResult> SuccessCallback;
             private Action<int, string> FailureCallback;
+            public Action<string> HelpCallback { private get; set; }
 
             public CallbackDirector(Action<FingerprintManagerCompat.AuthenticationResult> successCallback, Action<int, string> failureCallback)
             {
@@ -292,7 +294,8 @@ namespace RalneNix.iOS.Core
 
             public override void OnAuthenticationHelp(int helpMsgId, Java.Lang.ICharSequence helpString)
             {
-                FailureCallback.Invoke(helpMsgId, helpString.ToString());
+                // A hint is not a failed attempt; the sensor keeps listening.
+                HelpCallback?.Invoke(helpString.ToString());
             }
         }
 
@@ -307,6 +310,7 @@ namespace RalneNix.iOS.Core
 
         public void OnCancelCallback()
         {
+            CancellationSignal.Cancel();
             OnAuthenticationFailure(-5001, "Canceled");
         }
 

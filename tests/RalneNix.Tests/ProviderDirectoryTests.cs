@@ -87,7 +87,7 @@ namespace RalneNix.Tests
         public void FacilitySearchWithoutTheRequiredLocationMarksIt()
         {
             // Empty parts of the setting's list are skipped.
-            WebInterfaceTests.ServerSettings("service=ProviderDirectory&setting=PROVDIR3_FACILITY_REQUIRED_FIELDS&value=location%7C%7C");
+            WebInterfaceTests.ServerSettings("service=ProviderDirectory&setting=PROVDIR3_FACILITY_REQUIRED_FIELDS&value=%7Clocation%7C");
             try
             {
                 using var phone = AtSearch(facilities: true);

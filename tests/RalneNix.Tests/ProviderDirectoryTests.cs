@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using PhoneHost;
 using RalneNix.Core;
 using Xamarin.Forms;
@@ -129,6 +130,8 @@ namespace RalneNix.Tests
             try
             {
                 using var phone = AtSearch(facilities: true);
+                // A phone whose locale writes a decimal comma still sends the location as numbers.
+                phone.Run(() => CultureInfo.CurrentCulture = new CultureInfo("de-DE"));
                 phone.Execute("tap Use Current Location");
                 Show(phone, "Zip): Current location");
                 phone.Execute("tap SEARCH");

@@ -202,6 +202,11 @@ namespace RalneNix.Tests
             Assert.Contains("Chiropractic visits - Limit", phone.Screen);
             Assert.DoesNotContain("- GC", phone.Screen);
 
+            // A limit with no visits used yet (no CountMet) is listed once, as a limit.
+            Pick(phone, "Member Selector", "Jane M Doe");
+            Show(phone, "Physical therapy visits - Limit");
+            Assert.Single(Regex.Matches(phone.Screen, "Physical therapy visits"));
+
             Pick(phone, "Member Selector", "Family Member");
             Show(phone, "Deductible - Family");
             Assert.Contains("$900.00", phone.Screen);

@@ -6,6 +6,8 @@ using System.Net;
 using System.Net.Http;
 using System.Text.RegularExpressions;
 using System.Threading;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using PhoneHost;
 using RalneNix.Models;
 using Xamarin.Forms;
@@ -161,6 +163,24 @@ namespace RalneNix.Tests
 
             phone.Execute("tap COVERAGE DETAILS");
             Show(phone, "Dental | Plan: | Dental Plus | Status: | Active");
+        }
+
+        [Fact]
+        public void BenefitsWithoutTheFieldsSettingShowTheDefaultFieldsWithTheMemberId()
+        {
+            var services = JArray.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/ElviniaServer/data/appservices.json")));
+            var fields = services.SelectTokens("$[?(@.ServiceType == 'Eligibility')].Service.Settings[?(@.Name == 'ELIGIBILITY_FIELDS')].Value").Single().ToString(Formatting.None);
+            WebInterfaceTests.ServerSettings("service=Eligibility&setting=ELIGIBILITY_FIELDS&value=");
+            try
+            {
+                using var phone = Coverage(AtLogin(), "jdoe", "Benefits");
+                Show(phone, "Member ID:");
+                Assert.Contains("ELV100200301", phone.Screen);
+            }
+            finally
+            {
+                WebInterfaceTests.ServerSettings("service=Eligibility&setting=ELIGIBILITY_FIELDS&value=" + Uri.EscapeDataString(fields));
+            }
         }
 
         [Fact]

@@ -45,7 +45,7 @@ namespace RalneNix.AppShell.Benefits
                 {
                     new RowDefinition { Height = GridLength.Auto },
                     new RowDefinition { Height = 52 },
-                    new RowDefinition { Height = GridLength.Auto }
+                    new RowDefinition { Height = GridLength.Star }
                 },
                 ColumnDefinitions =
                 {

@@ -160,6 +160,8 @@ namespace RalneNix.AppShell.ViewModels.Member
             if (valuesText == string.Empty && PersonalInfoFields.Count >= 3)
             {
                 PersonalInfoFields.Insert(2, new Fields { Value = this.MemberIdentifier, Title = HxResources.MdsMemberIdLabel });
+                // The list is not observable, so a copy is assigned for the view to see the change.
+                PersonalInfoFields = PersonalInfoFields.ToList();
             }
 
             // Plan fields are resolved and filtered the same way as the personal fields.

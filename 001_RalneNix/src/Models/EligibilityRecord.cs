@@ -207,7 +207,7 @@ namespace RalneNix.Models
                 return new List<string> { "Medical" };
 
             List<string> coverageTypes = (from x in Accumulators
-                                          where !x.CountMet.HasValue || (x.CountMet == 0 && x.CountRequired == 0)
+                                          where !(x.CountMet > 0 || x.CountRequired > 0)
                                           select x.CoverageType).Distinct().ToList();
 
             if (coverageTypes.Contains("Medical", StringComparer.OrdinalIgnoreCase))

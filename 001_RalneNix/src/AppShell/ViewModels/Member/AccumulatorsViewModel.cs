@@ -180,11 +180,12 @@ namespace RalneNix.AppShell.ViewModels.Member
 			// otherwise it goes into AccumulatorGroups. Groups with no CountMet, or with both
 			// counts at 0 or missing, count as accumulators. For example, CountMet 0 with
 			// CountRequired 3 is a limit.
+			bool IsLimit(AccumulatorGroup x) => x.CountMet > 0 || x.CountRequired > 0;
 			AccumulatorGroups = accumulatorGroups
-				.Where((x) => !(x.CountMet > 0 || x.CountRequired > 0))
+				.Where((x) => !IsLimit(x))
 				.ToList();
 			LimitsGroups = accumulatorGroups
-				.Where((x) => x.CountMet > 0 || x.CountRequired > 0)
+				.Where(IsLimit)
 				.ToList();
 			
 			base.OnCurrentRecordChanged();

@@ -13,7 +13,6 @@ using AndroidX.Core.Hardware.Fingerprint;
 using AndroidX.Core.OS;
 using AndroidX.Fragment.App;
 using RalneNix.Core;
-using RalneNix.Droid;
 using RalneNix.Properties;
 using Java.Security;
 using Javax.Crypto;
@@ -25,8 +24,8 @@ using DialogFragment = AndroidX.Fragment.App.DialogFragment;
 using KeyStore = Java.Security.KeyStore;
 using View = Android.Views.View;
 
-[assembly: Dependency(typeof(RalneNix.iOS.Core.BiometricAuthentication))]
-namespace RalneNix.iOS.Core
+[assembly: Dependency(typeof(RalneNix.Droid.Core.BiometricAuthentication))]
+namespace RalneNix.Droid.Core
 {
     /// <summary>
     /// Class BiometricAuthentication.

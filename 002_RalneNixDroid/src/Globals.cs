@@ -2,6 +2,6 @@ namespace RalneNix.Droid
 {
     public class Globals
     {
-        public static Xamarin.Forms.Platform.Android.FormsAppCompatActivity MainActivty;
+        public static Xamarin.Forms.Platform.Android.FormsAppCompatActivity MainActivity;
     }
 }

@@ -10,7 +10,7 @@ namespace RalneNix.Droid
     /// <summary>
     /// The launcher activity: starts Essentials, Forms and the plug-ins' Android side (XF.Material, which
     /// also starts Rg.Plugins.Popup; FFImageLoading; ButtonCircle), publishes itself in
-    /// <see cref="Globals.MainActivty"/> (EmptyStackNavigationHandler, BiometricAuthentication) and
+    /// <see cref="Globals.MainActivity"/> (EmptyStackNavigationHandler, BiometricAuthentication) and
     /// as Forms.Context (the web-view renderers), then loads the shared app.
     /// </summary>
     [Activity(Label = "@string/app_name", Icon = "@drawable/logo", Theme = "@style/MainTheme", MainLauncher = true,
@@ -26,7 +26,7 @@ namespace RalneNix.Droid
             XF.Material.Droid.Material.Init(this, savedInstanceState);
             FFImageLoading.Forms.Platform.CachedImageRenderer.Init(enableFastRenderer: true);
             ButtonCircle.FormsPlugin.Droid.ButtonCircleRenderer.Init();
-            Globals.MainActivty = this;
+            Globals.MainActivity = this;
             LoadApplication(new App());
         }
 

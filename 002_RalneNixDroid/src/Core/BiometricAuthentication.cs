@@ -98,8 +98,7 @@ namespace RalneNix.Droid.Core
                     CreateKey();
                 }
 
-                IKey secretKey = _keystore.GetKey(KEY_NAME, null);
-                return secretKey;
+                return _keystore.GetKey(KEY_NAME, null);
             }
 
             private void CreateKey()
@@ -136,7 +135,7 @@ namespace RalneNix.Droid.Core
 
             public void Present()
             {
-                Show(Globals.MainActivty.SupportFragmentManager, "X: FingerprintDialogFragment");
+                Show(Globals.MainActivity.SupportFragmentManager, "X: FingerprintDialogFragment");
             }
 
             public override void OnCreate(Bundle savedInstanceState)
@@ -164,7 +163,7 @@ namespace RalneNix.Droid.Core
             public void SetError(string errorMessage)
             {
                 ErrorText.SetText(errorMessage, TextView.BufferType.Normal);
-                Android.Views.Animations.Animation animation = Android.Views.Animations.AnimationUtils.LoadAnimation(Globals.MainActivty.ApplicationContext, Resource.Animation.shake);
+                Android.Views.Animations.Animation animation = Android.Views.Animations.AnimationUtils.LoadAnimation(Globals.MainActivity.ApplicationContext, Resource.Animation.shake);
                 animation.Reset();
                 ErrorText.SetTextColor(Android.Graphics.Color.Red);
                 ErrorText.StartAnimation(animation);
@@ -215,7 +214,7 @@ namespace RalneNix.Droid.Core
                 try
                 {
                     byte[] plainBytes = new byte[] { 1, 2, 3, 4, 5, 6, 7, 8, 9 };
-                    byte[] encryptedBytes = result.CryptoObject.Cipher.DoFinal(plainBytes);
+                    result.CryptoObject.Cipher.DoFinal(plainBytes);
 
                     Dialog.Dismiss();
 
@@ -310,7 +309,7 @@ namespace RalneNix.Droid.Core
         public void OnCancelCallback()
         {
             CancellationSignal.Cancel();
-            OnAuthenticationFailure(-5001, "Canceled");
+            OnAuthenticationFailure((int)BiometricAuthenticationErrors.Canceled, "Canceled");
         }
 
         #endregion

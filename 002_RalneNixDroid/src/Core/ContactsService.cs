@@ -25,7 +25,7 @@ namespace RalneNix.Droid.Core
         {
             // Returns a message: error text by default, success text if the batch returns results,
             // or the exception's message.
-            var success = HxResources.Contacts_Error;
+            var message = HxResources.Contacts_Error;
             var ops = new System.Collections.Generic.List<ContentProviderOperation>();
 
             ContentProviderOperation.Builder builder = ContentProviderOperation.NewInsert(ContactsContract.RawContacts.ContentUri);
@@ -76,13 +76,13 @@ namespace RalneNix.Droid.Core
                 // Failures land in the catch, and their message is returned instead of thrown.
                 ContentProviderResult[] res = AppContext.ContentResolver.ApplyBatch(ContactsContract.Authority, ops);
                 if (res.Length != 0)
-                    success = HxResources.Contacts_SuccessfullyAdded;
+                    message = HxResources.Contacts_SuccessfullyAdded;
             }
             catch (Exception e)
             {
-                success = e.Message;
+                message = e.Message;
             }
-            return success;
+            return message;
         }
 
         protected override bool _ContactExists(PhoneContact provider)

@@ -13,7 +13,7 @@ namespace RalneNix.Droid.Core
             var intent = new Intent(Intent.ActionMain);
             intent.AddCategory(Intent.CategoryHome);
             intent.SetFlags(ActivityFlags.NewTask);
-            Globals.MainActivty.StartActivity(intent);
+            Globals.MainActivity.StartActivity(intent);
         }
     }
 }

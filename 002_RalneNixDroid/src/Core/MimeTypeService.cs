@@ -9,8 +9,7 @@ namespace RalneNix.Droid.Core
         public string GetFileExtension(string mimeType)
         {
             // Returns null for an unknown type or when no singleton exists.
-            var ext = MimeTypeMap.Singleton?.GetExtensionFromMimeType(mimeType);
-            return ext;
+            return MimeTypeMap.Singleton?.GetExtensionFromMimeType(mimeType);
         }
     }
 }

@@ -148,7 +148,7 @@ namespace RalneNix.Droid.ViewRenderers
 
                 // Links of this service type always open as a new page, whatever the current
                 // state.
-                if (serviceInfo.ServiceTypeId.ToString() == "d651780c-4e6f-4e52-80cd-19487ad000a2")
+                if (serviceInfo.ServiceTypeId.ToString() == Constants.LogoutServiceTypeId)
                 {
                     _renderer.CookieWebView.PushPage(serviceInfo);
                     return true;
@@ -184,12 +184,12 @@ namespace RalneNix.Droid.ViewRenderers
                     {
                         Android.Net.Uri uri = Android.Net.Uri.Parse(url);
                         var intent = new Intent(Intent.ActionView, uri);
-                        ((Context)(Forms.Context as MainActivity)).StartActivity(intent);
+                        (Forms.Context as MainActivity).StartActivity(intent);
 
                         // Navigated is raised here because the view never loads this URL, so
                         // OnPageFinished will not report it.
-                        var navArgs2 = new WebNavigatedEventArgs(WebNavigationEvent.NewPage, new UrlWebViewSource { Url = url }, url, WebNavigationResult.Success);
-                        _renderer.ElementController.SendNavigated(navArgs2);
+                        var navigatedArgs = new WebNavigatedEventArgs(WebNavigationEvent.NewPage, new UrlWebViewSource { Url = url }, url, WebNavigationResult.Success);
+                        _renderer.ElementController.SendNavigated(navigatedArgs);
                         return true;
                     }
 
@@ -204,19 +204,19 @@ namespace RalneNix.Droid.ViewRenderers
                             // While LoggingIn, OnPageFinished reports nothing, so the pages seen
                             // while signing in don't raise Navigated.
                             state = States.LoggingIn;
-                            var url3 = (string)App.Current.Resources["Hostname"];
+                            var hostname = (string)App.Current.Resources["Hostname"];
                             // CookieManager joins cookies with ';', while
                             // CookieContainer.SetCookies splits its header on ','; e.g. "sid=1;
                             // skey=2" becomes "sid=1, skey=2".
-                            string cookies3 = Android.Webkit.CookieManager.Instance.GetCookie(url3).Replace(';', ',');
-                            _renderer.CookieWebView.Cookies.SetCookies(new Uri(url3), cookies3);
+                            string cookieHeader = Android.Webkit.CookieManager.Instance.GetCookie(hostname).Replace(';', ',');
+                            _renderer.CookieWebView.Cookies.SetCookies(new Uri(hostname), cookieHeader);
                             _renderer.CookieWebView.TryLogin();
                             return true;
                         }
 
                         _renderer.CookieWebView.PushPage(serviceInfo);
-                        var navArgs3 = new WebNavigatedEventArgs(WebNavigationEvent.NewPage, new UrlWebViewSource { Url = url }, url, WebNavigationResult.Success);
-                        _renderer.ElementController.SendNavigated(navArgs3);
+                        var navigatedArgs = new WebNavigatedEventArgs(WebNavigationEvent.NewPage, new UrlWebViewSource { Url = url }, url, WebNavigationResult.Success);
+                        _renderer.ElementController.SendNavigated(navigatedArgs);
                         return true;
                     }
 

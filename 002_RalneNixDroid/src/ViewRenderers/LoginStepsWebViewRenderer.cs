@@ -19,7 +19,7 @@ namespace RalneNix.Droid.ViewRenderers
     {
 
         bool initialized;
-        public IWebViewController ElementController => Element as IWebViewController;
+        public IWebViewController ElementController => Element;
 
         public LoginStepsWebView LoginStepsWebView => Element as LoginStepsWebView;
 
@@ -121,9 +121,9 @@ namespace RalneNix.Droid.ViewRenderers
 
                 // Any service type other than this one ends the login and the page is not loaded.
                 // Only this type keeps loading inside the WebView.
-                if (serviceInfo.ServiceTypeId.ToString() != "50a77126-6d82-43c7-8dba-70dfc2268dcb")
+                if (serviceInfo.ServiceTypeId.ToString() != Constants.LoginServiceTypeId)
                 {
-                    (_renderer.LoginStepsWebView).FinishLogin();
+                    _renderer.LoginStepsWebView.FinishLogin();
                     return true;
                 }
                 else

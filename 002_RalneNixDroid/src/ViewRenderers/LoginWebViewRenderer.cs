@@ -113,7 +113,7 @@ namespace RalneNix.Droid.ViewRenderers
                 {
                     Android.Net.Uri uri = Android.Net.Uri.Parse(url);
                     var intent = new Intent(Intent.ActionView, uri);
-                    ((Context)(Forms.Context as MainActivity)).StartActivity(intent);
+                    (Forms.Context as MainActivity).StartActivity(intent);
                     return true;
                 }
 
@@ -157,9 +157,9 @@ namespace RalneNix.Droid.ViewRenderers
 
             private string GetCookieValue(string key)
             {
-                var strCookie = Android.Webkit.CookieManager.Instance;
+                var cookieManager = Android.Webkit.CookieManager.Instance;
                 var hostname = (string)App.Current.Resources["Hostname"];
-                var cookies = strCookie.GetCookie(hostname);
+                var cookies = cookieManager.GetCookie(hostname);
 
                 if (cookies == null) { return null; }
 
@@ -195,7 +195,7 @@ namespace RalneNix.Droid.ViewRenderers
         /// </summary>
         class DelayedLoadingScreenInterface : Java.Lang.Object
         {
-            const string JavascriptFunctionName = "HxLoadingScreenInterface";
+            const string JavascriptInterfaceName = "HxLoadingScreenInterface";
             readonly LoginWebViewRenderer _renderer;
             public Action Callback { private get; set; }
             /// <summary>
@@ -205,16 +205,16 @@ namespace RalneNix.Droid.ViewRenderers
             public int LoadScreenDelayMilliseconds = 250;
             string InjectScript => $@"
                         window.setTimeout(function(){{
-                            {JavascriptFunctionName}.PageLoadComplete();
+                            {JavascriptInterfaceName}.PageLoadComplete();
                         }},{LoadScreenDelayMilliseconds});
                     ";
 
             public DelayedLoadingScreenInterface(LoginWebViewRenderer renderer)
             {
                 _renderer = renderer ?? throw new ArgumentNullException(nameof(renderer));
-                // The object is exposed to the page under JavascriptFunctionName, which the
+                // The object is exposed to the page under JavascriptInterfaceName, which the
                 // injected script calls by that name.
-                renderer.Control.AddJavascriptInterface(this, JavascriptFunctionName);
+                renderer.Control.AddJavascriptInterface(this, JavascriptInterfaceName);
             }
 
             [Export]

@@ -82,8 +82,8 @@ namespace RalneNix.Api
         Task<LoginResult> IElviniaApi.Login(LoginRequest loginInfo, PublicServiceQueryParams publicServiceQueryParams)
             => Send<Task<LoginResult>>(nameof(IElviniaApi.Login), new[] { typeof(LoginRequest), typeof(PublicServiceQueryParams) }, loginInfo, publicServiceQueryParams);
 
-        Task IElviniaApi.SendCode(SendCodeRequest loginInfo, PublicServiceQueryParams publicServiceQueryParams)
-            => Send<Task>(nameof(IElviniaApi.SendCode), new[] { typeof(SendCodeRequest), typeof(PublicServiceQueryParams) }, loginInfo, publicServiceQueryParams);
+        Task IElviniaApi.SendCode(SendCodeRequest sendCodeRequest, PublicServiceQueryParams publicServiceQueryParams)
+            => Send<Task>(nameof(IElviniaApi.SendCode), new[] { typeof(SendCodeRequest), typeof(PublicServiceQueryParams) }, sendCodeRequest, publicServiceQueryParams);
 
         Task IElviniaApi.Logout(AuthQueryParams authQueryParams)
             => Send<Task>(nameof(IElviniaApi.Logout), new[] { typeof(AuthQueryParams) }, authQueryParams);
@@ -255,12 +255,8 @@ namespace RalneNix.Api
         Task<FlexAccount> IElviniaApi.GetFlexAccount(AuthQueryParams authQueryParams, FlexAccountLookup flexAccountLookup)
             => Send<Task<FlexAccount>>(nameof(IElviniaApi.GetFlexAccount), new[] { typeof(AuthQueryParams), typeof(FlexAccountLookup) }, authQueryParams, flexAccountLookup);
 
-        /// <summary>
-        /// The argument name differs from what it holds, but only its position and type matter for
-        /// the lookup.
-        /// </summary>
-        Task<Authenticate2FAConfigureResponse> IElviniaApi.SetTwoFactorConfig(AuthQueryParams authQueryParams, Authenticate2FAConfigureRequest flexAccountLookup)
-            => Send<Task<Authenticate2FAConfigureResponse>>(nameof(IElviniaApi.SetTwoFactorConfig), new[] { typeof(AuthQueryParams), typeof(Authenticate2FAConfigureRequest) }, authQueryParams, flexAccountLookup);
+        Task<Authenticate2FAConfigureResponse> IElviniaApi.SetTwoFactorConfig(AuthQueryParams authQueryParams, Authenticate2FAConfigureRequest configureRequest)
+            => Send<Task<Authenticate2FAConfigureResponse>>(nameof(IElviniaApi.SetTwoFactorConfig), new[] { typeof(AuthQueryParams), typeof(Authenticate2FAConfigureRequest) }, authQueryParams, configureRequest);
 
         Task<Authenticate2FAConfigureResponse> IElviniaApi.VerifyTwoFactor(AuthQueryParams authQueryParams, Authenticate2FAConfigureVerifyRequest verifyRequest)
             => Send<Task<Authenticate2FAConfigureResponse>>(nameof(IElviniaApi.VerifyTwoFactor), new[] { typeof(AuthQueryParams), typeof(Authenticate2FAConfigureVerifyRequest) }, authQueryParams, verifyRequest);

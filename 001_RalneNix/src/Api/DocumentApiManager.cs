@@ -15,7 +15,7 @@ namespace RalneNix.Api
 
         }
 
-        public DocumentApiManager(ApiManagerConnectionInfo connectionInfo, Action<HttpRequestException> exceptionCallBack = null) : base(connectionInfo, exceptionCallBack)
+        public DocumentApiManager(ApiManagerConnectionInfo connectionInfo, Action<HttpRequestException> exceptionCallback = null) : base(connectionInfo, exceptionCallback)
         {
 
         }

@@ -65,7 +65,7 @@ namespace RalneNix.Api
         /// shows up only as an exception from Refit.
         /// </summary>
         [Post("/Public/Login/SendCode")]
-        Task SendCode([Body] SendCodeRequest loginInfo, [AliasAs("$")] PublicServiceQueryParams publicServiceQueryParams);
+        Task SendCode([Body] SendCodeRequest sendCodeRequest, [AliasAs("$")] PublicServiceQueryParams publicServiceQueryParams);
 
         /// <summary>
         /// Logout needs the current auth parameters. Call it before the session values are cleared,
@@ -277,7 +277,7 @@ namespace RalneNix.Api
         /// Callers read the same shape from either step.
         /// </summary>
         [Post("/Protected/Entmobs/Login/SetTwoFactorConfig/")]
-        Task<Authenticate2FAConfigureResponse> SetTwoFactorConfig([AliasAs("$")] AuthQueryParams authQueryParams, Authenticate2FAConfigureRequest flexAccountLookup);
+        Task<Authenticate2FAConfigureResponse> SetTwoFactorConfig([AliasAs("$")] AuthQueryParams authQueryParams, Authenticate2FAConfigureRequest configureRequest);
 
         [Post("/Protected/Entmobs/Login/VerifyTwoFactor/")]
         Task<Authenticate2FAConfigureResponse> VerifyTwoFactor([AliasAs("$")] AuthQueryParams authQueryParams, Authenticate2FAConfigureVerifyRequest verifyRequest);

@@ -79,7 +79,7 @@ namespace RalneNix.Api
         /// the configuration of the backend.
         /// </summary>
         [Post("/API/SessionV1/JSON/SendCode")]
-        Task SendCode([Body] SendCodeRequest loginInfo, PublicServiceQueryParams publicServiceQueryParams);
+        Task SendCode([Body] SendCodeRequest sendCodeRequest, PublicServiceQueryParams publicServiceQueryParams);
 
         /// <summary>
         /// Logs out a user current user from the Elvinia API platform.
@@ -539,9 +539,9 @@ namespace RalneNix.Api
         /// number.
         /// </summary>
         /// <returns>The two factor config.</returns>
-        /// <param name="flexAccountLookup">Flex account lookup.</param>
+        /// <param name="configureRequest">The two-factor setup request.</param>
         [Post("/API/SessionV1/JSON/SetTwoFactorConfig")]
-        Task<Authenticate2FAConfigureResponse> SetTwoFactorConfig(AuthQueryParams authQueryParams, [Body] Authenticate2FAConfigureRequest flexAccountLookup);
+        Task<Authenticate2FAConfigureResponse> SetTwoFactorConfig(AuthQueryParams authQueryParams, [Body] Authenticate2FAConfigureRequest configureRequest);
 
         /// <summary>
         /// Performs a variant of MFA authentication where the user must confirm an authentication

@@ -20,8 +20,8 @@ namespace RalneNix.Api
             : this(HxContext.Current.ApiManagerConnectionInfo, exceptionCallback)
         { }
 
-        public MobileConfigApiManager(ApiManagerConnectionInfo connectionInfo, Action<HttpRequestException> exceptionCallBack = null) 
-            : base(connectionInfo, exceptionCallBack)
+        public MobileConfigApiManager(ApiManagerConnectionInfo connectionInfo, Action<HttpRequestException> exceptionCallback = null) 
+            : base(connectionInfo, exceptionCallback)
         { }
 
         public async Task<IList<MobileConfigSetting>> GetAppRuntimeSettings()

@@ -58,8 +58,8 @@ namespace RalneNix.Api
                 var queryParams = new AuthQueryParams(ConnectionInfo, serviceId, HxContext.Current);
                 // The two-letter UI language, for example "en" or "es", selects the localized
                 // service list.
-                string culture = CultureInfo.CurrentUICulture.TwoLetterISOLanguageName;
-                return await GetPrivateApiClient().GetAppServices(culture, queryParams);
+                string languageCode = CultureInfo.CurrentUICulture.TwoLetterISOLanguageName;
+                return await GetPrivateApiClient().GetAppServices(languageCode, queryParams);
             }
             catch (Exception e)
             {

@@ -38,11 +38,11 @@ namespace RalneNix.Api
         {
             try
             {
-                var request = new AuthQueryParams(ConnectionInfo,
+                var queryParams = new AuthQueryParams(ConnectionInfo,
                                                          serviceId,
                                                          HxContext.Current);
 
-                return await GetPrivateApiClient().GetUser(request);
+                return await GetPrivateApiClient().GetUser(queryParams);
             }
             catch (Exception exception)
             {
@@ -63,11 +63,11 @@ namespace RalneNix.Api
             {
                 // Unlike GetUserAsync, this call always targets the Home service id from the
                 // current context.
-                var request = new AuthQueryParams(ConnectionInfo,
+                var queryParams = new AuthQueryParams(ConnectionInfo,
                                                         HxContext.Current.SystemServices.Home.ServiceId,
                                                         HxContext.Current);
 
-                return await GetPrivateApiClient().RetrieveUserProfiles(request);
+                return await GetPrivateApiClient().RetrieveUserProfiles(queryParams);
             }
             catch (Exception exception)
             {
@@ -85,11 +85,11 @@ namespace RalneNix.Api
         {
             try
             {
-                var apiRequest = new AuthQueryParams(ConnectionInfo,
+                var queryParams = new AuthQueryParams(ConnectionInfo,
                                                            HxContext.Current.SystemServices.Home.ServiceId,
                                                            HxContext.Current);
 
-                return await GetPrivateApiClient().ChangeUserProfile(request, apiRequest);
+                return await GetPrivateApiClient().ChangeUserProfile(request, queryParams);
             }
             catch (Exception exception)
             {
@@ -103,11 +103,11 @@ namespace RalneNix.Api
         {
             try
             {
-                var request = new AuthQueryParams(ConnectionInfo,
+                var queryParams = new AuthQueryParams(ConnectionInfo,
                                                         HxContext.Current.SystemServices.Home.ServiceId,
                                                         HxContext.Current);
 
-                return await GetPrivateApiClient().RetrieveResponsibleParty(request);
+                return await GetPrivateApiClient().RetrieveResponsibleParty(queryParams);
             }
             catch (Exception exception)
             {
@@ -125,11 +125,11 @@ namespace RalneNix.Api
         {
             try
             {
-                var apiRequest = new AuthQueryParams(ConnectionInfo,
+                var queryParams = new AuthQueryParams(ConnectionInfo,
                                                            HxContext.Current.SystemServices.Home.ServiceId,
                                                            HxContext.Current);
 
-                await GetPrivateApiClient().ChangeResponsibleParty(request, apiRequest);
+                await GetPrivateApiClient().ChangeResponsibleParty(request, queryParams);
             }
             catch (Exception exception)
             {

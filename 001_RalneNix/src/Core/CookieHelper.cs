@@ -27,11 +27,11 @@ namespace RalneNix.Core
         /// </summary>
         public static void AddCustomCookies(ref CookieCollection cookies)
         {
-            var apiManagerInfo = HxContext.Current.ApiManagerConnectionInfo;
+            var connectionInfo = HxContext.Current.ApiManagerConnectionInfo;
 
-            if (apiManagerInfo != null && apiManagerInfo.LoginResult != null && apiManagerInfo.LoginResult.CustomCookies != null)
+            if (connectionInfo != null && connectionInfo.LoginResult != null && connectionInfo.LoginResult.CustomCookies != null)
             {
-                apiManagerInfo.LoginResult.CustomCookies.ForEach(cookies.Add);
+                connectionInfo.LoginResult.CustomCookies.ForEach(cookies.Add);
             }
 
         }

@@ -10,14 +10,14 @@ namespace RalneNix.Core
         #region Public Methods
         public static String UrlBuilder(string relativeUrl, ServiceInfo serviceInfo)
         {
-            string BC = (string)Application.Current.Resources["SiteId"];
+            string siteId = (string)Application.Current.Resources["SiteId"];
             string serviceId = serviceInfo.ServiceId.ToString();
-            string Pathname = ((string)Application.Current.Resources["Hostname"] + "/" + relativeUrl);
+            string absoluteUrl = ((string)Application.Current.Resources["Hostname"] + "/" + relativeUrl);
             StringBuilder url = new StringBuilder();
 
 
-            url.Append(Pathname);
-            url.Append(FormatQSIfValid(url.ToString(), "bc", BC));
+            url.Append(absoluteUrl);
+            url.Append(FormatQSIfValid(url.ToString(), "bc", siteId));
             url.Append(FormatQSIfValid(url.ToString(), "serviceid", serviceId));
             // Each step passes the URL built so far, so the first added parameter gets "?" and
             // later ones "&". Example: "host/path" becomes "host/path?bc=X&serviceid=5&scidx=0".

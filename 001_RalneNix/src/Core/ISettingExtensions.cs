@@ -20,10 +20,9 @@ namespace RalneNix.Core
                 return null;
             }
 
-            bool value;
             // Boolean.TryParse accepts only "true" or "false", ignoring case and surrounding
             // spaces; "1", "yes" or a null value give null rather than false.
-            if (!Boolean.TryParse(setting.Value, out value))
+            if (!Boolean.TryParse(setting.Value, out bool value))
             {
                 return null;
             }
@@ -56,8 +55,7 @@ namespace RalneNix.Core
                 return null;
             }
 
-            Guid value;
-            if (!Guid.TryParse(setting.Value, out value))
+            if (!Guid.TryParse(setting.Value, out Guid value))
             {
                 return null;
             }

@@ -37,7 +37,7 @@ namespace RalneNix.Effects
         /// The resolved name is EffectNamespace plus the class name; platform registrations must
         /// match it exactly.
         /// </summary>
-        public RoundCornersEffect() : base("com.elvinia.mobile.effects.RoundCornersEffect")
+        public RoundCornersEffect() : base(EffectNamespace + "." + nameof(RoundCornersEffect))
         {
 
         }

@@ -9,7 +9,7 @@ namespace RalneNix.Effects
         /// <summary>
         /// The resolved name must match the platform effect registered under this group and name.
         /// </summary>
-        public UnderlineEffect() : base("com.elvinia.mobile.effects.UnderlineEffect")
+        public UnderlineEffect() : base(EffectNamespace + "." + nameof(UnderlineEffect))
         {
 
         }

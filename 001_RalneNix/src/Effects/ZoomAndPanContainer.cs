@@ -13,7 +13,7 @@ namespace RalneNix.Effects
     {
         double currentScale = 1;
         double startScale = 1;
-        double x, y;
+        double panX, panY;
         double xOffset, yOffset;
         /// <summary>
         /// Set by each pinch update so that the next pan update is skipped once, keeping a pinch
@@ -112,14 +112,14 @@ namespace RalneNix.Effects
             {
                 case GestureStatus.Running:
                     // Translate by the total pan distance.
-                    Content.TranslationX = x + e.TotalX;
-                    Content.TranslationY = y + e.TotalY;
+                    Content.TranslationX = panX + e.TotalX;
+                    Content.TranslationY = panY + e.TotalY;
                     break;
 
                 case GestureStatus.Completed:
                     // Store the translation applied during the pan
-                    x = Content.TranslationX;
-                    y = Content.TranslationY;
+                    panX = Content.TranslationX;
+                    panY = Content.TranslationY;
                     break;
             }
         }

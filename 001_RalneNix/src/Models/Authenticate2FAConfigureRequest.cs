@@ -33,6 +33,6 @@ namespace RalneNix.Models
         /// The fixed two factor text.
         /// </value>
         [Newtonsoft.Json.JsonProperty("fixedtwoFactorText")]
-        public string FixedtwoFactorText { get; set; }
+        public string FixedTwoFactorText { get; set; }
     }
 }

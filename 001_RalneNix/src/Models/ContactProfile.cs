@@ -26,19 +26,19 @@ namespace RalneNix.Models
             {
                 // Address1 always starts the text, even when empty; Address2 and Address3 are
                 // added only when they have visible text.
-                string add = Address1 + "\r\n";
+                string address = Address1 + "\r\n";
 
                 if (!string.IsNullOrWhiteSpace(Address2))
-                    add += Address2 + "\r\n";
+                    address += Address2 + "\r\n";
 
                 if (!string.IsNullOrWhiteSpace(Address3))
-                    add += Address3 + "\r\n";
+                    address += Address3 + "\r\n";
 
                 // A blank line sits before the city line, e.g. "1 Main St\r\n\r\nAustin, TX
                 // 78701".
-                add += "\r\n" + City + ", " +
+                address += "\r\n" + City + ", " +
                         State + " " + ZipCode;
-                return add;
+                return address;
             }
         }
         public bool EmailContactPermission { get; set; }

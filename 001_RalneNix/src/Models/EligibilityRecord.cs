@@ -98,14 +98,14 @@ namespace RalneNix.Models
             get {
                 // Same layout as the contact address: street line, optional second line, a blank
                 // line, then "City, State Zip".
-                String add = Address + "\r\n";
+                String fullAddress = Address + "\r\n";
 
                 if (!string.IsNullOrWhiteSpace(Addr2))
-                    add += Addr2 + "\r\n";
+                    fullAddress += Addr2 + "\r\n";
 
-                add += "\r\n" + City + ", " +
+                fullAddress += "\r\n" + City + ", " +
                         State + " " + Zip;
-                return add;
+                return fullAddress;
             }
         }
         [JsonConverter(typeof(IgnoreTimezoneJsonConverter))]
@@ -141,20 +141,20 @@ namespace RalneNix.Models
         public List<Accumulator> Accumulators { get; set; }
 
         /// <summary>
-        /// Empty or null filters mean "any"; planYear int.MinValue (Accumulator.AllPlanYear) means
+        /// Empty or null filters mean "any"; planYear Accumulator.AllPlanYear means
         /// all years. The "GC" type is kept out here and shown through GapsInCare instead.
         /// </summary>
-        public List<AccumulatorGroup> GetFilteredAccumulatorGroups(string coverageType, string specificType, string networkType, int planYear = int.MinValue) {
+        public List<AccumulatorGroup> GetFilteredAccumulatorGroups(string coverageType, string specificType, string networkType, int planYear = Accumulator.AllPlanYear) {
             if (Accumulators == null || Accumulators.Count == 0)
                 return new List<AccumulatorGroup>();
 
-            if (specificType == "GC")
+            if (specificType == GapInCare.GapsInCareSpecificType)
                 return new List<AccumulatorGroup>();
 
             // Newest DateRange and ModDateTime come first so FirstOrDefault in each group takes
             // the latest row per network. DateRange sorts as a string.
             return (from x in Accumulators
-                   where x.SpecificType != "GC" && (planYear == int.MinValue || planYear == x.PlanYear) &&
+                   where x.SpecificType != GapInCare.GapsInCareSpecificType && (planYear == Accumulator.AllPlanYear || planYear == x.PlanYear) &&
                          (string.IsNullOrEmpty(coverageType) || x.CoverageType == coverageType) &&
                          (string.IsNullOrEmpty(specificType) || x.SpecificType == specificType) &&
                          (string.IsNullOrEmpty(networkType) || x.InNetworkDisplay == networkType)
@@ -170,10 +170,10 @@ namespace RalneNix.Models
                        NoNetwork = accumulatorsByYear.FirstOrDefault(y => y.IndividualAccum.HasValue && y.IndividualAccum.Value != IsFamily && y.InNetwork == Accumulator.NO_NETWORK_CODE),
                        CountMet = accumulatorsByYear.Key.CountMet,
                        CountRequired = accumulatorsByYear.Key.CountRequired
-                   } into group1
-                   where group1.InNetwork != null || group1.OutOfNetwork != null || group1.OutOfArea != null || group1.NoNetwork != null
-                   orderby group1.PlanYear descending, group1.Name
-                   select group1).ToList();
+                   } into accumulatorGroup
+                   where accumulatorGroup.InNetwork != null || accumulatorGroup.OutOfNetwork != null || accumulatorGroup.OutOfArea != null || accumulatorGroup.NoNetwork != null
+                   orderby accumulatorGroup.PlanYear descending, accumulatorGroup.Name
+                   select accumulatorGroup).ToList();
         }
 
         /// <summary>
@@ -186,7 +186,7 @@ namespace RalneNix.Models
                     return new List<GapInCare>();
 
                 return (from x in Accumulators
-                        where x.SpecificType == "GC"
+                        where x.SpecificType == GapInCare.GapsInCareSpecificType
                         select new GapInCare {
                             Title = x.Name,
                             Description = x.AccumDesc,

@@ -12,7 +12,7 @@ public static class EnumHelper
         // GetField is null for a value that is not a named member (for example combined flags), so
         // the next line would throw.
         var fieldInfo = value.GetType().GetField(value.ToString());
-        var attribution = fieldInfo.GetCustomAttributes(typeof(System.ComponentModel.DescriptionAttribute), false);
-        return attribution.Length > 0 ? ((System.ComponentModel.DescriptionAttribute)attribution[0]).Description : value.ToString();
+        var attributes = fieldInfo.GetCustomAttributes(typeof(System.ComponentModel.DescriptionAttribute), false);
+        return attributes.Length > 0 ? ((System.ComponentModel.DescriptionAttribute)attributes[0]).Description : value.ToString();
     }
 }

@@ -49,15 +49,15 @@ public class GapInCare
             // the unknown status text.
             switch (StatusCode)
             {
-                case "Overdue":
+                case GapStatuses.Overdue:
                     return HxResources.GapsInCareOverdueStatus;
-                case "DueSoon":
+                case GapStatuses.DueSoon:
                     return HxResources.GapsInCareDueSoonStatus;
-                case "Needed":
+                case GapStatuses.Needed:
                     return HxResources.GapsInCareNeededStatus;
-                case "Complete":
+                case GapStatuses.Complete:
                     return HxResources.GapsInCareCompleteStatus;
-                case "Completed":
+                case GapStatuses.Completed:
                     return HxResources.GapsInCareCompletedStatus;
                 default:
                     return HxResources.GapsInCareUnknownStatus;

@@ -12,7 +12,7 @@ public class MobileService
     /// <summary>
     /// Empty service: Guid.Empty and null settings.
     /// </summary>
-    public MobileService() : this(Guid.Empty, null as List<Setting>)
+    public MobileService() : this(Guid.Empty, null)
     {
     }
 

@@ -72,13 +72,13 @@ public class SearchRequestBase
             {
                 //Clear the list
                 searchModifierList.Clear();
-                string[] _splitSearchModifierList = value.Split('|');
-                foreach (string modifier in _splitSearchModifierList)
+                string[] modifiers = value.Split('|');
+                foreach (string modifier in modifiers)
                 {
                     // Each part needs a colon: without one, index 1 throws. Text after a second
                     // colon is dropped, and a repeated key throws.
-                    var _takeModifier = modifier.Split(':');
-                    searchModifierList.Add(_takeModifier[0], _takeModifier[1]);
+                    var keyAndValue = modifier.Split(':');
+                    searchModifierList.Add(keyAndValue[0], keyAndValue[1]);
                 }
             }
         }

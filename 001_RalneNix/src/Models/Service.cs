@@ -24,7 +24,6 @@ public class Service
     /// </summary>
     public string? GetMemberIdentifierSetting()
     {
-        var setting = Settings?.Find(x => x.Name == "MEMBER_IDENTIFIER");
-        return setting?.Value;
+        return Settings?.Find(x => x.Name == "MEMBER_IDENTIFIER")?.Value;
     }
 }

@@ -47,8 +47,7 @@ public class UserPersonaDetail
     {
         try
         {
-            UserPersonaEligibility eligibility = JsonConvert.DeserializeObject<UserPersonaEligibility>(_gdValue);
-            return eligibility;
+            return JsonConvert.DeserializeObject<UserPersonaEligibility>(_gdValue);
         }
         catch (Exception)
         {

@@ -177,8 +177,8 @@ namespace RalneNix.Pages
 
         async void BiometricAuthenticationFailure(int code, string message)
         {
-            // Failure code -5001 ends without an alert or analytics event.
-            if (code == -5001) return;
+            // The cancel code ends without an alert or analytics event.
+            if (code == (int)BiometricAuthenticationErrors.Canceled) return;
 
             await DisplayAlert(HxResources.LoginFailedAlertTextTitle, message, HxResources.OkText);
             Analytics.TrackEvent("Login.Biometric.Failure");

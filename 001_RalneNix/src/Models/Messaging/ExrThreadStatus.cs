@@ -5,9 +5,9 @@ namespace RalneNix.Models.Messaging
     /// </summary>
     public class ExrThreadStatus
     {
-        public ExrThreadStatus(ThreadStatus exrThreadStatus, string customStatusText = null)
+        public ExrThreadStatus(ThreadStatus statusId, string customStatusText = null)
         {
-            this._statusId = exrThreadStatus;
+            this._statusId = statusId;
             this._customStatusText = customStatusText;
         }
 

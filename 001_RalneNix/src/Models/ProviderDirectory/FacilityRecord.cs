@@ -52,8 +52,8 @@ namespace RalneNix.Models.ProviderDirectory
         {
             get
             {
-                var newLineChar = EnableExportFormatting ? ", " : "<br />";
-                return string.Format("{0}{1}{2}", FacilityName, string.IsNullOrEmpty(FullAddress) ? "" : newLineChar + FullAddress, string.IsNullOrEmpty(Phone1) ? "" : newLineChar + Phone1);
+                var separator = EnableExportFormatting ? ", " : "<br />";
+                return string.Format("{0}{1}{2}", FacilityName, string.IsNullOrEmpty(FullAddress) ? "" : separator + FullAddress, string.IsNullOrEmpty(Phone1) ? "" : separator + Phone1);
             }
             // The setter discards values so JSON holding Location can still be deserialized.
             set

@@ -21,18 +21,16 @@ namespace RalneNix.Models.RoutingCards
             JObject jsonObject = JObject.Load(reader);
 
             // Read Routing Card Type
-            RoutingCardTypes typeEnumCon;
             // A missing "Type" property throws a NullReferenceException here, and an unknown name
             // throws the generic exception. Enum.TryParse also accepts numeric strings.
-            if (!Enum.TryParse(jsonObject["Type"].ToString(), out typeEnumCon))
+            if (!Enum.TryParse(jsonObject["Type"].ToString(), out RoutingCardTypes cardType))
             {
                 throw new Exception("Error parsing Routing Card Type");
             }
 
             // Initialize by type using factory
-            RoutingCard card;
             // The instance serves only to supply the concrete type for deserializing.
-            card = RoutingCardFactory.Get(typeEnumCon);
+            RoutingCard card = RoutingCardFactory.Get(cardType);
 
             // Map JSON to Object
             return JsonConvert.DeserializeObject(jsonObject.ToString(), card.GetType());

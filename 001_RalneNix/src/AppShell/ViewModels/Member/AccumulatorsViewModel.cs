@@ -106,7 +106,7 @@ namespace RalneNix.AppShell.ViewModels.Member
 		/// </summary>
 		private static IDictionary<string, int> PlanYearPairs { get; } = new Dictionary<string, int>
 		{
-			{ "All", int.MinValue },
+			{ "All", Accumulator.AllPlanYear },
 			{ $"{Accumulator.CurrentPlanYear}", Accumulator.CurrentPlanYear },
 			{ $"{Accumulator.PriorPlanYear}", Accumulator.PriorPlanYear }
 		};

@@ -65,16 +65,16 @@ namespace RalneNix.AppShell.Behaviors
                         break;
                     }
 
-                    string input = InputMask[i].ToString();
+                    string maskChar = InputMask[i].ToString();
 
-                    if (input == "#")
+                    if (maskChar == "#")
                     {
                         continue;
                     }
 
                     // Inserting each mask literal at its own index keeps the string aligned with
                     // the mask, so "5551234567" becomes "(555) 123-4567".
-                    digitsOnlyText = digitsOnlyText.Insert(i, input);
+                    digitsOnlyText = digitsOnlyText.Insert(i, maskChar);
                     text = digitsOnlyText;
                 }
 

@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using RalneNix.AppShell.Helpers;
 using RalneNix.AppShell.ViewModels.Member;
 using RalneNix.Models;
+using RalneNix.AppShell.Navigation;
 using RalneNix.Models.Claims;
 using Microsoft.AppCenter.Analytics;
 using Newtonsoft.Json;
@@ -12,7 +13,7 @@ using Xamarin.Forms.Xaml;
 namespace RalneNix.AppShell.Claims
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [QueryProperty(nameof(qpClaimDetail), "claimdetail")]
+    [QueryProperty(nameof(qpClaimDetail), Routes.ClaimDetailParam)]
     public partial class ClaimsDetailPage : BaseShellPage
     {
         public string qpClaimDetail

@@ -7,32 +7,33 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Microsoft.AppCenter.Analytics;
 using Newtonsoft.Json;
+using RalneNix.AppShell.Navigation;
 
 namespace RalneNix.AppShell.Claims
 {
-    [QueryProperty(nameof(qpClaimDetail), "claimdetail")]
+    [QueryProperty(nameof(qpClaimDetail), Routes.ClaimDetailParam)]
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ClaimsLinesPage : BaseShellPage
     {
-        private string qpClaim;
+        private string _qpClaimDetail;
 
         public string qpClaimDetail
         {
             get
             {
-                return qpClaim;
+                return _qpClaimDetail;
             }
 
             set
             {
                 // An identical value raises no PropertyChanged, so repeating the same navigation
                 // leaves the page unchanged.
-                if (string.Equals(qpClaim, value, StringComparison.Ordinal))
+                if (string.Equals(_qpClaimDetail, value, StringComparison.Ordinal))
                 {
                     return;
                 }
 
-                qpClaim = value;
+                _qpClaimDetail = value;
                 OnPropertyChanged();
             }
         }
@@ -50,8 +51,7 @@ namespace RalneNix.AppShell.Claims
         {
             // Shell hands the claim over as URL-encoded JSON in the "claimdetail" query value, so
             // it is unescaped before deserializing.
-            var aClaim = JsonConvert.DeserializeObject<ClaimHeader>(Uri.UnescapeDataString(qpClaimDetail));
-            viewModel.Claim = aClaim;
+            viewModel.Claim = JsonConvert.DeserializeObject<ClaimHeader>(Uri.UnescapeDataString(qpClaimDetail));
 
             Analytics.TrackEvent("Claims.Lines.Viewed", viewModel.Claim.AnalyticsProperties);
 

@@ -8,11 +8,12 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using RalneNix.Models;
 using Microsoft.AppCenter.Analytics;
+using RalneNix.AppShell.Navigation;
 
 namespace RalneNix.AppShell.Flex
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [QueryProperty(nameof(qpFlexAccount), "flexdetail")]
+    [QueryProperty(nameof(qpFlexAccount), Routes.FlexDetailParam)]
     public partial class FlexDetailPage : BaseShellPage
     {
         private string _qpFlexAccount;
@@ -44,10 +45,9 @@ namespace RalneNix.AppShell.Flex
         }
         protected override Task LoadDataAsync()
         {
-            FlexAccount flexAccount;
             // The "flexdetail" query value arrives URI-escaped, so it is unescaped before being
             // parsed as FlexAccount JSON.
-            flexAccount = JsonConvert.DeserializeObject<FlexAccount>(Uri.UnescapeDataString(qpFlexAccount));
+            var flexAccount = JsonConvert.DeserializeObject<FlexAccount>(Uri.UnescapeDataString(qpFlexAccount));
             Analytics.TrackEvent("Flex.Detail.Viewed", flexAccount.AnalyticsProperties);
 
             BindingContext = new FlexDetailViewModel(flexService, flexAccount);

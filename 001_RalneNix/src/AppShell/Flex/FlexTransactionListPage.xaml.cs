@@ -1,6 +1,7 @@
 using RalneNix.AppShell.ViewModels.Member;
 using RalneNix.Models.Flex;
 using Microsoft.AppCenter.Analytics;
+using RalneNix.AppShell.Navigation;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -11,7 +12,7 @@ using Xamarin.Forms.Xaml;
 namespace RalneNix.AppShell.Flex
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [QueryProperty(nameof(qpFlexTransactions), "flextransactions")]
+    [QueryProperty(nameof(qpFlexTransactions), Routes.FlexTransactionsParam)]
     public partial class FlexTransactionListPage : BaseShellPage
     {
         private string flexTransactions;

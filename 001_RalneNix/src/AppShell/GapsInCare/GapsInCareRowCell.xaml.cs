@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using RalneNix.Properties;
+using RalneNix.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -26,20 +27,20 @@ namespace RalneNix.AppShell.GapsInCare
             var statusValue = value?.ToString();
             // A null or blank code shows grey, like an unknown one.
             if (string.IsNullOrWhiteSpace(statusValue))
-                return WarningGlyph;
+                return WarningColor;
 
             switch (value)
             {
-                case "DueSoon":
-                case "Needed":
-                    return WarningGlyph;
-                case "Overdue":
-                    return ErrorGlyph;
-                case "Complete":
-                case "Completed":
-                    return CheckGlyph;
+                case GapInCare.GapStatuses.DueSoon:
+                case GapInCare.GapStatuses.Needed:
+                    return WarningColor;
+                case GapInCare.GapStatuses.Overdue:
+                    return ErrorColor;
+                case GapInCare.GapStatuses.Complete:
+                case GapInCare.GapStatuses.Completed:
+                    return SuccessColor;
                 default:
-                    return WarningGlyph;
+                    return WarningColor;
             }
         }
 
@@ -49,8 +50,8 @@ namespace RalneNix.AppShell.GapsInCare
             throw new NotImplementedException("This is not an expected conversion");
         }
 
-        private const string ErrorGlyph = "#E10B30";
-        private const string WarningGlyph = "#666666";
-        private const string CheckGlyph = "#138568";
+        private const string ErrorColor = "#E10B30";
+        private const string WarningColor = "#666666";
+        private const string SuccessColor = "#138568";
     }
 }

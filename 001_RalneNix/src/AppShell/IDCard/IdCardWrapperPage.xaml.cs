@@ -56,13 +56,13 @@ namespace RalneNix.AppShell.IDCard
 
             // A missing setting yields null, so IsElviniaCard is false and the server-rendered card
             // is shown.
-            var IdCardType = Models.Setting.GetStringOrNull (idCardService.Settings, "GD_ID_CARD_TYPE");
+            var idCardType = Models.Setting.GetStringOrNull (idCardService.Settings, "GD_ID_CARD_TYPE");
 
             ViewModel = new IdCardWrapperViewModel
             {
                 IdCardService = idCardService,
                 EligibilityApiManager = ApiManager.Eligibility,
-                IsElviniaCard = IdCardType?.ToLower () == "",
+                IsElviniaCard = idCardType?.ToLower () == "",
                 EligibilityServiceId = ServiceHelper.EligServiceId.Value,
             };
             BindingContext = ViewModel;

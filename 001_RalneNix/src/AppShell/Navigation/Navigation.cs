@@ -178,11 +178,11 @@ namespace RalneNix.AppShell.Navigation
 			
 			uriToStandardize = uriToStandardize.TrimStart('/');
 
-			var toReturn = uriToStandardize.LastIndexOf("main/", StringComparison.Ordinal);
+			var mainIndex = uriToStandardize.LastIndexOf("main/", StringComparison.Ordinal);
 			// Index 0 means the path already starts with "main/", so only a later occurrence trims
 			// a prefix.
-			if (toReturn > 0)
-				uriToStandardize = uriToStandardize.Substring(toReturn);
+			if (mainIndex > 0)
+				uriToStandardize = uriToStandardize.Substring(mainIndex);
 
 			return StripQueryString(uriToStandardize);
 		}

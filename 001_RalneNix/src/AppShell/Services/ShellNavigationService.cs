@@ -231,9 +231,7 @@ namespace RalneNix.AppShell.Services
         {
             string currentRoute = Shell.Current?.CurrentState?.Location?.ToString();
             string normalizedCurrentRoute = Routes.NormalizeRoute(currentRoute);
-            RoutingTableEntry currentRouteEntry = Routes.GetRoutingTableEntry(normalizedCurrentRoute);
-
-            return currentRouteEntry;
+            return Routes.GetRoutingTableEntry(normalizedCurrentRoute);
         }
 
         private static bool IsCurrentShellRoute(RoutingTableEntry target)

@@ -107,10 +107,8 @@ namespace RalneNix.AppShell.Components.RoutingCards
                 // sent to navigation.
                 if (DestinationRoute != null)
                 {
-                    var tappedEvent = "Home.Card.Tapped";
-
                     // track
-                    Analytics.TrackEvent(tappedEvent, new Dictionary<string, string> { { "Type", BindingContext.GetType().Name }, { "Title", Title } });
+                    Analytics.TrackEvent("Home.Card.Tapped", new Dictionary<string, string> { { "Type", BindingContext.GetType().Name }, { "Title", Title } });
 
                     // navigate
                     await _navigationService.GoToPageAsync(DestinationRoute);

@@ -25,15 +25,14 @@ namespace RalneNix.AppShell.ViewModels.Member
 			}
 			set
 			{
-				AccumulatorsViewModel vm = this;
 				if (Equals(_accumulatorGroups, value))
 				{
 					return;
 				}
 
 				_accumulatorGroups = value;
-				vm.OnAccumulatorGroupsChanged();
-				vm.OnPropertyChanged("AccumulatorGroups");
+				OnAccumulatorGroupsChanged();
+				OnPropertyChanged(nameof(AccumulatorGroups));
 			}
 		}
 
@@ -45,14 +44,13 @@ namespace RalneNix.AppShell.ViewModels.Member
 			}
 			set
 			{
-				AccumulatorsViewModel vm = this;
 				if (Equals(_limitsGroups, value))
 				{
 					return;
 				}
 
 				_limitsGroups = value;
-				vm.OnPropertyChanged("LimitsGroups");
+				OnPropertyChanged(nameof(LimitsGroups));
 			}
 		}
 
@@ -65,15 +63,13 @@ namespace RalneNix.AppShell.ViewModels.Member
 			}
 			set
 			{
-				AccumulatorsViewModel vm = this;
-
 				if (_showYearDropDown == value)
 				{
 					return;
 				}
 
 				_showYearDropDown = value;
-				vm.OnPropertyChanged("ShowYearDropDown");
+				OnPropertyChanged(nameof(ShowYearDropDown));
 			}
 		}
 
@@ -87,20 +83,18 @@ namespace RalneNix.AppShell.ViewModels.Member
 			}
 			set
 			{
-				AccumulatorsViewModel vm = this;
-
 				if (Equals(_coverageList, value))
 				{
 					return;
 				}
 
 				_coverageList = value;
-				vm.OnPropertyChanged("CoverageList");
+				OnPropertyChanged(nameof(CoverageList));
 			}
 		}
 
 		/// <summary>
-		/// "All" maps to int.MinValue and is passed as the plan-year filter. The keys are the
+		/// "All" maps to Accumulator.AllPlanYear and is passed as the plan-year filter. The keys are the
 		/// strings bound to the picker, so SelectedPlanYear must always be one of them, or the
 		/// lookup in OnCurrentRecordChanged throws.
 		/// </summary>
@@ -122,15 +116,14 @@ namespace RalneNix.AppShell.ViewModels.Member
 			}
 			set
 			{
-				AccumulatorsViewModel vm = this;
 				if (string.Equals(_selectedPlanYear, value, StringComparison.Ordinal))
 				{
 					return;
 				}
 
 				_selectedPlanYear = value;
-				vm.OnSelectedPlanYearChanged();
-				vm.OnPropertyChanged("SelectedPlanYear");
+				OnSelectedPlanYearChanged();
+				OnPropertyChanged(nameof(SelectedPlanYear));
 			}
 		}
 
@@ -147,15 +140,14 @@ namespace RalneNix.AppShell.ViewModels.Member
 			}
 			set
 			{
-				AccumulatorsViewModel vm = this;
 				if (string.Equals(_selectedCoverage, value, StringComparison.Ordinal))
 				{
 					return;
 				}
 
 				_selectedCoverage = value;
-				vm.OnSelectedCoverageChanged();
-				vm.OnPropertyChanged("SelectedCoverage");
+				OnSelectedCoverageChanged();
+				OnPropertyChanged(nameof(SelectedCoverage));
 			}
 		}
 
@@ -211,8 +203,8 @@ namespace RalneNix.AppShell.ViewModels.Member
 				}					
 			}
 
-			bool? flag = CurrentRecord?.ShowYearDropDown();
-			if (flag.HasValue && !flag.Value)
+			bool? showYearDropDown = CurrentRecord?.ShowYearDropDown();
+			if (showYearDropDown.HasValue && !showYearDropDown.Value)
 			{
 				// Setting "All" before hiding the picker makes the filter include every plan year
 				// while the year cannot be chosen.

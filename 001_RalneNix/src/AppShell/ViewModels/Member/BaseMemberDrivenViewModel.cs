@@ -226,7 +226,7 @@ namespace RalneNix.AppShell.ViewModels.Member
          };
 
          // Handle the generic selected member event when it happens
-         MessagingCenter.Subscribe<MemberSelectorViewModel, EligibilityRecord>(this, "MemberSelectedEvent", async (sender, selectedMember) =>
+         MessagingCenter.Subscribe<MemberSelectorViewModel, EligibilityRecord>(this, MemberSelectorViewModel.MemberSelectedEvent, async (sender, selectedMember) =>
         {
            // Selector-driven refreshes pass true and so run without the loader.
            await RefreshWithLoadingOverlay(selectedMember, true);

@@ -143,17 +143,15 @@ namespace RalneNix.AppShell.ViewModels.Member
                 };
             }
 
-            var fields = fieldCustomizations;
-
             // The filter also writes each field's display Value as a side effect. Fields whose
             // name matches no record property, or whose value is blank, are dropped. DateTime
             // values are shown as month/day/year using the current culture's date separator.
-            PersonalInfoFields = fields?.PersonalInfo.Where(e =>
+            PersonalInfoFields = fieldCustomizations?.PersonalInfo.Where(field =>
             {
-                var fieldValue = CurrentRecord.GetType().GetProperty(e.FieldName)?.GetValue(CurrentRecord);
-                e.Value = fieldValue is System.DateTime oDate ? string.Format("{0:M/d/yyyy}", oDate) : fieldValue?.ToString();
+                var fieldValue = CurrentRecord.GetType().GetProperty(field.FieldName)?.GetValue(CurrentRecord);
+                field.Value = fieldValue is System.DateTime date ? string.Format("{0:M/d/yyyy}", date) : fieldValue?.ToString();
 
-                return !string.IsNullOrWhiteSpace(e.Value);
+                return !string.IsNullOrWhiteSpace(field.Value);
             }).ToList();
 
             //if no fields have been customized insert memberID into custom location
@@ -165,12 +163,12 @@ namespace RalneNix.AppShell.ViewModels.Member
             }
 
             // Plan fields are resolved and filtered the same way as the personal fields.
-            PlanInfoFields = fields?.PlanInfo.Where(e =>
+            PlanInfoFields = fieldCustomizations?.PlanInfo.Where(field =>
             {
-                var fieldValue = CurrentRecord.GetType().GetProperty(e.FieldName)?.GetValue(CurrentRecord);
-                e.Value = fieldValue is System.DateTime oDate  ? string.Format("{0:M/d/yyyy}", oDate) : fieldValue?.ToString();
+                var fieldValue = CurrentRecord.GetType().GetProperty(field.FieldName)?.GetValue(CurrentRecord);
+                field.Value = fieldValue is System.DateTime date  ? string.Format("{0:M/d/yyyy}", date) : fieldValue?.ToString();
 
-                return !string.IsNullOrWhiteSpace(e.Value);
+                return !string.IsNullOrWhiteSpace(field.Value);
             }).ToList();
         }
     }

@@ -54,7 +54,7 @@ namespace RalneNix.AppShell.ViewModels.Member
                 return;
 
             // Ids use the braced GUID format, e.g. "{xxxxxxxx-...}".
-            var document = new DocumentSearchRequest
+            var searchRequest = new DocumentSearchRequest
             {
                 SearchId = CurrentRecord.EligId.ToString("B"),
                 SearchType = "EligId"
@@ -63,9 +63,9 @@ namespace RalneNix.AppShell.ViewModels.Member
             // A dependent's search id is the subscriber GUID followed directly by the dependent
             // GUID; DependentEligId.Value throws if a dependent has none.
             if (CurrentRecord.IsDependent)
-                document.SearchId = CurrentRecord.EligId.ToString("B") + CurrentRecord.DependentEligId.Value.ToString("B");
+                searchRequest.SearchId = CurrentRecord.EligId.ToString("B") + CurrentRecord.DependentEligId.Value.ToString("B");
 
-            var documents = await _documentApiManager.GetPlanDocumentsAsync(PlanDocumentsService.Service.ServiceID, document);
+            var documents = await _documentApiManager.GetPlanDocumentsAsync(PlanDocumentsService.Service.ServiceID, searchRequest);
 
             if (documents != null && documents.Count > 0)
             {

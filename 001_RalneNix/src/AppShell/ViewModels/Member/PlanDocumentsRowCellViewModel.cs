@@ -28,7 +28,6 @@ namespace RalneNix.AppShell.ViewModels.Member
 
         private async void HandleClick()
         {
-            string outputFileName;
 
             // Titles without an extension get one so the OS can choose a viewer: the MIME type's
             // extension first, otherwise the extension of the download URL.
@@ -54,12 +53,12 @@ namespace RalneNix.AppShell.ViewModels.Member
             var fileDownloadHelper = new FileDownloadHelper(Environment.SpecialFolder.ApplicationData);
 
             // The file opens only when the save reports success; failures are silent.
-            if (fileDownloadHelper.SaveFileFromUrl(DownloadUrl, Title, out outputFileName))
+            if (fileDownloadHelper.SaveFileFromUrl(DownloadUrl, Title, out string localFilePath))
             {
                 await Launcher.OpenAsync(new OpenFileRequest
                 {
                     Title = HxResources.OpenDocumentPrompt,
-                    File = new ReadOnlyFile(outputFileName)
+                    File = new ReadOnlyFile(localFilePath)
                 });
             }
         }

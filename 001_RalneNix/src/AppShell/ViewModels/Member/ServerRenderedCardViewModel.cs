@@ -108,7 +108,7 @@ namespace RalneNix.AppShell.ViewModels.Member
                 _idCardLink = value;
                 // A new link resets loading state and recomputes HasMemberData before bindings are
                 // notified.
-                OnBarCodeContentsChanged();
+                ResetLoadingState();
                 OnPropertyChanged();
             }
         }
@@ -124,7 +124,7 @@ namespace RalneNix.AppShell.ViewModels.Member
         protected sealed override bool HasRequiredMemberData()
             => base.HasRequiredMemberData() && !string.IsNullOrEmpty(IdCardLink);
 
-        private void OnBarCodeContentsChanged()
+        private void ResetLoadingState()
         {
             // CompletedLoading stays false until the image control reports success through
             // OnSuccessLoadingCommand.
@@ -150,15 +150,15 @@ namespace RalneNix.AppShell.ViewModels.Member
         {
             // Caching and fetching require a record the user may view and a known card type;
             // otherwise the link is cleared.
-            var isCardIdCachable = record != null && record.IsAuthorizedToView && !string.IsNullOrEmpty(CardType);
+            var isCardLinkCacheable = record != null && record.IsAuthorizedToView && !string.IsNullOrEmpty(CardType);
 
-            if (isCardIdCachable && CachedCardLinks.ContainsKey(record))
+            if (isCardLinkCacheable && CachedCardLinks.ContainsKey(record))
             {
                 IdCardLink = CachedCardLinks[record];
                 return;
             }
 
-            if (isCardIdCachable)
+            if (isCardLinkCacheable)
             {
                 var parameters = new NameValueCollection();
 
@@ -196,7 +196,7 @@ namespace RalneNix.AppShell.ViewModels.Member
                 // once more.
                 await Task.Delay(5000);
 
-                OnBarCodeContentsChanged();
+                ResetLoadingState();
             }
             else
             {
@@ -223,7 +223,7 @@ namespace RalneNix.AppShell.ViewModels.Member
 
         private async void IDCardEmailButton_Clicked()
         {
-            var input = await MaterialDialog.Instance.InputAsync(HxResources.IdCardEmailDialogTitle,
+            var emailAddress = await MaterialDialog.Instance.InputAsync(HxResources.IdCardEmailDialogTitle,
                                                                   HxResources.IdCardEmailDialogMessage,
                                                                   inputPlaceholder: HxResources.IdCardEmailDialogInputPlaceholder,
                                                                   confirmingText: HxResources.IdCardEmailDialogSendLabel,
@@ -233,17 +233,15 @@ namespace RalneNix.AppShell.ViewModels.Member
                                                                       InputType = XF.Material.Forms.UI.MaterialTextFieldInputType.Email,
                                                                       TintColor = ((ColorManager)AppResources["ColorManager"]).AccentColor
                                                                   });
-            var emailAddressInput = input;
-
             // Dismissing the dialog or entering only whitespace sends nothing.
-            if (string.IsNullOrWhiteSpace(emailAddressInput)) return;
+            if (string.IsNullOrWhiteSpace(emailAddress)) return;
 
             try
             {
                 // Set inside the loader lambda; stays false if the loader does not run it.
                 bool success = false;
 
-                await ErrorHandlingPage.ShowLoaderAsync(async () => success = await _eligibilityApiManager.EmailIdCard(IdCardService.ServiceID, GetCurrentRecordIdentifier(IdCardService), emailAddressInput));
+                await ErrorHandlingPage.ShowLoaderAsync(async () => success = await _eligibilityApiManager.EmailIdCard(IdCardService.ServiceID, GetCurrentRecordIdentifier(IdCardService), emailAddress));
 
                 if (success)
                 {
@@ -268,7 +266,7 @@ namespace RalneNix.AppShell.ViewModels.Member
         {
             // The file save runs off the UI thread; the result becomes the localized success or
             // failure text.
-            return await Task.FromResult(await Task.Run(() => _idCardHelper.SaveIdCard(IdCardLink)) ? HxResources.SuccessText : HxResources.FailedText);
+            return await Task.Run(() => _idCardHelper.SaveIdCard(IdCardLink)) ? HxResources.SuccessText : HxResources.FailedText;
         }
 
         private void HandleImageLoadingSuccess(SuccessEventArgs e)

@@ -59,7 +59,7 @@ namespace RalneNix.AppShell.ViewModels.Settings
 
 			_profileService = ServiceHelper.GetService(MobileServiceType.ProfileV2);
 
-			OnPress = new Command<string>(async proccessId => await GoToExrFormPageAsync(proccessId));
+			OnPress = new Command<string>(async processId => await GoToExrFormPageAsync(processId));
 
 			OnChangePofilePress = new Command(async () => await GoToProfileSelectorAsync());
 
@@ -77,7 +77,7 @@ namespace RalneNix.AppShell.ViewModels.Settings
 				{
 					Title = HxResources.AccountInfoTitle,
 					Route = Routes.AccountInfoFullPath,
-					IconGlyph = "\ue931",
+					IconGlyph = IconEmail2,
 					VisibilitySetting = visibilitySetting,
 					Type = SettingsLinkType.Account,
 				},
@@ -85,7 +85,7 @@ namespace RalneNix.AppShell.ViewModels.Settings
 				{
 					Title = HxResources.ContactOptionsTitle,
 					Route = Routes.ContactOptionsFullPath,
-					IconGlyph = "\ue92c",
+					IconGlyph = IconEditContact,
 					Type = SettingsLinkType.Contact,
 					VisibilitySetting = visibilitySetting,
 				},
@@ -93,7 +93,7 @@ namespace RalneNix.AppShell.ViewModels.Settings
 				{
 					Title = HxResources.SecurityTitle,
 					Route = Routes.SecurityFullPath,
-					IconGlyph = "\ue902",
+					IconGlyph = IconAccountAccess,
 					Type = SettingsLinkType.Security,
 					VisibilitySetting = visibilitySetting,
 				},
@@ -101,7 +101,7 @@ namespace RalneNix.AppShell.ViewModels.Settings
 				{
 					Title = HxResources.SettingsLogoutLabel,
 					Route = Routes.LogoutFullPath,
-					IconGlyph = "\ue99e",
+					IconGlyph = IconLogout,
 					Type = SettingsLinkType.Logout,
 				},
 			};

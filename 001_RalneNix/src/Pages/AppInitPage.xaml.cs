@@ -79,8 +79,7 @@ namespace RalneNix.Pages
         {
             if (HxContext.Current.MobileXEnabled)
             {
-                var appVersionIsCurrent = await IsCurrentAppVersion();
-                if (appVersionIsCurrent)
+                if (await IsCurrentAppVersion())
                 {
                     App.MainPage = new NavigationPage(new LoginPage());
                 }
@@ -132,8 +131,7 @@ namespace RalneNix.Pages
 
         private async Task<bool> GetPublicServices()
         {
-            var result = await ApiManager.Navigation.GetPublicServicesAsync();
-            HxContext.Current.PublicServices = result;
+            HxContext.Current.PublicServices = await ApiManager.Navigation.GetPublicServicesAsync();
             return HxContext.Current.PublicServices != null;
         }
 

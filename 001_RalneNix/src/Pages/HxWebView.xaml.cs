@@ -91,19 +91,19 @@ namespace RalneNix.Pages
 		{
 			// This is read before the old browser is discarded, so the new one opens the same
 			// service.
-			var si = this.HxWebViewBrowser.ServiceInfo;
+			var serviceInfo = this.HxWebViewBrowser.ServiceInfo;
 			CookieHxWebView.Children.Remove (this.HxWebViewBrowser);
 			// A fresh browser replaces the old one instead of reloading it. SetupBrowser re-adds
 			// the cookies and navigation handlers, and the browser stays hidden until it has
 			// loaded.
-			var b = new CookieWebView ();
-			b.WidthRequest = Width;
-			b.HeightRequest = Height;
-			b.VerticalOptions = LayoutOptions.FillAndExpand;
-			b.Layout (new Rectangle (0, 0, 1, 1));
-			HxWebViewBrowser = b;
-			SetupBrowser (si);
-			CookieHxWebView.Children.Add (b);
+			var browser = new CookieWebView ();
+			browser.WidthRequest = Width;
+			browser.HeightRequest = Height;
+			browser.VerticalOptions = LayoutOptions.FillAndExpand;
+			browser.Layout (new Rectangle (0, 0, 1, 1));
+			HxWebViewBrowser = browser;
+			SetupBrowser (serviceInfo);
+			CookieHxWebView.Children.Add (browser);
 		}
 	}
 }

@@ -110,7 +110,7 @@ namespace RalneNix.Pages
 
             // A service whose type id matches this value shows only the web-based sign-in button
             // in place of the username and password form.
-            if (ServiceInfo.ServiceTypeId.ToString().Equals("afffc19f-9d44-4590-af0c-e028bbfc6b78"))
+            if (ServiceInfo.ServiceTypeId.ToString().Equals(Constants.AutologinServiceTypeId))
             {
                 CurrentView = LoginPageViewType.AutoLogin;
             }
@@ -331,7 +331,7 @@ namespace RalneNix.Pages
         {
             var loginServiceInfo = HxContext.Current.PublicServices.Login;
             // An error is shown for other service types, and the web sign-in page is not pushed.
-            if (!loginServiceInfo.ServiceTypeId.ToString().Equals("afffc19f-9d44-4590-af0c-e028bbfc6b78"))
+            if (!loginServiceInfo.ServiceTypeId.ToString().Equals(Constants.AutologinServiceTypeId))
             {
                 ShowError();
                 return;
@@ -443,7 +443,6 @@ namespace RalneNix.Pages
                     SelectTwoFactor_NextButton.IsEnabled = false;
                     return;
                 case LoginPageViewType.SubmitTwoFactor:
-                    var selectedItem = SelectTwoFactor_ListView.SelectedItem;
                     SendCode(SelectedTwoFactorConfiguration);
                     SubmitTwoFactor_ResendView.IsVisible = SelectedTwoFactorConfiguration.SendCodeRequired;
                     return;

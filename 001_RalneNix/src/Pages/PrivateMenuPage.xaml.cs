@@ -216,7 +216,7 @@ namespace RalneNix.Pages
             {
                 await SelectService(serviceNav);
             }
-            else if (e.SelectedItem is SettingsNavItem settingsNavItem)
+            else if (e.SelectedItem is SettingsNavItem)
             {
                 await SelectSettings();
             }

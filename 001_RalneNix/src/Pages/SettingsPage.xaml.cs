@@ -83,8 +83,7 @@ namespace RalneNix.Pages
         {
             if (HxContext.Current.MobileXEnabled)
             {
-                // The route takes no parameters, so an empty argument array is passed.
-                await _navigationService.GoToPageAsync(Routes.LogoutFullPath, new object[0]);
+                await _navigationService.GoToPageAsync(Routes.LogoutFullPath);
             }
             else
             {

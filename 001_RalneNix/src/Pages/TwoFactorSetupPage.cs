@@ -158,8 +158,8 @@ namespace RalneNix.Pages
                 case TwoFactorType.EMAIL:
                     await ErrorHandlingPage.ShowLoaderAsync(async () =>
                     {
-                        var mobileServices = AppShell.Helpers.ServiceHelper.GetService(MobileServiceType.ProfileV2);
-                        var profile = await ApiManager.Profile.GetProfileBasic(mobileServices.Service.ServiceID);
+                        var mobileService = AppShell.Helpers.ServiceHelper.GetService(MobileServiceType.ProfileV2);
+                        var profile = await ApiManager.Profile.GetProfileBasic(mobileService.Service.ServiceID);
                         // A missing profile leaves the e-mail label empty, but the EMAIL state is
                         // still shown.
                         twoFactorEmail.Text = profile?.EmailAddress;
@@ -188,8 +188,8 @@ namespace RalneNix.Pages
             if (CurrentState == ConfigurationStateType.SELECT)
             {
                 PageRouter pageRouter = new PageRouter();
-                PageBase loginPage = pageRouter.GetPage(HxContext.Current.SystemServices.Logout);
-                Application.Current.MainPage = new NavigationPage(loginPage);
+                PageBase logoutPage = pageRouter.GetPage(HxContext.Current.SystemServices.Logout);
+                Application.Current.MainPage = new NavigationPage(logoutPage);
                 return;
             }
 

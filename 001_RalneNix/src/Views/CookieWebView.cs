@@ -160,8 +160,8 @@ namespace RalneNix.Views
                 SessionKey = sessionKeyValue
             };
 
-            var systemServices = HxContext.Current.PublicServices;
-            var result = await HxContext.Current.ApiManager.Navigation.GetSystemServicesAsync(systemServices.Login.ServiceId);
+            var publicServices = HxContext.Current.PublicServices;
+            var result = await HxContext.Current.ApiManager.Navigation.GetSystemServicesAsync(publicServices.Login.ServiceId);
 
             if (result.IsValid)
             {

@@ -113,7 +113,6 @@ namespace RalneNix.Views
         {
             HasError = true;
             Opacity = 0;
-            var currentPage = NavigationController.Current.GetCurrentPage();
             NavigationController.Current.ShowError();
         }
 

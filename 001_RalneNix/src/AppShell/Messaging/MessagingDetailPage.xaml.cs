@@ -15,7 +15,7 @@ using RalneNix.Properties;
 namespace RalneNix.AppShell.Messaging
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [QueryProperty(nameof(qpMessageDetail), "messagedetail")]
+    [QueryProperty(nameof(qpMessageDetail), Routes.MessageDetailParam)]
     public partial class MessagingDetailPage
     {
         private string _qpMessageDetail;

@@ -10,11 +10,12 @@ using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using RalneNix.AppShell.Navigation;
 
 namespace RalneNix.AppShell.Messaging
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [QueryProperty(nameof(qpSelectedProcess), "processdetail")]
+    [QueryProperty(nameof(qpSelectedProcess), Routes.ProcessDetailParam)]
     [SuppressMessage("ReSharper", "AsyncVoidEventHandlerIsBad")]
     public partial class MessagingSendPage : BaseShellPage
     {
@@ -48,7 +49,7 @@ namespace RalneNix.AppShell.Messaging
 
             // The process id is read once here, so later changes to the context's process do not
             // reach this view model.
-            _processId = HxContext.Current?.MobileExrProcess != null ? HxContext.Current?.MobileExrProcess.Value : (Guid?)null;
+            _processId = HxContext.Current?.MobileExrProcess;
 
             // MessageServiceId must have a value here, because reading Value on an empty nullable
             // throws.

@@ -17,11 +17,9 @@ namespace RalneNix.AppShell.Messaging {
 
         protected override async Task LoadDataAsync() {
             Analytics.TrackEvent("Messaging.Sent.Viewed");
-            // Passed unchanged to LoadData as the initial sort order.
-            var sortOrder = "Newest first";
             // The cast assumes BindingContext is still the view model set in the constructor;
             // replacing it elsewhere makes this throw.
-            await ((MessagingFolderViewModel)BindingContext).LoadData(sortOrder);
+            await ((MessagingFolderViewModel)BindingContext).LoadData("Newest first");
         }
     }
 }

@@ -5,11 +5,12 @@ using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using RalneNix.AppShell.Navigation;
 
 namespace RalneNix.AppShell.ProviderDirectory
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [QueryProperty(nameof(qpSearchRequest), "searchrequest")]
+    [QueryProperty(nameof(qpSearchRequest), Routes.SearchRequestParam)]
     public partial class FacilityResultsPage : BaseShellPage
     {
         private string mSearchRequest;

@@ -16,11 +16,11 @@ namespace RalneNix.AppShell.ProviderDirectory
         {
             _navigationService = DependencyService.Get<IShellNavigationService>();
             InitializeComponent();
-            var GridTextTapped = new TapGestureRecognizer();
-            GridTextTapped.Tapped += OnGridTapped;
+            var tapGestureRecognizer = new TapGestureRecognizer();
+            tapGestureRecognizer.Tapped += OnGridTapped;
             // FacilityGrid names the root layout itself, so the whole row takes the tap, and the
             // sender seen by the handler is this cell.
-            FacilityGrid.GestureRecognizers.Add(GridTextTapped);
+            FacilityGrid.GestureRecognizers.Add(tapGestureRecognizer);
         }
 
         //Directs flow to facility detail view
@@ -32,7 +32,7 @@ namespace RalneNix.AppShell.ProviderDirectory
                 // BaseProviderViewModel the XAML declares, or this cast throws.
                 var facility = (FacilitySummaryViewModel)((FacilityResultsRowCell)sender).BindingContext;
                 // The facility's OrgProviderId is the only route parameter passed.
-                await _navigationService.GoToPageAsync(Routes.FacilityDetailWithParams, new object[] { facility.OrgProviderId });
+                await _navigationService.GoToPageAsync(Routes.FacilityDetailWithParams, facility.OrgProviderId);
             }
 
             catch (InvalidCastException)

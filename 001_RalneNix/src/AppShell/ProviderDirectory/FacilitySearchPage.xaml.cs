@@ -232,7 +232,6 @@ namespace RalneNix.AppShell.ProviderDirectory
                     // service's ID, and .Value throws if it has no value.
                     ProviderTypeOptions = await ApiManager.ProviderDirectory.GetProviderTypeOptionsAsync(filterRequest, ServiceHelper.ProvDirServiceId.Value);
                     NetworkOptions = await ApiManager.ProviderDirectory.GetNetworkOptionsAsync(filterRequest, ServiceHelper.ProvDirServiceId.Value);
-                    filterRequest = null;
                 }
 
                 var defaultValues = service.Service.Settings.FirstOrDefault(item => item.Name == RalneNix.Models.ProviderDirectory.Keys.PD3FacilityDefaultValues)?.Value;

@@ -10,11 +10,12 @@ using Microsoft.AppCenter.Analytics;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using RalneNix.Models.ProviderDirectory;
+using RalneNix.AppShell.Navigation;
 
 namespace RalneNix.AppShell.ProviderDirectory
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [QueryProperty(nameof(qpSearchRequest), "searchrequest")]
+    [QueryProperty(nameof(qpSearchRequest), Routes.SearchRequestParam)]
     public partial class PractitionerResultsPage : BaseShellPage
     {
 

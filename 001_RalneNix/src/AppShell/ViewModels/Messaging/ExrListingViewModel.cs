@@ -29,13 +29,13 @@ namespace RalneNix.AppShell.ViewModels.Messaging
 
 		public ExrItemRow SelectedProcess
 		{
-			get { return _process; }
+			get { return _selectedProcess; }
 			set
 			{
-				if (Equals(_process, value))
+				if (Equals(_selectedProcess, value))
 					return;
 
-				_process = value;
+				_selectedProcess = value;
 
 				OnPropertyChanged();
 			}
@@ -55,7 +55,7 @@ namespace RalneNix.AppShell.ViewModels.Messaging
 			}
 		}
 
-		private ExrItemRow _process;
+		private ExrItemRow _selectedProcess;
 		public ICommand SelectedProcessChangedCommand
 		{
 			get { return _selectedProcessChangedCommand; }
@@ -92,9 +92,7 @@ namespace RalneNix.AppShell.ViewModels.Messaging
 
 			// Requires ServiceHelper.MessageServiceId to have a value; each row keeps only the
 			// process name and id.
-			var exrProcesses = (await expressRequestApiManager.GetExpressRequestListing(ServiceHelper.MessageServiceId.Value)).Select(exrProcess => new ExrItemRow { ProcessName = exrProcess.Name, ProcessId = exrProcess.ProcessID }).ToList();
-
-			ExrProcesses.AddRange(exrProcesses);
+			ExrProcesses.AddRange((await expressRequestApiManager.GetExpressRequestListing(ServiceHelper.MessageServiceId.Value)).Select(exrProcess => new ExrItemRow { ProcessName = exrProcess.Name, ProcessId = exrProcess.ProcessID }).ToList());
 		}
 		#endregion
 

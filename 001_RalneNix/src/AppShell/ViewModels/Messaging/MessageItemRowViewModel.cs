@@ -59,9 +59,9 @@ namespace RalneNix.AppShell.ViewModels.Messaging
             get => _messageId;
             set
             {
-                // Guid.Equals here is object.Equals on two boxed nullable Guids: two nulls are
+                // object.Equals on two boxed nullable Guids: two nulls are
                 // equal, and null against a value is a change.
-                if (Guid.Equals(_messageId, value)) return;
+                if (Equals(_messageId, value)) return;
 
                 _messageId = value;
                 OnPropertyChanged(nameof(MessageId));
@@ -75,7 +75,7 @@ namespace RalneNix.AppShell.ViewModels.Messaging
             get => _transactionId;
             set
             {
-                if (Guid.Equals(_transactionId, value)) return;
+                if (Equals(_transactionId, value)) return;
 
                 _transactionId = value;
                 OnPropertyChanged(nameof(TransactionId));
@@ -89,7 +89,7 @@ namespace RalneNix.AppShell.ViewModels.Messaging
             get => _trackingId;
             set
             {
-                if (int.Equals(_trackingId, value)) return;
+                if (Equals(_trackingId, value)) return;
 
                 _trackingId = value;
                 OnPropertyChanged(nameof(TrackingId));
@@ -103,9 +103,9 @@ namespace RalneNix.AppShell.ViewModels.Messaging
             get => _threadStatus;
             set
             {
-                // The static Equals on the enum compares two nullable values, so moving from null
+                // Equals compares two nullable values, so moving from null
                 // to any status raises the notice.
-                if (Models.Messaging.ThreadStatus.Equals(_threadStatus, value)) return;
+                if (Equals(_threadStatus, value)) return;
 
                 _threadStatus = value;
                 OnPropertyChanged(nameof(ThreadStatus));
@@ -119,7 +119,7 @@ namespace RalneNix.AppShell.ViewModels.Messaging
             get => _notificationId;
             set
             {
-                if (Guid.Equals(_notificationId, value)) return;
+                if (Equals(_notificationId, value)) return;
 
                 _notificationId = value;
                 OnPropertyChanged(nameof(NotificationId));
@@ -133,9 +133,9 @@ namespace RalneNix.AppShell.ViewModels.Messaging
             get => _dateRead;
             set
             {
-                // Resolves to object.Equals on boxed nullable DateTimes; a change in ticks alone
+                // object.Equals on boxed nullable DateTimes; a change in ticks alone
                 // counts, while DateTimeKind is ignored in the comparison.
-                if (DateTime.Equals(_dateRead, value)) return;
+                if (Equals(_dateRead, value)) return;
 
                 _dateRead = value;
                 OnPropertyChanged(nameof(DateRead));
@@ -153,7 +153,7 @@ namespace RalneNix.AppShell.ViewModels.Messaging
             get => _isUnRead;
             set
             {
-                if (bool.Equals(_isUnRead, value)) return;
+                if (Equals(_isUnRead, value)) return;
 
                 _isUnRead = value;
                 OnPropertyChanged(nameof(IsUnRead));

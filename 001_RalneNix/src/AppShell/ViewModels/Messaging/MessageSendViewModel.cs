@@ -240,13 +240,13 @@ namespace RalneNix.AppShell.ViewModels.Messaging
             }
         }
 
-        public void AssignPickerValue(DropDownItem pickerValues)
+        public void AssignPickerValue(DropDownItem pickedItem)
         {
             // Throws if no item has the option's FieldTag, because the match is used without a
             // null check.
-            var messageItemFormItemMatch = Form.Items.FirstOrDefault(x => x.FieldTag == pickerValues.FieldTag);
+            var messageItemFormItemMatch = Form.Items.FirstOrDefault(x => x.FieldTag == pickedItem.FieldTag);
 
-            messageItemFormItemMatch.Value = pickerValues.Value;
+            messageItemFormItemMatch.Value = pickedItem.Value;
 
         }
 
@@ -281,9 +281,7 @@ namespace RalneNix.AppShell.ViewModels.Messaging
         {
             // Guid.Parse throws on text that is not a Guid, before any request is made.
             processId = Guid.Parse(formProcessId);
-            var form = await expressRequestApiManager.GetExpressRequestForm(ServiceHelper.MessageServiceId.Value, formProcessId);
-
-            Form = form; 
+            Form = await expressRequestApiManager.GetExpressRequestForm(ServiceHelper.MessageServiceId.Value, formProcessId);
             AddFieldTagToDropDowns(Form);
         }
 
@@ -358,7 +356,7 @@ namespace RalneNix.AppShell.ViewModels.Messaging
                 }
                 else
                 {
-                    item.Checked = false; ;
+                    item.Checked = false;
                 }
             }
             isValidating = false;

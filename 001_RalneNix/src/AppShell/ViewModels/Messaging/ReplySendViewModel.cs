@@ -5,7 +5,6 @@ using RalneNix.Core;
 using RalneNix.Pages;
 using RalneNix.Properties;
 using Xamarin.Forms;
-using Pal = RalneNix.Pages.ErrorHandlingPage;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,6 +14,7 @@ using System.Windows.Input;
 using Microsoft.AppCenter.Analytics;
 using Newtonsoft.Json;
 using XF.Material.Forms.UI.Dialogs;
+using RalneNix.AppShell.Navigation;
 namespace RalneNix.AppShell.ViewModels.Messaging
 {
 	/// <summary>
@@ -22,7 +22,7 @@ namespace RalneNix.AppShell.ViewModels.Messaging
 	/// ApplyQueryAttributes reads that same key itself and sets the ids; the page's load then runs
 	/// InitForm.
 	/// </summary>
-	[QueryProperty("qpReplySendParam", "replysend")]
+	[QueryProperty(nameof(qpReplySendParam), Routes.ReplySendParam)]
 	public class ReplySendViewModel : BaseViewModel, IQueryAttributable
 	{
 		private string _qpReplySendParam;
@@ -50,13 +50,12 @@ namespace RalneNix.AppShell.ViewModels.Messaging
 			get => _qpReplySendParam;
 			set
 			{
-				ReplySendViewModel vm = this;
 				if (string.Equals(_qpReplySendParam, value, StringComparison.Ordinal))
 				{
 					return;
 				}
 				_qpReplySendParam = value;
-				vm.OnPropertyChanged("qpReplySendParam");
+				OnPropertyChanged(nameof(qpReplySendParam));
 			}
 		}
 		public Guid serviceId
@@ -67,13 +66,12 @@ namespace RalneNix.AppShell.ViewModels.Messaging
 			}
 			set
 			{
-				ReplySendViewModel vm = this;
 				if (_serviceId == value)
 				{
 					return;
 				}
 				_serviceId = value;
-				vm.OnPropertyChanged("serviceId");
+				OnPropertyChanged(nameof(serviceId));
 			}
 		}
 		public int TrackingID
@@ -84,13 +82,12 @@ namespace RalneNix.AppShell.ViewModels.Messaging
 			}
 			set
 			{
-				ReplySendViewModel vm = this;
 				if (_trackingId == value)
 				{
 					return;
 				}
 				_trackingId = value;
-				vm.OnPropertyChanged("TrackingID");
+				OnPropertyChanged(nameof(TrackingID));
 			}
 		}
 		public Guid? TransactionID
@@ -101,13 +98,12 @@ namespace RalneNix.AppShell.ViewModels.Messaging
 			}
 			set
 			{
-				ReplySendViewModel vm = this;
 				if (_transactionId == value)
 				{
 					return;
 				}
 				_transactionId = value;
-				vm.OnPropertyChanged("TransactionID");
+				OnPropertyChanged(nameof(TransactionID));
 			}
 		}
 		public Guid objectId
@@ -118,13 +114,12 @@ namespace RalneNix.AppShell.ViewModels.Messaging
 			}
 			set
 			{
-				ReplySendViewModel vm = this;
 				if (_objectId == value)
 				{
 					return;
 				}
 				_objectId = value;
-				vm.OnPropertyChanged("objectId");
+				OnPropertyChanged(nameof(objectId));
 			}
 		}
 
@@ -136,13 +131,12 @@ namespace RalneNix.AppShell.ViewModels.Messaging
 			}
 			set
 			{
-				ReplySendViewModel vm = this;
 				if (Equals(_form, value))
 				{
 					return;
 				}
 				_form = value;				
-				vm.OnPropertyChanged("Form");
+				OnPropertyChanged(nameof(Form));
 			}
 		}		
 		public ICommand ReplyCommand
@@ -153,13 +147,12 @@ namespace RalneNix.AppShell.ViewModels.Messaging
 			}
 			set
 			{
-				ReplySendViewModel vm = this;
 				if (Equals(_replyCommand, value))
 				{
 					return;
 				}
 				_replyCommand = value;
-				vm.OnPropertyChanged("ReplyCommand");
+				OnPropertyChanged(nameof(ReplyCommand));
 			}
 		}
 
@@ -171,17 +164,16 @@ namespace RalneNix.AppShell.ViewModels.Messaging
 			}
 			set
 			{
-				ReplySendViewModel vm = this;
 				if (Equals(_openWebLinkCommand, value))
 				{
 					return;
 				}
 				_openWebLinkCommand = value;
-				vm.OnPropertyChanged("OpenWebLinkCommand");
+				OnPropertyChanged(nameof(OpenWebLinkCommand));
 			}
 		}
 
-		public ReplySendViewModel(MessagingApiManager _messagingApiManager, IPageDialogService alertHelper)
+		public ReplySendViewModel(MessagingApiManager messagingApiManager, IPageDialogService alertHelper)
 		{
 			navigationService = DependencyService.Get<IShellNavigationService>();
 			
@@ -193,7 +185,7 @@ namespace RalneNix.AppShell.ViewModels.Messaging
 			});
 			OpenWebLinkCommand = new Command(url => OpenWebLink(url));
 
-			messagingApiManager = _messagingApiManager;
+			this.messagingApiManager = messagingApiManager;
 			this.alertHelper = alertHelper;
 		}
 
@@ -204,8 +196,8 @@ namespace RalneNix.AppShell.ViewModels.Messaging
 		public void ApplyQueryAttributes(IDictionary<string, string> query)
 		{
 			
-			var replystruct = query["replysend"];
-			var exrReply = JsonConvert.DeserializeObject<ExrReply>(Uri.UnescapeDataString(replystruct));
+			var escapedReplyJson = query[Routes.ReplySendParam];
+			var exrReply = JsonConvert.DeserializeObject<ExrReply>(Uri.UnescapeDataString(escapedReplyJson));
 			if (exrReply == null)
 			{
 				return;
@@ -220,7 +212,7 @@ namespace RalneNix.AppShell.ViewModels.Messaging
 		{
 			// Dropdown items get their parent's FieldTag straight after loading, so
 			// AssignPickerValue can match a picked item back to its form field.
-			await Pal.ShowLoaderAsync(async () =>
+			await ErrorHandlingPage.ShowLoaderAsync(async () =>
 			{
 				Form = await messagingApiManager.InitForm(serviceId, objectId);
 				AddFieldTagToDropDowns(Form);
@@ -242,10 +234,10 @@ namespace RalneNix.AppShell.ViewModels.Messaging
 			{
 				return;
 			}
-			await Pal.ShowLoaderAsync(async () =>
+			await ErrorHandlingPage.ShowLoaderAsync(async () =>
 			{
 				MessageData data = new MessageData();
-				Dictionary<string, string> obj = new Dictionary<string, string>();
+				Dictionary<string, string> fieldValues = new Dictionary<string, string>();
 				// FieldTag is the key sent to the server, so only the first qualifying item per
 				// tag is kept. Radio buttons share a tag, and the checked one is the only one that
 				// passes.
@@ -253,12 +245,12 @@ namespace RalneNix.AppShell.ViewModels.Messaging
 				{
 					// Items are skipped when they have a null Value, are Link or Text display
 					// items, or are checkboxes or radio buttons that are not checked.
-					if (!obj.ContainsKey(item.FieldTag) && item.Value != null && ((!(item.Type == "FormItemCheckBox")) || (item.Checked == true)) && !(item.Type == "FormItemLink") && (!(item.Type == "FormItemText")) && (!(item.Type == "FormItemRadioButton") || (item.Checked == true)))
+					if (!fieldValues.ContainsKey(item.FieldTag) && item.Value != null && (item.Type != "FormItemCheckBox" || item.Checked == true) && item.Type != "FormItemLink" && item.Type != "FormItemText" && (item.Type != "FormItemRadioButton" || item.Checked == true))
 					{
-						obj.Add(item.FieldTag, item.Value);
+						fieldValues.Add(item.FieldTag, item.Value);
 					}
 				}
-				data.Data = obj;
+				data.Data = fieldValues;
 				data.ObjectId = objectId;
 
 				transaction = await messagingApiManager.ThreadTransactionReply(serviceId, TrackingID, objectId, TransactionID, data);
@@ -279,12 +271,12 @@ namespace RalneNix.AppShell.ViewModels.Messaging
 			
 		}
 
-		public void AssignPickerValue(DropDownItem pickerValues)
+		public void AssignPickerValue(DropDownItem pickedItem)
 		{
 			// The first item whose FieldTag matches the picked entry receives its value. When no
 			// item matches, the next line throws.
-			var fItem = Form.Items.FirstOrDefault(x => x.FieldTag == pickerValues.FieldTag);
-			fItem.Value = pickerValues.Value;
+			var fItem = Form.Items.FirstOrDefault(x => x.FieldTag == pickedItem.FieldTag);
+			fItem.Value = pickedItem.Value;
 		}
 		/// <summary>
 		/// Every item's IsValid is set on each call, not just the failing ones, so earlier error

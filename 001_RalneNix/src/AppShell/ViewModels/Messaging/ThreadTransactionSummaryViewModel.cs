@@ -30,13 +30,12 @@ namespace RalneNix.AppShell.ViewModels.Messaging
 			get => _from;
 			set
 			{
-				ThreadTransactionSummaryViewModel vm = this;
 				if (string.Equals(_from, value, StringComparison.Ordinal))
 				{
 					return;
 				}
 				_from = value;
-				vm.OnPropertyChanged("From");
+				OnPropertyChanged(nameof(From));
 			}
 		}
 
@@ -48,13 +47,12 @@ namespace RalneNix.AppShell.ViewModels.Messaging
 			}
 			set
 			{
-				ThreadTransactionSummaryViewModel vm = this;
 				if (DateTime.Equals(_dateSent, value))
 				{
 					return;
 				}
 				_dateSent = value;
-				vm.OnPropertyChanged("DateSent");
+				OnPropertyChanged(nameof(DateSent));
 			}
 		}
 
@@ -66,7 +64,6 @@ namespace RalneNix.AppShell.ViewModels.Messaging
 			}
 			set
 			{
-				ThreadTransactionSummaryViewModel vm = this;
 				if (Equals(_data, value))
 				{
 					return;
@@ -74,8 +71,8 @@ namespace RalneNix.AppShell.ViewModels.Messaging
 				_data = value;
 				// VisibleData is computed from Data and has no setter of its own, so it must be
 				// raised here or bindings to it go stale.
-				vm.OnPropertyChanged("VisibleData");
-				vm.OnPropertyChanged("Data");
+				OnPropertyChanged(nameof(VisibleData));
+				OnPropertyChanged(nameof(Data));
 			}
 		}
 
@@ -92,15 +89,14 @@ namespace RalneNix.AppShell.ViewModels.Messaging
 			}
 			set
 			{
-				ThreadTransactionSummaryViewModel vm = this;
 				if (string.Equals(_statusMessage, value, StringComparison.Ordinal))
 				{
 					return;
 				}
 				_statusMessage = value;
 				// HasStatusMessage comes from StatusMessage, so it is notified together with it.
-				vm.OnPropertyChanged("HasStatusMessage");
-				vm.OnPropertyChanged("StatusMessage");
+				OnPropertyChanged(nameof(HasStatusMessage));
+				OnPropertyChanged(nameof(StatusMessage));
 			}
 		}
 
@@ -112,13 +108,12 @@ namespace RalneNix.AppShell.ViewModels.Messaging
 			}
 			set
 			{
-				ThreadTransactionSummaryViewModel vm = this;
 				if (_isNotLastItem == value)
 				{
 					return;
 				}
 				_isNotLastItem = value;
-				vm.OnPropertyChanged("IsNotLastItem");
+				OnPropertyChanged(nameof(IsNotLastItem));
 			}
 		}
 
@@ -138,13 +133,12 @@ namespace RalneNix.AppShell.ViewModels.Messaging
 			}
 			set
 			{
-				ThreadTransactionSummaryViewModel vm = this;
 				if (string.Equals(_secureMessageText, value, StringComparison.Ordinal))
 				{
 					return;
 				}
 				_secureMessageText = value;
-				vm.OnPropertyChanged("SecureMessageText");
+				OnPropertyChanged(nameof(SecureMessageText));
 			}
 		}
 
@@ -156,13 +150,12 @@ namespace RalneNix.AppShell.ViewModels.Messaging
 			}
 			set
 			{
-				ThreadTransactionSummaryViewModel vm = this;
 				if (_isSecureMessage == value)
 				{
 					return;
 				}
 				_isSecureMessage = value;
-				vm.OnPropertyChanged("IsSecureMessage");
+				OnPropertyChanged(nameof(IsSecureMessage));
 			}
 		}
 
